@@ -1,0 +1,14 @@
+namespace SpaceGame.Background
+{
+    enum BiomeType
+    {
+        /// <summary>
+        /// NULL means no biome assigned.
+        /// </summary>
+        NULL,
+        WOODLAND,
+        DESERT,
+        LUSH,
+        ASTEROID
+    }
+}

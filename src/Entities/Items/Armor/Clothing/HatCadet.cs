@@ -1,0 +1,33 @@
+using System;
+using SpaceGame.Items;
+using Demina;
+using SpaceGame.Entities.Characters;
+using Microsoft.Xna.Framework;
+using SpaceGame.Entities.Particles;
+using Microsoft.Xna.Framework.Graphics;
+using SpaceGame.Containers;
+using SpaceGame.Lights;
+using SpaceGame.Particles;
+using SpaceGame.Utils;
+using SpaceGame.Entities.Characters.AIControllers;
+using System.Xml.Serialization;
+
+namespace SpaceGame.Entities.Items.Armor.Clothing
+{
+    /// <summary>
+    /// Hat clothing defined by one texture name and a display name, with its own inventory item
+    /// type.
+    /// </summary>
+    class HatCadet : HatClothing
+    {
+        private static String _itemName = "Cadet Hat";
+        private static String _hatTextureName = "hat_cadet";
+        private static InventoryItemType _itemType = InventoryItemType.HAT_CADET;
+
+        public HatCadet()
+            : base(_hatTextureName, _itemName) {
+            this.NewInventoryItemType = _itemType;
+        }
+    }
+    
+}

@@ -1,0 +1,41 @@
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using SpaceGame.NetworkedStuff;
+using SpaceGame.Entities.AI;
+using Lidgren.Network;
+using SpaceGame.Network;
+using SpaceGame.NetworkedStuff.MapStuff;
+using SpaceGame.Network.Packets;
+using SpaceGame.Messages;
+using SpaceGame.Items;
+using SpaceGame.UI;
+using SpaceGame.Maps;
+using SpaceGame.Pathfinding;
+using SpaceGame.Types;
+using SpaceGame.Prefabs;
+using SpaceGame.Items.Weapons.Guns.Projectiles;
+using SpaceGame.Entities.Items.Equipment.ChestArmor;
+using DeminaRuntime;
+using SpaceGame.Particles;
+
+namespace SpaceGame.Entities.Items.Weapons.Guns.Projectiles
+{
+    class WoodBolt : Arrow
+    {
+        /// <summary>
+        /// Static because the name is passed to the base constructor, which runs before instance
+        /// fields are set.
+        /// </summary>
+        static string _ammoTextureName = "bolt_wood";
+
+        public WoodBolt()
+            : base(_ammoTextureName)
+        {
+            this.Name = "Wood Bolt";
+            // Min and max are equal, so every hit does exactly 4 damage.
+            this.MinDamage = 4f;
+            this.MaxDamage = 4f;
+            this.NewInventoryItemType = InventoryItemType.WOODEN_BOLT;
+        }
+    }
+}

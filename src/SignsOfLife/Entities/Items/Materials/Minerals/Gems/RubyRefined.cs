@@ -1,0 +1,19 @@
+using SpaceGame.Items;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SpaceGame.Transformers;
+
+namespace SignsOfLife.Entities.Items.Materials.Minerals.Gems
+{
+    /// <summary>
+    /// Ruby variant that differs only in texture, name and item type.
+    /// </summary>
+    class RubyRefined : Ruby
+    {
+        public RubyRefined()
+            : base("gem_ruby_refined") {
+            NewInventoryItemType = InventoryItemType.GEM_RUBY_REFINED;
+            Name = "Refined Ruby";
+        }
+    }
+}
