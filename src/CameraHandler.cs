@@ -1,4 +1,3 @@
-using Evleto.Input;
 using Microsoft.Xna.Framework;
 using SpaceGame.Particles;
 using SpaceGame.Entities;

@@ -4,16 +4,9 @@ using Microsoft.Xna.Framework;
 using SpaceGame.Entities.Items;
 using SpaceGame.UI;
 using SpaceGame.Entities.Items.HeldItems;
-using SpaceGame.Entities.Items.Ores;
 using SpaceGame.Entities.Items.Materials;
-using SpaceGame.Entities.Items.Materials.MetalBars;
-using SpaceGame.Entities.Items.Materials.Cells;
-using SpaceGame.Entities.Items.HeldItems.Melee;
-using SpaceGame.Entities.Items.HeldItems.Misc;
 using SpaceGame.Entities.Items.HeldItems.Guns.EnergyWeapons;
 using SpaceGame.Entities.Items.HeldItems.Guns;
-using SpaceGame.Entities.Items.HeldItems.Magic;
-using SpaceGame.Entities.Items.HeldItems.Misc.Seeds;
 
 namespace SpaceGame
 {

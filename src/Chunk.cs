@@ -15,7 +15,6 @@ using SpaceGame.Types;
 using SpaceGame.Utils;
 using SpaceGame.IO;
 using Lidgren.Network;
-using SpaceGame.Entities.Items.Quest;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Entities.Vehicles;
 using SpaceGame.Background;

@@ -10,9 +10,7 @@ using SpaceGame.Types;
 using SpaceGame.Containers;
 using SpaceGame.Utils;
 using SpaceGame.Particles;
-using SpaceGame.Entities.Items.Materials.Ores;
 using SpaceGame.Entities.Items.Materials.MetalIngots;
-using SpaceGame.Entities.Items.Artifact;
 
 namespace SpaceGame 
 {

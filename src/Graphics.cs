@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using SpaceGame.src.Entities;
-using SpaceGame.src.Entities.EntityUtils;
 using SpaceGame.Utils;
-using SpaceGame.src.Time;
 
 namespace SpaceGame
 {

@@ -6,12 +6,8 @@ using Demina.Media;
 using Demina.Particles;
 using Demina.Sound;
 using Demina.Utils;
-using Evleto.Input;
 using SpaceGame.Containers;
 using SpaceGame.Entities;
-using SpaceGame.Microsoft;
-using SpaceGame.Mouse;
-using SpaceGame.Tiles.MapTiles;
 using SpaceGame.Utils;
 
 namespace SpaceGame

@@ -15,12 +15,9 @@ using SpaceGame.Entities.Mobs;
 using SpaceGame.ThreadStates;
 using System.Security.Cryptography;
 using SpaceGame.Entities.Items;
-using SpaceGame.Entities.Resource;
 using SpaceGame.UI;
 using SpaceGame.Items;
-using SpaceGame.Graphics;
 using SpaceGame.Entities.Items.Armor;
-using SpaceGame.Entities.Items.Behaviours;
 using SpaceGame.Types;
 using SpaceGame.Dialogue;
 

@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ObjectSerializer;
 using SpaceGame.Entities;
 using SpaceGame.Types;
 using SpaceGame.Utils;
-using SpaceGame.Primitives;
 
 namespace SpaceGame {
 	partial class Map {

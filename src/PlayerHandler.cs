@@ -1,5 +1,4 @@
 using SpaceGame.Entities;
-using SpaceGame.Entities.Characters;
 using Microsoft.Xna.Framework;
 
 namespace SpaceGame

@@ -1,4 +1,3 @@
-using SpaceGame.Inventory;
 
 namespace SpaceGame
 {

@@ -15,7 +15,6 @@ using SpaceGame.Network;
 using SpaceGame.XML;
 using SpaceGame.Utils;
 using SpaceGame.Particles;
-using SpaceGame.Renderer;
 using SpaceGame.States;
 using SpaceGame.Types;
 

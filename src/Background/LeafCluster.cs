@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SpaceGame.Tiles;
-using SignsOfLife.Drawable_Objects.Tiles;
 using SpaceGame.Items;
 
 namespace SpaceGame.Background

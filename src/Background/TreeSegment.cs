@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Movables;
 using Microsoft.Xna.Framework;
 using SpaceGame.Items;
 using SpaceGame.Utils;
-using SpaceGame.Entities.Items.Refineables;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.Items.Materials;
 using Demina;

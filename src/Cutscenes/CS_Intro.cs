@@ -3,10 +3,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Particles;
 using ProjectMercury;
-using SpaceGame.Lighting;
 using SpaceGame.Entities.Vehicles;
 using System;
-using SpaceGame.MapFolder;
 using SpaceGame.Utils;
 
 namespace SpaceGame.Cutscenes

@@ -2,14 +2,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Entities;
 using SpaceGame.Utils;
-using SpaceGame.Entities.Items.Materials.Tools;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.Particles;
 using ProjectMercury;
 using SpaceGame.Entities.Enemies;
-using SpaceGame.Lighting;
 using SpaceGame.Items;
-using SpaceGame.MapFolder;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities.Vehicles;
 

@@ -7,7 +7,6 @@ using SpaceGame.Items;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items.RiggedItems;
-using SpaceGame.Entities.Items.Turrets;
 using SpaceGame.Background;
 using SpaceGame.Entities.HeldItems;
 using Microsoft.Xna.Framework.Input;

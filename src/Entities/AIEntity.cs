@@ -5,10 +5,10 @@ namespace SpaceGame.Entities
     using System.Linq;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using SpaceGame.UI;
-    using SpaceGame.Entities.Items;
-    using SpaceGame.Dialogue;
-    using SpaceGame.Entities.Enemies;
+    using global::SpaceGame.UI;
+    using global::SpaceGame.Entities.Items;
+    using global::SpaceGame.Dialogue;
+    using global::SpaceGame.Entities.Enemies;
 
     /// <summary>
     /// Companion that floats near its owning player's aim point, fades in while active and shows

@@ -1,4 +1,3 @@
-using SignsOfLife.Animation;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Utils;

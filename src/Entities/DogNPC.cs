@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SpaceGame.Utils;
-using SpaceGame.Sounds;
 using SpaceGame.Entities.NPCs.Dog;
 using SpaceGame.Entities.NPCs.Dog.DogEquipment;
 

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Sound;
-using SpaceGame.Entities.Structures;
 using SpaceGame.Entities.Mobs;
 using SpaceGame.Utils;
 using SpaceGame.Items;

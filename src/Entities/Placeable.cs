@@ -18,27 +18,18 @@ using ProjectMercury;
 using SpaceGame.Audio;
 using SpaceGame.Crafting;
 using SpaceGame.Effects;
-using SpaceGame.Entities.Consumables.Potions;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Armor.Clothing;
 using SpaceGame.Entities.Items.Consumables.Potions;
-using SpaceGame.Entities.Items.Equipment;
 using SpaceGame.Entities.Items.Furniture;
 using SpaceGame.Entities.Items.HeldItems.Guns;
-using SpaceGame.Entities.Items.Misc;
 using SpaceGame.Entities.Items.Tools;
 using SpaceGame.Entities.Items;
-using SpaceGame.Entities.Tiles;
-using SpaceGame.Events;
-using SpaceGame.GUI.Inventory;
 using SpaceGame.Items;
-using SpaceGame.NetStructure.Packet;
 using SpaceGame.Network;
 using SpaceGame.Particles;
-using SpaceGame.Sentry;
 using SpaceGame.Utils;
-using SpaceGame.XmlDataHandler;
 
 namespace SpaceGame.Entities
 {

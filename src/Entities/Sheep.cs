@@ -3,13 +3,11 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SpaceGame.Entities;
 using SpaceGame.Entities.Mobs;
-using SpaceGame.Graphics;
 
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Blueprints;

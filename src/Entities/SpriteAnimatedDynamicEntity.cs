@@ -5,13 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using SpaceGame.Entities.Inventories;
 using Demina;
-using SpaceGame.Entities.Projectiles;
-using SpaceGame.lights;
 using SpaceGame.Utils;
 using System.Xml.Linq;
-using SpaceGame.Entities.Items.Equipment;
 
 namespace SpaceGame.Entities
 {

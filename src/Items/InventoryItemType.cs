@@ -1,7 +1,4 @@
 using SpaceGame.Entities.HeldItems.Guns;
-using SpaceGame.Items.Guns;
-using SpaceGame.Items.Armors;
-using SpaceGame.Items.Materials;
 using SpaceGame.Entities.Items.Furniture;
 
 namespace SpaceGame.Items

@@ -15,7 +15,6 @@ using SpaceGame.Utils;
 using SpaceGame.Background;
 using SpaceGame.Effects;
 using SpaceGame.Items;
-using SpaceGame.Items.Resources;
 using SpaceGame.Prefabs;
 
 namespace SpaceGame.Network

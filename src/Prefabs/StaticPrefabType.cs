@@ -1,4 +1,3 @@
-using SpaceGame.Prefabs.CraftingStations;
 
 namespace SpaceGame.Prefabs
 {

@@ -11,7 +11,6 @@ using SpaceGame.UI.Menus;
 using SpaceGame.States;
 using SpaceGame.Maps;
 using SpaceGame.Entities.Items;
-using SpaceGame.Maps.MapGenerators;
 using SpaceGame.Items;
 using SpaceGame.States.MapLoadingStateStuff;
 

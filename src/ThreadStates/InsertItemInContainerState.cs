@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.UI;
 using SpaceGame.Entities;
 using SpaceGame.Maps;
-using SpaceGame.Maps.MapGenerators;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Containers;
 

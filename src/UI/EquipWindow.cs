@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Storage;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities;
-using SpaceGame.Net.Packets;
 using SpaceGame.Utils;
 using SpaceGame.Items;
 

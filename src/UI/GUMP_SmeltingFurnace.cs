@@ -9,7 +9,6 @@ using SpaceGame.Entities.Items;
 using SpaceGame.Items;
 using SpaceGame.XML;
 using SpaceGame.Utils;
-using SpaceGame.Textures;
 using SpaceGame.UI.Gumps;
 
 namespace SpaceGame.UI {

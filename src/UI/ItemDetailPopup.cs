@@ -14,7 +14,6 @@ using SpaceGame.Entities.Items.Weapons;
 using SpaceGame.Entities.Items.Weapons.Bows;
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
 using SpaceGame.Entities.Items.Weapons.Melee;
-using SpaceGame.InventoryRelated;
 using SpaceGame.Items;
 using SpaceGame.Utils;
 

@@ -3,16 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Encounters.Details;
 using SpaceGame.Entities;
-using SpaceGame.Helpers;
-using SpaceGame.Inventory;
-using SpaceGame.Inventory.Misc;
 using SpaceGame.Items;
-using SpaceGame.ShipStats;
-using SpaceGame.ShipStats.SalvageShopThings;
-using SpaceGame.Structures;
-using SpaceGame.UI.Trading;
 using SpaceGame.Containers;
 
 namespace SpaceGame.UI

@@ -5,13 +5,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SpaceGame.GUIs;
-using SpaceGame.Graphics;
 using SpaceGame.Utils;
 using SpaceGame.Background.ParallaxNew;
 using SpaceGame.Entities;
-using SpaceGame.ContentManagement;
-using SpaceGame.Weather;
 #endregion
 
 namespace SpaceGame.Background.ParallaxMaps

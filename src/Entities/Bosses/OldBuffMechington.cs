@@ -1,8 +1,5 @@
 using Microsoft.Xna.Framework;
-using SpaceGame.Entities.Liquids;
-using SpaceGame.Entities.Projectiles;
 using SpaceGame.Entities.StatusEffects;
-using SpaceGame.Messages.Client;
 using SpaceGame.Utils;
 
 namespace SpaceGame.Entities.Bosses {

@@ -2,15 +2,15 @@ namespace SpaceGame.Entities.Enemies
 {
 	using System;
 	using System.Collections.Generic;
-    using SpaceGame.Items;
-    using SpaceGame.Particles;
-    using SpaceGame.Particles.Gibs;
-    using SpaceGame.Utils;
+    using global::SpaceGame.Items;
+    using global::SpaceGame.Particles;
+    using global::SpaceGame.Particles.Gibs;
+    using global::SpaceGame.Utils;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Content;
     using Lidgren.Network;
-    using SpaceGame.Entities.Items.Materials;
+    using global::SpaceGame.Entities.Items.Materials;
 	
     /// <summary>
     /// Crawling enemy that lights the tiles around it, glows in its own colour and drops ant bulbs

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using SpaceGame.Utils;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Particles;
 using Demina;
 
 namespace SpaceGame.Entities.Mobs

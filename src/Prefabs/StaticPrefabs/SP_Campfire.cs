@@ -4,7 +4,6 @@ using SpaceGame.Prefabs;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Projectiles;
 using SpaceGame.Entities.Items;
 using SpaceGame.Effects.AnimatedSpriteFX;
 using ProjectMercury;

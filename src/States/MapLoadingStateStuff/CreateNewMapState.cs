@@ -1,4 +1,3 @@
-using SpaceGame.World;
 
 namespace SpaceGame.States.MapLoadingStateStuff
 {

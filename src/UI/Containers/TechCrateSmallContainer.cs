@@ -4,17 +4,11 @@ using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Containers;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Materials;
-using SpaceGame.Entities.Items.Materials.Clippers;
-using SpaceGame.Items.Weapons.Guns;
-using SpaceGame.Particles.BulletHoles;
 using SpaceGame.Effects;
 using SpaceGame.Effects.AnimatedSpriteFX;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities;
 using SpaceGame.Particles.Gibs;
-using SpaceGame.Particles.Bubbles;
-using SpaceGame.Particles.SmokeParticles;
-using SpaceGame.Particles.BloodDrips;
 using SpaceGame.Types;
 
 

@@ -1,15 +1,12 @@
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Entities;
-using SpaceGame.Helpers;
-using SpaceGame.Inventory;
-using SpaceGame.UI.HUDWindows;
 using SpaceGame.Containers;
 namespace SpaceGame.UI.Containers
 {
     /// <summary>
     /// World storage container whose settings are looked up by its config name.
     /// </summary>
-    class TechSmallFootlockerContainer : SpaceGame.Containers.Container
+    class TechSmallFootlockerContainer : global::SpaceGame.Containers.Container
     {
         public TechSmallFootlockerContainer(int posX, int posY) : base(posX, posY, configName)
         {

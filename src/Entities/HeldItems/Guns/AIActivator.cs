@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SpaceGame.Physics;
-using SpaceGame.Collision;
 using SpaceGame.Particles;
 using SpaceGame.Entities.Items;
 using SpaceGame.Dialogue;

@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame;
 using SpaceGame.Items;
-using SpaceGame.Entities.Projectiles;
 using Demina;
-using SpaceGame.Sounds;
 
 namespace SpaceGame.Entities.HeldItems.Guns
 {

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Items;
 using SpaceGame.Particles;
-using SpaceGame.Physics.Animations;
-using SpaceGame.Spells;
 using SpaceGame.Utils;
 
 namespace SpaceGame.Entities.HeldItems.Guns

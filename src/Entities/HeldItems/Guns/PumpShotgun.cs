@@ -6,8 +6,6 @@ using Demina;
 using Demina.Geom;
 
 using Microsoft.Xna.Framework;
-using SpaceGame.Entities.HeldItems.Bullets;
-using SpaceGame.Entities.Movables.Player;
 
 
 namespace SpaceGame.Entities.HeldItems.Guns

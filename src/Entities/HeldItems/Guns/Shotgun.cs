@@ -4,7 +4,6 @@ using Demina;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Utils;
 using SpaceGame.Entities.Items;
-using SpaceGame.Entities.HeldItems.Tools;
 
 namespace SpaceGame.Entities.HeldItems.Guns
 {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Demina;
 
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
-using SpaceGame.GameFieldRenders;
 using SpaceGame.Items;
 using SpaceGame.Particles;
 using SpaceGame.Utils;

@@ -1,5 +1,4 @@
 using System;
-using SpaceGame.Entities.Characters;
 using Demina;
 using Microsoft.Xna.Framework;
 using SpaceGame.Items;

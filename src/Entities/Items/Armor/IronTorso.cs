@@ -5,10 +5,8 @@ using SpaceGame.Items;
 using SpaceGame;
 using SpaceGame.Utils;
 using SpaceGame.Entities;
-using SpaceGame.TileMap;
 
 using SpaceGame.Crafting;
-using SpaceGame.Inventory;
 
 namespace SpaceGame.Entities.Items.Armor
 {

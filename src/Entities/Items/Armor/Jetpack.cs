@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SpaceGame.Physics;
-using SpaceGame.Collision;
 using Demina;
 using SpaceGame.Utils;
 using SpaceGame.Particles;

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using SpaceGame.Sound;
-using SpaceGame.Tiles;
 using SignsOfLife.Entities.Items.Materials;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Armor;

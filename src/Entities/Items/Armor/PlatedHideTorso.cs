@@ -1,5 +1,4 @@
 using SpaceGame.Items;
-using SpaceGame.Entities.Movables;
 using SpaceGame;
 
 namespace SpaceGame.Entities.Items.Armor

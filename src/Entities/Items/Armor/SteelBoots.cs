@@ -1,4 +1,3 @@
-using SpaceGame.Items.ItemBehaviors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Demina;
-using SpaceGame.Rigging;
 using SpaceGame.Items;
 
 namespace SpaceGame.Entities.Items.Armor

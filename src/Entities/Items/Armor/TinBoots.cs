@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Demina;
-using SpaceGame.Entities.Tiles;
 using System.Data.SQLite;
 using SpaceGame.Items;
 

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Items;
-using SpaceGame.Entities.Characters;
 namespace SpaceGame.Entities.Items.Armor
 {
     /// <summary>

@@ -3,9 +3,8 @@ namespace SpaceGame.Entities.Items.Armor
     using System;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using SpaceGame.UI.Containers;
-    using SpaceGame.Items;
-    using SpaceGame.Items.Recipes;
+    using global::SpaceGame.UI.Containers;
+    using global::SpaceGame.Items;
 	
     /// <summary>
     /// Back-slot armour piece set by texture name and display name.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using SpaceGame.Physics;
-using SpaceGame.Collision;
 using SpaceGame.Particles;
 using SpaceGame.Effects;
 using System.Data.SQLite;

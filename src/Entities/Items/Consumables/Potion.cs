@@ -8,11 +8,6 @@ using SpaceGame.Entities.Items;
 using SpaceGame.Particles;
 using Demina;
 using SpaceGame.Utils;
-using SpaceGame.Entities.Projectiles;
-using SpaceGame.Entities.Monsters;
-using SpaceGame.Entities.Interactables;
-using SpaceGame.Drawing;
-using SpaceGame.lights;
 using SpaceGame.Items;
 using SpaceGame.IO;
 

@@ -2,10 +2,8 @@ namespace SpaceGame.Entities.Items.Containers
 {
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using SpaceGame.UI.Containers;
-    using SpaceGame.Lighting;
-    using SpaceGame.Items;
-    using SpaceGame.Items.Recipes;
+    using global::SpaceGame.UI.Containers;
+    using global::SpaceGame.Items;
 	
     /// <summary>
     /// Container item whose contents live in a TechPouchContainer.

@@ -1,4 +1,3 @@
-using SpaceGame.Entities.Items.Resources;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Particles;
 using SpaceGame.Entities.Items.HeldItems;

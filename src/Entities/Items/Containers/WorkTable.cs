@@ -1,10 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Signs_Of_Life.Entities.Items.Surfaces;
 using SpaceGame;
-using SpaceGame.Entities.Items.Surfaces;
 using SpaceGame.Containers;
-using SpaceGame.Saving;
 using SpaceGame.Items;
 
 namespace SpaceGame.Entities.Items.Containers

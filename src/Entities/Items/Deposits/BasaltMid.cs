@@ -2,9 +2,7 @@ using SpaceGame.Items;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Movables;
 using SpaceGame.Entities.Items.Deposits;
-using SignsOfLife.Entities.Particles;
 using SignsOfLife;
 using Demina;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Items;
-using SpaceGame.Inventory;
 
 namespace SpaceGame.Entities.Items.Furniture
 {

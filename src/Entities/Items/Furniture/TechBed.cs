@@ -2,11 +2,9 @@ namespace SpaceGame.Entities.Items.Furniture
 {
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using SpaceGame.UI.Containers;
-    using SpaceGame.Entities.Items.Furniture;
-    using SpaceGame.Lighting;
-    using SpaceGame.Items;
-    using SpaceGame.Items.Recipes;
+    using global::SpaceGame.UI.Containers;
+    using global::SpaceGame.Entities.Items.Furniture;
+    using global::SpaceGame.Items;
 	
     /// <summary>
     /// Flippable bed furniture; using it walks the player to the bed and lies them down on arrival.

@@ -3,20 +3,16 @@ using SpaceGame.Items;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SpaceGame.Entities;
-using SpaceGame.Scripting;
-using SpaceGame.Graphics;
 using SpaceGame.Containers;
 
 using SpaceGame.Entities.Items.Blueprints;
 
 using System.Xml.Serialization;
 
-using SpaceGame.Networking;
 using Lidgren.Network;
 
 using SpaceGame.Utils;

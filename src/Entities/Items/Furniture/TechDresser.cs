@@ -1,6 +1,5 @@
 using SpaceGame.Items;
 using Microsoft.Xna.Framework;
-using SpaceGame.Gump;
 using SpaceGame.Entities.Items.Containers;
 
 namespace SpaceGame.Entities.Items.Furniture

@@ -1,6 +1,5 @@
 using SpaceGame.Items;
 using Microsoft.Xna.Framework;
-using SpaceGame.Gump;
 
 namespace SpaceGame.Entities.Items.Furniture
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Types;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Armor;
-using SpaceGame.Entities.Tiles;
 using SpaceGame.Crafting;
 
 

@@ -6,9 +6,7 @@ using SpaceGame.Items;
 using SpaceGame.Particles;
 using SpaceGame.Utils;
 using SpaceGame.Entities.Items.Materials;
-using SpaceGame.Entities.Items.Growths;
 using SpaceGame.Entities.Items.Armor;
-using SpaceGame.Entities.Tiles;
 using SpaceGame.Crafting;
 
 

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 
 namespace SpaceGame.Entities.Items.Materials
 {
-	class AccessCard : SpaceGame.Items.InventoryItem
+	class AccessCard : global::SpaceGame.Items.InventoryItem
 	{
 		/// <summary>
 		/// Placed at 0,0; the inventory icon comes from the "access_card" sprite bounds.

@@ -1,7 +1,6 @@
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Materials;
 using Microsoft.Xna.Framework;
-using SpaceGame.Entities.Movables;
 
 namespace SpaceGame.Entities.Items.Materials
 {

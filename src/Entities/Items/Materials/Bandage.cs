@@ -2,10 +2,9 @@ namespace SpaceGame.Entities.Items.Materials
 {
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using SpaceGame.Entities.StatusEffects;
-    using SpaceGame.Utils;
-    using SpaceGame.Items;
-    using SpaceGame.Items.Recipes;
+    using global::SpaceGame.Entities.StatusEffects;
+    using global::SpaceGame.Utils;
+    using global::SpaceGame.Items;
 	
     /// <summary>
     /// Stackable consumable that starts a charge-over-time status effect on use.

@@ -1,16 +1,10 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Containers;
 using SpaceGame.Items;
-using SpaceGame.Lists;
 using SpaceGame.Particles;
-using SpaceGame.Quests;
-using SpaceGame.Ships;
-using SpaceGame.Sim;
-using SpaceGame.Stat;
 using SpaceGame.UI;
 using SpaceGame.Utils;
 using SpaceGame.XML;
-using Dev;
 using AnimationHandler = SpaceGame.Utils.AnimationHandler;
 using DecisionMaking = SpaceGame.AI.DecisionMaking;
 

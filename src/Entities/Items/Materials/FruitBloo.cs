@@ -4,7 +4,6 @@ using SpaceGame.Entities;
 using SpaceGame.Utils;
 
 using Microsoft.Xna.Framework;
-using SpaceGame.Graphics;
 using SignsOfLife.Entities.Items.HeldItems.Misc.Seeds;
 using SpaceGame.Entities.StatusEffects;
 

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Sound;
-using SpaceGame.Tiles;
 using SpaceGame.Items;
 
 namespace SpaceGame.Entities.Items.Materials {

@@ -4,7 +4,6 @@ using SpaceGame.Items;
 using SpaceGame;
 using SpaceGame.Utils;
 using SpaceGame.Entities.Mobs;
-using SpaceGame.TileMap;
 
 namespace SpaceGame.Entities.Items.Materials
 {

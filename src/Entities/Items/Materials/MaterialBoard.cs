@@ -1,16 +1,10 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SpaceGame.NetworkedStuff;
-using SpaceGame.Entities.AI;
 using Lidgren.Network;
 using SpaceGame.Network;
-using SpaceGame.NetworkedStuff.MapStuff;
-using SpaceGame.Network.Packets;
-using SpaceGame.Messages;
 using SpaceGame.Items;
 using SpaceGame.UI;
 using SpaceGame.Maps;
-using SpaceGame.Pathfinding;
 using SpaceGame.Types;
 using SpaceGame.Entities.Items.Materials;
 

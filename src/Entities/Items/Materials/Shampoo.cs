@@ -1,9 +1,7 @@
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities.Items.Armor;
-using SpaceGame.Entities.Items.Materials.Clippers;
 using SpaceGame.Crafting;
-using SpaceGame.Inventory;
 using SpaceGame.Items;
 using SpaceGame.Particles;
 using SpaceGame.Types;

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Items;
-using SpaceGame.Sounds;
 using SpaceGame.Utils;
 using System;
 

@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
-using SpaceGame.Entities.Tiles;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities;
-using SpaceGame.Entities.Items.Misc;
 using SpaceGame.Entities.Items.Consumables.Potions;
-using SpaceGame.XmlDataHandler;
 using System.Data.SQLite;
 using SpaceGame.Items;
 

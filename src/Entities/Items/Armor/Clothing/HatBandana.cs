@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Demina;
 using System.Data.SQLite;
 using SpaceGame.Items;
-using SpaceGame.Entities.Items.Equipment;
-using SpaceGame.Entities.Items.Misc;
-using SpaceGame.Entities.Tiles;
 
 namespace SpaceGame.Entities.Items.Armor.Clothing
 {

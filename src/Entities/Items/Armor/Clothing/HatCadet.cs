@@ -1,15 +1,11 @@
 using System;
 using SpaceGame.Items;
 using Demina;
-using SpaceGame.Entities.Characters;
 using Microsoft.Xna.Framework;
-using SpaceGame.Entities.Particles;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Containers;
-using SpaceGame.Lights;
 using SpaceGame.Particles;
 using SpaceGame.Utils;
-using SpaceGame.Entities.Characters.AIControllers;
 using System.Xml.Serialization;
 
 namespace SpaceGame.Entities.Items.Armor.Clothing

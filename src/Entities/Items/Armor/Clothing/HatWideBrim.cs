@@ -3,11 +3,9 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
     using System;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
-    using MComp;
-    using SpaceGame.Entities;
-    using SpaceGame.Entities.Items;
-    using SpaceGame.Items;
-    using SpaceGame.Items.Recipes;
+    using global::SpaceGame.Entities;
+    using global::SpaceGame.Entities.Items;
+    using global::SpaceGame.Items;
 	
     /// <summary>
     /// Hat clothing item set by hat texture, display name and inventory type.

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SpaceGame.Physics;
-using SpaceGame.Collision;
 using Demina;
 using SpaceGame.Items;
 

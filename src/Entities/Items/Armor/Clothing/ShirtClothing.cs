@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Demina;
 using SpaceGame.Entities.Items.Clothing;
-using SpaceGame.CustomSprites;
 using SpaceGame;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Armor;

@@ -1,4 +1,3 @@
-using SpaceGame.Items.ItemBehaviors;
 using SpaceGame.Entities.Items;// ItemAnimation
 
 namespace SpaceGame.Entities.Items.Armor.Clothing

@@ -1,4 +1,3 @@
-using SpaceGame.Items.ItemBehaviors;
 
 namespace SpaceGame.Entities.Items.Armor.TinArmor
 {

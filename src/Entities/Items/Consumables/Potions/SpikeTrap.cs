@@ -1,16 +1,11 @@
-using SpaceGame.Entities.Items.Misc;
 using SpaceGame.Entities;
-using SpaceGame.Sentry.Memory;
-using SpaceGame.Sentry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using SpaceGame.Entities.Tiles;
 using System.Data.SQLite;
 using Microsoft.Lidgren.Network;
 using SpaceGame.Crafting;
 using SpaceGame.Items;
-using SpaceGame.Entities.Items.Equipment;
 using SpaceGame.Entities.Items.Consumables.Potions;
 
 namespace SpaceGame.Entities.Items.Consumables.Potions

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -10,7 +9,6 @@ using Demina;
 using SpaceGame.Items;
 using SpaceGame.Utils;
 using SpaceGame.Particles;
-using SpaceGame.TileMap;
 
 namespace SpaceGame.Entities.Items.HeldItems.SweetItems
 {

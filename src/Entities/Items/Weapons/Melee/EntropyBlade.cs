@@ -2,7 +2,6 @@ using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Entities.HeldItems;
-using SpaceGame.Entities.Projectiles;
 using SpaceGame.Items;
 using SpaceGame.Utils;
 using System.Collections.Generic;

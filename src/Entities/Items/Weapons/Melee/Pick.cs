@@ -6,8 +6,6 @@ using SpaceGame.Entities.HeldItems;
 using Demina;
 
 using SpaceGame.Utils;
-using SpaceGame.Utils.Commands;
-using SpaceGame.StaticItems;
 
 using SpaceGame.XML;
 

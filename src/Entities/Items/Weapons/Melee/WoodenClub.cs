@@ -1,7 +1,5 @@
 using Demina;
-using SpaceGame.Physics;
 using SpaceGame.Particles;
-using SpaceGame.Collision;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SpaceGame.Effects;

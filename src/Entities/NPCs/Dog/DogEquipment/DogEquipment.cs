@@ -7,17 +7,13 @@ using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities;
 using SpaceGame.Entities.NPCs.Dog.DogEquipment;
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
 using SpaceGame.Utils;
-using SpaceGame.Collision;
 using SpaceGame.Items;
-using SpaceGame.InputHandling;
-using SpaceGame.Utils.Debug;
 
 namespace SpaceGame.Entities.NPCs.Dog.DogEquipment
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectMercury;
 using SpaceGame.Audio;
-using SpaceGame.Exceptions;
 using SpaceGame.Items;
 using SpaceGame.Particles;
 using SpaceGame.Utils;

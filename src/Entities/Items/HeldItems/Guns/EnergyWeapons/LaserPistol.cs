@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Characters;
-using SpaceGame.Lights;
 using SpaceGame.Particles;
 using SpaceGame.Utils;
 using SpaceGame.Entities.Items.Armor;

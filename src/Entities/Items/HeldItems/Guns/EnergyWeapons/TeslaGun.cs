@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using Demina;
 using ProjectMercury;
-using SpaceGame.Entities.Bullets;
 using SpaceGame.Entities.Mobs;
 using SpaceGame.Items;
 using SpaceGame.Utils;
 using SpaceGame.Particles;
-using SpaceGame.TileMap;
 
 namespace SpaceGame.Entities.Items.HeldItems.Guns.EnergyWeapons
 {

@@ -1,16 +1,13 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SpaceGame.Entities;
-using SpaceGame.Graphics;
 
 using SpaceGame.Items;
 using SpaceGame.Utils;
-using SpaceGame.Collision;
 
 namespace SpaceGame.Entities.Items.Weapons.Guns.Projectiles
 {

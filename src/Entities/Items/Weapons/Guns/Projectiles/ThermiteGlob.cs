@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Particles;
 using SpaceGame.Utils;
-using Dev;
 using ProjectMercury;
 
 namespace SpaceGame.Entities.Items.Weapons.Guns.Projectiles

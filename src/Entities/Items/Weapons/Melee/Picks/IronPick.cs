@@ -4,13 +4,9 @@ using SpaceGame.Utils;
 using SpaceGame.Items;
 using Demina;
 using SpaceGame.Entities.HeldItems;
-using SpaceGame.Entities.Items.Weapons.Projectiles.SourceBlocks;
-using SpaceGame.Entities.Items.Weapons.Projectiles;
-using SpaceGame.Entities.Items.Weapons.Guns.SourceBlocks;
 using SpaceGame;
 using SpaceGame.Background;
 using SpaceGame.Particles;
-using SpaceGame.Items.SourceBlasters;
 using SpaceGame.Crafting;
 
 namespace SpaceGame.Entities.Items.Weapons.Melee.Picks

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Demina;
 using Demina.Effects;
 using SpaceGame.Entities.HeldItems;
-using SpaceGame.Graphics.Lighting;
 using SpaceGame.Items;
 using SpaceGame.Types;
 using SpaceGame.Utils;

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities.Items;
-using SpaceGame.Entities.Items.Initializers;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Items.Active;
 using LibNoise.Modifier;
 using SpaceGame.Items;
 using Demina;

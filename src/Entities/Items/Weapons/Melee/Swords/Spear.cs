@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using SpaceGame;
 using SpaceGame.Entities.Items;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Entities.Items.Initializers;
 using System.Data.SQLite;
 using LibNoise.Modifier;
 using Demina;

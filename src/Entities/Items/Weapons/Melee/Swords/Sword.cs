@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -12,9 +11,7 @@ using SpaceGame.Utils;
 
 using SpaceGame.Entities;
 using SpaceGame.Particles;
-using SpaceGame.InputHandling;
 using SpaceGame.Items;
-using SpaceGame.Collision;
 using SpaceGame.Entities.HeldItems;
 using SpaceGame.XML;
 using ProjectMercury.Emitters;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -9,9 +8,7 @@ using SpaceGame.Utils;
 
 using SpaceGame.Entities;
 using SpaceGame.Particles;
-using SpaceGame.InputHandling;
 using SpaceGame.Items;
-using SpaceGame.Collision;
 using SpaceGame.Entities.HeldItems;
 using ProjectMercury.Emitters;
 using ProjectMercury.Modifiers;

@@ -1,6 +1,5 @@
 using SpaceGame.Entities.Items.Consumables;
 using SpaceGame.Containers;
-using SpaceGame.Entities.Characters;
 using SpaceGame.Items;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Misc.Seeds

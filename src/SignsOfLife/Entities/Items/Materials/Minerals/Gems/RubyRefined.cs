@@ -1,7 +1,6 @@
 using SpaceGame.Items;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceGame.Transformers;
 
 namespace SignsOfLife.Entities.Items.Materials.Minerals.Gems
 {
