@@ -695,7 +695,7 @@ namespace SpaceGame.Entities
             switch (dynamicEntityType)
             {
                 case DynamicEntityType.SpikeTrap:
-                    result = new SpaceGame.Entities.Items.Consumables.Potions.SpikeTrap();
+                    result = new global::SpaceGame.Entities.Items.Consumables.Potions.SpikeTrap();
                     break;
             }
 

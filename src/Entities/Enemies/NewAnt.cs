@@ -48,7 +48,7 @@ namespace SpaceGame.Entities.Enemies
 
             BoundingRadiusRough = 40;
 
-            this.LivingEntityType = SpaceGame.Entities.LivingEntityType.ANT;
+            this.LivingEntityType = global::SpaceGame.Entities.LivingEntityType.ANT;
 
             _circularGradient = ContentHandler.GetTexture("circularGradient");
 

@@ -58,7 +58,7 @@ namespace SpaceGame.Prefabs.StaticPrefabs
 					{
 						// Only one carded player is needed; break avoids calling
 						// SetState("opening") again for a second player in the same update.
-						if (player.GetInventory().FindMatchingItem(SpaceGame.Items.InventoryItemType.ACCESS_CARD) != null)
+						if (player.GetInventory().FindMatchingItem(global::SpaceGame.Items.InventoryItemType.ACCESS_CARD) != null)
 						{
 							SetState("opening", true);
 							break;

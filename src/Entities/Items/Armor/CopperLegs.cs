@@ -3,7 +3,7 @@ namespace SpaceGame.Entities.Items.Armor
     class CopperLegs : LegArmor
     {
         private static string _itemName = "Copper Legs";
-        private static global::SpaceGame.Items.InventoryItemType _itemType = SpaceGame.Items.InventoryItemType.COPPER_LEGS;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.COPPER_LEGS;
         private static string _textureName = "copper_legs";
         private static string _pelvisTextureName = "copper_pelvis";
         private static string _frontUpperlegTextureName = "copper_thigh";

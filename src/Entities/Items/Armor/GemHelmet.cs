@@ -3,7 +3,7 @@ namespace SpaceGame.Entities.Items.Armor
     class GemHelmet : HelmetArmor
     {        
         private static string _itemName = "Gem Helmet";
-        private static global::SpaceGame.Items.InventoryItemType _itemType = SpaceGame.Items.InventoryItemType.GEM_HELMET;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.GEM_HELMET;
         private static string _textureName = "gem_helmet";
 
         public GemHelmet()

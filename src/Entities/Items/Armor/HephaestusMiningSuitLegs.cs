@@ -16,7 +16,7 @@ namespace SpaceGame.Entities.Items.Armor
         }
 
         private static string _itemName = "Hephaestus Mining Legs";
-        private static global::SpaceGame.Items.InventoryItemType _itemType = SpaceGame.Items.InventoryItemType.HEPHAESTUS_MINING_SUIT_LEGS;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.HEPHAESTUS_MINING_SUIT_LEGS;
 
         private static string _textureName = "mining_legs";
         private static string _pelvisTextureName = "h_mining_pelvis";

@@ -3,7 +3,7 @@ namespace SpaceGame.Entities.Items.Armor
     class PlatedHideLegs : LegArmor
     {
         private static string _itemName = "Plated Hide Legs";
-        private static global::SpaceGame.Items.InventoryItemType _itemType = SpaceGame.Items.InventoryItemType.PLATED_HIDE_LEGS;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.PLATED_HIDE_LEGS;
         private static string _textureName = "plated_hide_legs";
         private static string _pelvisTextureName = "plated_hide_pelvis";
         private static string _frontUpperlegTextureName = "plated_hide_thigh";

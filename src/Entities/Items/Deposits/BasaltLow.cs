@@ -11,7 +11,7 @@ namespace SpaceGame.Entities.Items.Deposits
         public BasaltLow()
             : base(_depositSpriteName)
         {
-            this.NewInventoryItemType = SpaceGame.Items.InventoryItemType.DEPOSIT_BASALT_LOW;
+            this.NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.DEPOSIT_BASALT_LOW;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace SpaceGame.Entities.Items.Materials
 			this.Name = "Access Card";
 
 			// This type value ties the card to its inventory entry.
-			this.NewInventoryItemType = SpaceGame.Items.InventoryItemType.ACCESS_CARD;
+			this.NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.ACCESS_CARD;
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace SpaceGame.Entities.Items.Placeables
         {
             Name = "LED Lamp";
             Description = "An lamps";
-            NewInventoryItemType = SpaceGame.Items.InventoryItemType.LED_LAMP;
+            NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.LED_LAMP;
 
             CanAttachTop = true;
             CanAttachBottom = true;

@@ -14,7 +14,7 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
         private static string _itemTextureName = "hephaestus_workshoes";
         private static string _itemName = "Hephaestus Work Shoes";
         private static string _shoeTextureName = "hephaestus_workshoes";
-        private static global::SpaceGame.Items.InventoryItemType _itemType = SpaceGame.Items.InventoryItemType.SHOES_HEPH_WORK;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.SHOES_HEPH_WORK;
 
         public ShoesHephaestusWork()
             : base(_itemTextureName, _itemName, _shoeTextureName)

@@ -188,19 +188,19 @@ namespace SpaceGame.Entities.Items.Weapons.Melee
             // gives 0.
             switch (NewInventoryItemType)
             {
-                case SpaceGame.Items.InventoryItemType.COPPER_PICK:
+                case global::SpaceGame.Items.InventoryItemType.COPPER_PICK:
                     return 1;
-                case SpaceGame.Items.InventoryItemType.IRON_PICK:
+                case global::SpaceGame.Items.InventoryItemType.IRON_PICK:
                     return 2;
-                case SpaceGame.Items.InventoryItemType.BRONZE_PICK:
+                case global::SpaceGame.Items.InventoryItemType.BRONZE_PICK:
                     return 4;
-                case SpaceGame.Items.InventoryItemType.SILVER_PICK:
+                case global::SpaceGame.Items.InventoryItemType.SILVER_PICK:
                     return 8;
-                case SpaceGame.Items.InventoryItemType.GOLD_PICK:
+                case global::SpaceGame.Items.InventoryItemType.GOLD_PICK:
                     return 16;
-                case SpaceGame.Items.InventoryItemType.GEM_PICK:
+                case global::SpaceGame.Items.InventoryItemType.GEM_PICK:
                     return 32;
-                case SpaceGame.Items.InventoryItemType.STEEL_PICK:
+                case global::SpaceGame.Items.InventoryItemType.STEEL_PICK:
                     return 64;
             }
 

@@ -9,7 +9,7 @@ namespace SpaceGame.Entities.Items.Weapons.Guns.Projectiles
 		{
 			this.Name = "Shotgun Shell";
 
-			this.NewInventoryItemType = SpaceGame.Items.InventoryItemType.AMMO_SHOTGUNSHELL;
+			this.NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.AMMO_SHOTGUNSHELL;
 
 			// The shell's projectile is a Round_9mm built with zeroed position, speed and damage
 			// values and a null owner.

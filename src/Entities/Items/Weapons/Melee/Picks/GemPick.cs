@@ -11,7 +11,7 @@ namespace SpaceGame.Entities.Items.Weapons.Melee.Picks
             : base("Gem Pick", "pick_gem", "gem_pickaxe", "pick")
         {
             Name = "Gem Pick";
-            NewInventoryItemType = SpaceGame.Items.InventoryItemType.GEM_PICK;
+            NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.GEM_PICK;
         }
     }
 }

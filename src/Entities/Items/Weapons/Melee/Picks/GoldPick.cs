@@ -10,7 +10,7 @@ namespace SpaceGame.Entities.Items.Weapons.Melee.Picks
         {
             Name = "Gold Pick";
             // This must differ from other picks so inventory can tell the gold pick apart.
-            NewInventoryItemType = SpaceGame.Items.InventoryItemType.GOLD_PICK;
+            NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.GOLD_PICK;
         }
     }
 }
