@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data.SQLite;
-using Microsoft.Lidgren.Network;
+using Lidgren.Network;
 using System.Xml.Serialization;
 using SpaceGame.Items;
 

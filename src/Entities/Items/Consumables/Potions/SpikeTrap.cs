@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using System.Data.SQLite;
-using Microsoft.Lidgren.Network;
+using Lidgren.Network;
 using SpaceGame.Crafting;
 using SpaceGame.Items;
 using SpaceGame.Entities.Items.Consumables.Potions;
