@@ -195,7 +195,7 @@ namespace SpaceGame
                                 RiggedEntity re = (RiggedEntity)e;
                                 if (re.IsWithinRoughBoundingRadius(checkPoint))
                                 {
-                                    RiggedEntity.BoneInfo bInfo = re.GetBoneAtPoint(checkPoint);
+                                    Demina.Bone bInfo = re.GetBoneAtPoint(checkPoint);
                                     if (bInfo != null)
                                     {
                                         _collidedSide = "left";
@@ -251,7 +251,7 @@ namespace SpaceGame
                                 RiggedEntity re = (RiggedEntity)e;
                                 if (re.IsWithinRoughBoundingRadius(checkPoint))
                                 {
-                                    RiggedEntity.BoneInfo bInfo = re.GetBoneAtPoint(checkPoint);
+                                    Demina.Bone bInfo = re.GetBoneAtPoint(checkPoint);
                                     if (bInfo != null)
                                     {
                                         _collidedSide = "right";
@@ -380,7 +380,7 @@ namespace SpaceGame
                                 RiggedEntity re = (RiggedEntity)e;
                                 if(re.IsWithinRoughBoundingRadius(checkPoint))
                                 {
-                                    RiggedEntity.BoneInfo bInfo = re.GetBoneAtPoint(checkPoint);
+                                    Demina.Bone bInfo = re.GetBoneAtPoint(checkPoint);
                                     if (bInfo != null)
                                     {
                                         _collidedSide = "top";
@@ -435,7 +435,7 @@ namespace SpaceGame
                                 RiggedEntity re = (RiggedEntity)e;
                                 if (re.IsWithinRoughBoundingRadius(checkPoint))
                                 {
-                                    RiggedEntity.BoneInfo bInfo = re.GetBoneAtPoint(checkPoint);
+                                    Demina.Bone bInfo = re.GetBoneAtPoint(checkPoint);
                                     if (bInfo != null)
                                     {
                                         _collidedSide = "bottom";

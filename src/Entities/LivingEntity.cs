@@ -17,7 +17,7 @@ namespace SpaceGame.Entities
         /// <summary>
         /// A shared placeholder entity with zero size at the origin, named "World".
         /// </summary>
-        public static readonly LivingEntity World = new LivingEntity(0, 0, 0, 0) { EntityName = "World" };
+        public static readonly LivingEntity World = new LivingEntity(0, 0, 0, 0) { Name = "World" };
 
         #region Variables
         public static bool _aiDisabled = false;

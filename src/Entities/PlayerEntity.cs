@@ -1734,7 +1734,7 @@ namespace SpaceGame.Entities
             if (Dying == false && IsSitting == false && _playingOverrideAnimation == false && CurVehicle == null && DisruptTime <= 0)
             {
                 //handle turning around
-                if (this.MovementState == Entity.MOVEMENT_STATE_MOVE_TO_ENTITY_DYNAMIC)
+                if (this.MovementState == DynamicEntity.MOVEMENT_STATE_MOVE_TO_ENTITY_DYNAMIC)
                 {
                     if (this.VelX < 0)
                     {

@@ -107,5 +107,13 @@ namespace SpaceGame.Prefabs.StaticPrefabs
             this._gumpSmeltingFurnace.X = GameInput._currentMouseState.X - this._gumpSmeltingFurnace.Width / 2;
             this._gumpSmeltingFurnace.Y = GameInput._currentMouseState.Y - this._gumpSmeltingFurnace.Height / 2;
         }
+
+        /// <summary>
+        /// Lit by a laser, like the campfire; nothing puts it out.
+        /// </summary>
+        public void Light()
+        {
+            _lit = true;
+        }
     }
 }

@@ -233,9 +233,9 @@ namespace SpaceGame.Entities.HeldItems.Guns
                             campfire.Light();
                         }
                     }
-                    else if (prefab is SP_SmeltingOven)
+                    else if (prefab is SP_SmeltingFurnace)
                     {
-                        SP_SmeltingOven oven = prefab as SP_SmeltingOven;
+                        SP_SmeltingFurnace oven = prefab as SP_SmeltingFurnace;
                         if (oven.IsAtPoint(laserTarget))
                         {
                             Vector2 newTarget = new Vector2(oven.X + oven.Width / 2, oven.Y + 57);
