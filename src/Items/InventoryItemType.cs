@@ -184,7 +184,7 @@ namespace SpaceGame.Items
         /// <summary>
         /// WOOL_BOLT lands on 2035, well below the ingot range at 2100.
         /// </summary>
-        WOOL_BOLT,
+        WOOL_BOLT = 2035,
 
         //INGOTS - 2100################################################################
         COPPER_INGOT = 2100,
@@ -328,7 +328,7 @@ namespace SpaceGame.Items
         /// <summary>
         /// TECH_WALL_DISPLAY_FRAME is 10024, below the explicit ALIEN_PEDESTAL at 10050.
         /// </summary>
-        TECH_WALL_DISPLAY_FRAME,
+        TECH_WALL_DISPLAY_FRAME = 10024,
 
         ALIEN_PEDESTAL = 10050,
 

@@ -229,7 +229,7 @@ namespace SpaceGame.Entities.HeldItems.Guns
                     if (item is Placeable)
                     {
                         Placeable placeable = (Placeable)item;
-                        if (placeable.AttachedDirection != AttachedDirection.NONE)
+                        if (placeable.AttachedDirection != AttachDirection.NONE)
                         {
                             continue;
                         }

@@ -78,7 +78,7 @@ namespace SpaceGame.Entities.HeldItems.Guns
             // Adds a uniform offset within plus or minus Spread radians; with 0.05 that is about
             // 2.9 degrees either way.
             bulletRotation += (float)((MathUtils.random.NextDouble() * (Spread * 2) - Spread));
-            EntityHandler.AddTopProjectile(map, new Projectiles.Round_9mm(bulletSpawnLocation.X, bulletSpawnLocation.Y, 5, 5, bulletRotation, playerEntity));
+            EntityHandler.AddTopProjectile(map, new Round_9mm(bulletSpawnLocation.X, bulletSpawnLocation.Y, 5, 5, bulletRotation, playerEntity));
         }
     }
 }

@@ -3,7 +3,6 @@ using System;
 using SpaceGame.Entities.HeldItems.Guns;
 
 using Demina;
-using Demina.Geom;
 
 using Microsoft.Xna.Framework;
 
@@ -37,10 +36,10 @@ namespace SpaceGame.Entities.HeldItems.Guns
             // This offset from the gun bone is where pellets appear, 65 units ahead and 3 up.
             BulletSpawnOffset = new Vector2(65, -3);
 
-            PossibleActualAmmoType.Add(Items.InventoryItemType.AMMO_SHOTGUNSHELL);
+            PossibleActualAmmoType.Add(global::SpaceGame.Items.InventoryItemType.AMMO_SHOTGUNSHELL);
             // The shell type is added to the allowed list before it is selected.
-            SetAmmo(Items.InventoryItemType.AMMO_SHOTGUNSHELL);
-            NewInventoryItemType = Items.InventoryItemType.PUMP_SHOTGUN;
+            SetAmmo(global::SpaceGame.Items.InventoryItemType.AMMO_SHOTGUNSHELL);
+            NewInventoryItemType = global::SpaceGame.Items.InventoryItemType.PUMP_SHOTGUN;
 
             // The hold animation starts before the bones are hidden, so the hide calls act on a
             // loaded skeleton.

@@ -7,7 +7,7 @@ namespace SpaceGame.Entities.Items.Armor
     class GemTorso : TorsoArmor
     {
         static string _armorPieceName = "Gem Torso";
-        static Items.InventoryItemType _itemType = Items.InventoryItemType.GEM_TORSO;
+        static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.GEM_TORSO;
 
         static string _itemTextureName = "jewel_torso";
         static string _torsoAnimationTextureName = "gem_torso";

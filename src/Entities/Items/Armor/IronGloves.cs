@@ -6,7 +6,7 @@ namespace SpaceGame.Entities.Items.Armor
     class IronGloves : GloveArmor
     {
         private static string _armorPieceName = "Iron Gloves";
-        private static Items.InventoryItemType _itemType = Items.InventoryItemType.IRON_GLOVES;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.IRON_GLOVES;
         private static string _itemAnimationTextureName = "iron_hand";
         public IronGloves() : base(_itemAnimationTextureName, _armorPieceName)
         {

@@ -8,7 +8,7 @@ namespace SpaceGame.Entities.Items.Armor
     class PlatedHideHelmet : HelmetArmor
     {
         private static string _itemName = "Plated Hide Helmet";
-        private static Items.InventoryItemType _itemType = Items.InventoryItemType.PLATED_HIDE_HELMET;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.PLATED_HIDE_HELMET;
 
         private static string _textureName = "plated_hide_cap";
 

@@ -6,7 +6,7 @@ namespace SpaceGame.Entities.Items.Armor
     class PlatinumTorso : TorsoArmor
     {
         static string _armorPieceName = "Platinum Torso";
-        static Items.InventoryItemType _itemType = Items.InventoryItemType.PLATINUM_TORSO;
+        static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.PLATINUM_TORSO;
 
         static string _itemTextureName = "platinum_torso";
         static string _torsoAnimationTextureName = "platinum_torso";

@@ -6,7 +6,7 @@ namespace SpaceGame.Entities.Items.Armor
     class TinGloves : GloveArmor
     {
         private static string _armorPieceName = "Tin Gloves";
-        private static Items.InventoryItemType _itemType = Items.InventoryItemType.TIN_GLOVES;
+        private static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.TIN_GLOVES;
         private static string _itemAnimationTextureName = "tin_glove";
         public TinGloves() : base(_itemAnimationTextureName, _armorPieceName)
         {

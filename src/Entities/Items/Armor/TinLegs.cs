@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Types;
+using SpaceGame.Items;
 
 
 namespace SpaceGame.Entities.Items.Armor

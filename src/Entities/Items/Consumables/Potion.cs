@@ -97,7 +97,7 @@ namespace SpaceGame.Entities.Items.Consumables
 
             // Drawn at the front hand bone, with 1.5 radians taken off its rotation so the sprite
             // lines up with the hand; the (13, 8) origin is the pivot inside the sprite.
-            spriteBatch.Draw(_texture, new Vector2(frontHandBone.Position.X, frontHandBone.Position.Y), new Rectangle((int)_spriteBounds.X, (int)_spriteBounds.Y, (int)_spriteBounds.Width, (int)_spriteBounds.Height), Color.White, frontHandBone.Rotation - 1.5f, new Vector2(13f - 0, 8), new Vector2(1f, 1f), SpriteEffects.None, 0.0f);
+            spriteBatch.Draw(ad, new Vector2(frontHandBone.Position.X, frontHandBone.Position.Y), new Rectangle((int)_spriteBounds.X, (int)_spriteBounds.Y, (int)_spriteBounds.Width, (int)_spriteBounds.Height), Color.White, frontHandBone.Rotation - 1.5f, new Vector2(13f - 0, 8), new Vector2(1f, 1f), SpriteEffects.None, 0.0f);
         }
 
         public override void Equipped(PlayerEntity playerEntity)

@@ -5,8 +5,6 @@ using SpaceGame.Particles;
 using SpaceGame.UI;
 using SpaceGame.Utils;
 using SpaceGame.XML;
-using AnimationHandler = SpaceGame.Utils.AnimationHandler;
-using DecisionMaking = SpaceGame.AI.DecisionMaking;
 
 namespace SpaceGame.Entities.Items.Materials
 {

@@ -169,7 +169,7 @@ namespace SpaceGame.Entities.Items.Placeables
 
             // Draw
             spriteBatch.Draw(
-                texture: _inventorySpriteSheet,
+                texture: ad,
                 position: new Vector2(drawPosX + loopOffsetX, drawPosY),
                 sourceRectangle: _currentBounds,
                 color: Color.White,
@@ -200,7 +200,7 @@ namespace SpaceGame.Entities.Items.Placeables
 
             // Draw
             spriteBatch.Draw(
-                texture: _inventorySpriteSheet,
+                texture: ad,
                 position: new Vector2(_localPosX + container.X - _currentBounds.Width / 2 + (int)(Math.Ceiling((double)_defaultBounds.Width / 2))
                     , _localPosY + container.Y - _currentBounds.Height / 2 + _defaultBounds.Height / 2),
                 sourceRectangle: _currentBounds,
@@ -233,7 +233,7 @@ namespace SpaceGame.Entities.Items.Placeables
 
             // Draw
             spriteBatch.Draw(
-                texture: _inventorySpriteSheet,
+                texture: ad,
                 position: new Vector2(_localPosX + container.X - _currentBounds.Width / 2 + (int)(Math.Ceiling((double)_defaultBounds.Width / 2))
                     , _localPosY + container.Y - _currentBounds.Height / 2 + _defaultBounds.Height / 2),
                 sourceRectangle: _currentBounds,

@@ -8,7 +8,7 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
         static string _itemTextureName = "shoes_slippers_pink";
         static string _itemName = "Pink Slippers";
         static string _shoeTextureName = "shoes_slippers_pink";
-        static Items.InventoryItemType _itemType = Items.InventoryItemType.SHOES_SLIPPERS;
+        static global::SpaceGame.Items.InventoryItemType _itemType = global::SpaceGame.Items.InventoryItemType.SHOES_SLIPPERS;
         public ShoesSlippers()
             : base(_itemTextureName, _itemName, _shoeTextureName)
         {

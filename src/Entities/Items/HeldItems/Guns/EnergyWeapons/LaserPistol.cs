@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Particles;
 using SpaceGame.Utils;
 using SpaceGame.Entities.Items.Armor;
+using SpaceGame.Items;
 using Demina;
 namespace SpaceGame.Entities.Items.HeldItems.Guns.EnergyWeapons
 {
@@ -214,7 +215,7 @@ namespace SpaceGame.Entities.Items.HeldItems.Guns.EnergyWeapons
 
             // The impact effect is shown at the end point only when the beam was cut short.
             if (hitBlock || hitEntity) {
-                ParticleEffectInstance hitEffect = ParticleHandler.GetNextCachedParticleEffectInstance("ParticleEffects/meg_digger_emission");
+                ProjectMercury.ParticleEffect hitEffect = ParticleHandler.GetNextCachedParticleEffectInstance("ParticleEffects/meg_digger_emission");
                 hitEffect.Trigger(_laserEndPosition);
             }
 
