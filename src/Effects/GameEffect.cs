@@ -33,7 +33,7 @@ namespace SpaceGame.Effects
             _height = height;
         }
 
-        public virtual void Update(GameTime gameTime, TileMap.Map map)
+        public virtual void Update(GameTime gameTime, Map map)
         {
             this.IsDead = true;
         }
@@ -222,7 +222,7 @@ namespace SpaceGame.Effects
             }
         }
 
-        public override void Update(GameTime gameTime, TileMap.Map map)
+        public override void Update(GameTime gameTime, Map map)
         {
 
             // While the delay runs, the animation does not advance and nothing is drawn; the frame
@@ -237,7 +237,7 @@ namespace SpaceGame.Effects
                     var tileLoc = map.GetTileLocAtPoint (Position.X, Position.Y);
                     // Particles are centred on the tile that holds Position, not on Position
                     // itself.
-                    global::SpaceGame.Particles.ParticleHandler.GetNextCachedParticleEffectInstance("ParticleEffects/spike_potion_up").Trigger (new Vector2 (tileLoc.X * global::SpaceGame.TileMap.Map.TILE_WIDTH + global::SpaceGame.TileMap.Map.TILE_WIDTH / 2, tileLoc.Y * global::SpaceGame.TileMap.Map.TILE_HEIGHT + global::SpaceGame.TileMap.Map.TILE_HEIGHT / 2));
+                    global::SpaceGame.Particles.ParticleHandler.GetNextCachedParticleEffectInstance("ParticleEffects/spike_potion_up").Trigger (new Vector2 (tileLoc.X * global::SpaceGame.Map.TILE_WIDTH + global::SpaceGame.Map.TILE_WIDTH / 2, tileLoc.Y * global::SpaceGame.Map.TILE_HEIGHT + global::SpaceGame.Map.TILE_HEIGHT / 2));
                 }
 
                 return;

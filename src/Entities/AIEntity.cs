@@ -9,6 +9,7 @@ namespace SpaceGame.Entities
     using global::SpaceGame.Entities.Items;
     using global::SpaceGame.Dialogue;
     using global::SpaceGame.Entities.Enemies;
+    using global::SpaceGame.Utils;
 
     /// <summary>
     /// Companion that floats near its owning player's aim point, fades in while active and shows

@@ -13,6 +13,10 @@ namespace SpaceGame.Entities
         IDLE, //Docked at the AI unit.
         ANGRY, //An enemy's nearby.
         DEPLOYED, //Not docked at the AI Unit.
-        SCARED //Low health.
+        SCARED, //Low health.
+        /// <summary>
+        /// A creature going about its business; the same state as IDLE.
+        /// </summary>
+        NORMAL = IDLE
     }
 }

@@ -6,6 +6,7 @@ namespace SpaceGame.Entities
         /// NULL means not attached.
         /// </summary>
         NULL,
+        NONE = NULL,
         TOP,
         BOTTOM,
         LEFT,

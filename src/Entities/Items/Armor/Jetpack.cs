@@ -53,9 +53,9 @@ namespace SpaceGame.Entities.Items.Armor {
                 // Hover pulls VelY toward NORMAL_GRAVITY by at most 0.6 per update, but only when
                 // the gap is more than 0.5. For example, with VelY 2.0 and gravity 0.5, the step
                 // is 0.6.
-                float yDiff = Math.Abs(playerEntity.VelY - Physics.Physics.NORMAL_GRAVITY);
+                float yDiff = Math.Abs(playerEntity.VelY - Physics.NORMAL_GRAVITY);
                 if(yDiff > 0.5f) {
-                    float diff = playerEntity.VelY - Physics.Physics.NORMAL_GRAVITY;
+                    float diff = playerEntity.VelY - Physics.NORMAL_GRAVITY;
                     if(diff > _jetpackAccel) {
                         playerEntity.VelY -= _jetpackAccel;
                     } else {
@@ -63,7 +63,7 @@ namespace SpaceGame.Entities.Items.Armor {
                     }
                 } else {
                     // Inside the 0.5 band, VelY is set directly instead of being stepped.
-                    playerEntity.VelY = -Physics.Physics.NORMAL_GRAVITY;
+                    playerEntity.VelY = -Physics.NORMAL_GRAVITY;
                 }
             }
             // While thrusting or hovering, the light rises at 3.0 per second and is clamped to
