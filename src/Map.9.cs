@@ -6,7 +6,6 @@ using SpaceGame.Entities;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame.Utils;
 using System.Xml.Serialization;
-using Noise;
 using SpaceGame.Prefabs;
 using SpaceGame.Maps;
 using SpaceGame.UI;
@@ -19,7 +18,6 @@ using SpaceGame.Entities.Items.Weapons.Melee;
 using SpaceGame.Entities.Items.Weapons;
 using SpaceGame.Particles;
 using SpaceGame.Items;
-using DeminaRuntime;
 
 namespace SpaceGame
 {

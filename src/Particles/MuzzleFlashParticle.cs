@@ -10,7 +10,6 @@ using SpaceGame.Particles;
 using SpaceGame.Items;
 
 using Lidgren.Network;
-using DeminaRuntime;
 using SpaceGame.Types;
 using SpaceGame.UI;
 using SpaceGame.UI.Menus;
@@ -20,8 +19,6 @@ using Microsoft.Xna.Framework.Audio;
 using SpaceGame.Entities.Items.Weapons.Guns;
 using SpaceGame.Prefabs;
 using SpaceGame.States.StartMenuStuff;
-using DeminaRuntime.Medias.Data;
-using DeminaRuntime.Collections;
 
 namespace SpaceGame.Particles
 {

@@ -12,7 +12,6 @@ using SpaceGame.Particles;
 using SpaceGame.Items;
 
 using Lidgren.Network;
-using DeminaRuntime;
 using ProjectMercury;
 using SpaceGame.Types;
 using SpaceGame.UI;
@@ -23,8 +22,6 @@ using Microsoft.Xna.Framework.Audio;
 using SpaceGame.Entities.Items.Weapons.Guns;
 using SpaceGame.Prefabs;
 using SpaceGame.States.StartMenuStuff;
-using DeminaRuntime.Medias.Data;
-using DeminaRuntime.Collections;
 using Microsoft.Xna.Framework.Media;
 
 namespace SpaceGame.States

@@ -1,5 +1,4 @@
 using Demina;
-using Demina.Animation;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Audio;

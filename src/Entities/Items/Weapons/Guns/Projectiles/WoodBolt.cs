@@ -7,7 +7,6 @@ using SpaceGame.UI;
 using SpaceGame.Maps;
 using SpaceGame.Types;
 using SpaceGame.Prefabs;
-using DeminaRuntime;
 using SpaceGame.Particles;
 
 namespace SpaceGame.Entities.Items.Weapons.Guns.Projectiles

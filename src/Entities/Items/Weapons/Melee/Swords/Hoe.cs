@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Demina;
-using Demina.Effects;
 using SpaceGame.Entities.HeldItems;
 using SpaceGame.Items;
 using SpaceGame.Types;

@@ -15,12 +15,11 @@ using SpaceGame.Items;
 using SpaceGame.Entities.HeldItems;
 using SpaceGame.XML;
 using ProjectMercury.Emitters;
-using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
-using ProjectMercury.Particles;
 using ProjectMercury;
 using SpaceGame.Entities.Items.Blueprints;
 using Lidgren.Network;
+using Demina;
 
 namespace SpaceGame.Entities.Items.Weapons.Melee.Swords
 {
