@@ -19,9 +19,7 @@ using SpaceGame.States;
 using SpaceGame.Types;
 
 using ProjectMercury;
-using ProjectMercury.Controllers;
 using ProjectMercury.Emitters;
-using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
 
 using System.Threading;

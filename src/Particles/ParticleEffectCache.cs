@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using ProjectMercury.Emitters;
-using ProjectMercury.Emitters.InitializationProperties;
-using ProjectMercury.Modifiers;
 
 namespace SpaceGame.Particles
 {

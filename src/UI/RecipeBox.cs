@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MercuryParticles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities;
 using SpaceGame.Particles;
-using MercuryParticles;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace SpaceGame.Particles.Gibs
