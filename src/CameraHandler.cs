@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using SpaceGame.Particles;
 using SpaceGame.Entities;
 using SpaceGame.Utils;
-using GalbeRel.Utilities.PerlinNoise;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceGame.Background;
 

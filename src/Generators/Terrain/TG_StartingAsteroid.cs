@@ -122,7 +122,7 @@ namespace SpaceGame.Generators.Terrain
         /// Sets every tile to OreValues.NONE; mapData is not read, and the ore constants above are
         /// not used here.
         /// </summary>
-        private byte[,] GenerateOre(int[,] mapData)
+        public override byte[,] GenerateOre(int[,] mapData)
         {
             byte[,] oreMap = new byte[_mapHeight, _mapWidth];
 

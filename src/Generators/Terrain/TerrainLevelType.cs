@@ -1,8 +1,4 @@
 using LibNoise;
-using LibNoise.Modifier;
-using LibNoise.Combiner;
-using LibNoise.Operator;
-using LibNoise.Primitive;
 using SpaceGame.Types;
 
 namespace SpaceGame.Generators.Terrain
