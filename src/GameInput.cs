@@ -138,12 +138,17 @@ namespace SpaceGame
         }
 
         /// <summary>
-        /// Chat editing: Enter sends the line, Escape drops it, Backspace deletes.
+        /// Chat editing: Enter sends the line, Escape drops it, Backspace deletes. Out of the chat,
+        /// Escape opens the pause menu.
         /// </summary>
         private static void KeyDown(object sender, KeyEventArgs e)
         {
             if (_chatHud == null || !_chatHud.TakingChatInput)
             {
+                if (e.KeyCode == Keys.Escape)
+                {
+                    SpaceGame._inGameMenuOpen = true;
+                }
                 return;
             }
             _chatHud.TypedKey(e.KeyCode);

@@ -148,6 +148,10 @@ namespace SpaceGame
         protected override void LoadContent()
         {
             Config.LoadData();
+            foreach (XML.SongData songData in Config.GetSongDatas())
+            {
+                AudioHandler.AddSongData(songData);
+            }
             AudioHandler.LoadContent();
         }
 
@@ -184,7 +188,7 @@ namespace SpaceGame
         /// <summary>
         /// Ends the active state before shutdown so it can finish its own work.
         /// </summary>
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             if (_curState != null)
             {
@@ -389,8 +393,8 @@ namespace SpaceGame
             world.Initialize();
 
             MapLoadingState.AddLoadingTextLine("Saving Map", "savingmap", false);
-            world.GeneratePostInsert();
             NewSaveHandler.InsertNewWorld(universeName, worldName, world);
+            world.GeneratePostInsert();
             MapLoadingState.FinishTextLine("savingmap");
             // Chunk ids are stamped only after the insert, which is assumed to give the map its
             // id.
@@ -409,8 +413,7 @@ namespace SpaceGame
         }
 
         /// <summary>
-        /// Always builds a 16 by 16 map. It inserts before GeneratePostInsert, which CreateNewMap
-        /// does in the reverse order.
+        /// Always builds a 16 by 16 map.
         /// </summary>
         public static Map CreateNewMapFromData(MapData mapData)
         {

@@ -37,4 +37,14 @@ namespace SpaceGame
         TILE_ALIEN_BLOCK_4 = 308,
         TILE_ALIEN_BLOCK_5 = 309,
     }
+
+    /// <summary>
+    /// Tile ids by the ground that they spray when hit; grass grows as a covering on dirt.
+    /// </summary>
+    public enum TileID
+    {
+        DIRT_COVERING = TileType.TILE_DIRT,
+        GRASS_COVERING = TileType.TILE_DIRT,
+        STONE_COVERING = TileType.TILE_STONE,
+    }
 }

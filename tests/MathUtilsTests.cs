@@ -1,6 +1,9 @@
 using SpaceGame.Utils;
 using Xunit;
 
+// The game keeps its state in statics (Config, MathUtils.random, SpaceGame), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SpaceGame.Tests
 {
     public class MathUtilsTests

@@ -17,7 +17,7 @@ namespace SpaceGame.Background
     abstract class ParallaxMap
     {
         protected Map _map;
-        protected Vector2 _offset = Vector2.Zero;
+        public Vector2 _offset = Vector2.Zero;
 
         protected Vector2 _rotationOrigin;
         protected Rectangle _fullStarBounds;

@@ -245,7 +245,7 @@ namespace SpaceGame.Dialogue
                 {
                     SetPortrait(_curDialogueNode.PortraitName, _portraitName);
                 }
-                if (_curDialogueNode.AIEmotionalStateType != AIEntity.EmotionalStateType.NONE)
+                if (_curDialogueNode.AIEmotionalStateType != AIEmotionalStateType.NULL)
                 {
                     // When the target is not an AIEntity, the emotion goes to the player's
                     // AIEntity instead.

@@ -306,7 +306,7 @@ namespace SpaceGame.Entities
 		/// </summary>
 		public override void NetworkSerialize( NetOutgoingMessage outmsg )
 		{
-			outmsg.Write( (byte)PacketType.SPAWN_DEER );
+			outmsg.Write( (byte)LivingEntityType.DEER );
 			outmsg.Write( LivingEntityID );
 			outmsg.Write( X );
 			outmsg.Write( Y );
@@ -314,7 +314,7 @@ namespace SpaceGame.Entities
 
 		public override void Damaged()
 		{
-			_animationPlayer.PlaySpeedMultiplier = am;
+			_animationPlayer.PlaySpeedMultiplier = _scaredAnimationSpeedMultiplier;
 			_animationPlayer.TransitionToAnimation( "flinch", .1f );
 		}
 

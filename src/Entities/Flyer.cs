@@ -487,7 +487,7 @@ namespace SpaceGame.Entities
     {
       // The type tag comes first; NetworkDeserializeFlyer expects the reader to have already
       // consumed it and reads id, X and Y in this order.
-      outmsg.Write((byte)MapEntityType.LIVING_ENTITY);
+      outmsg.Write((byte)LivingEntityType.FLYER);
       outmsg.Write(LivingEntityID);
 
       outmsg.Write(X);

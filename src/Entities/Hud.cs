@@ -342,7 +342,7 @@ namespace SpaceGame.Entities
                         if (grabbedItem is Placeable)
                         {
                             Placeable asPlaceable = (Placeable)grabbedItem;
-                            if (asPlaceable.AttachedDirection != PlaceableDirection.Undefined)
+                            if (asPlaceable.AttachedDirection != AttachDirection.NULL)
                             {
                                 isWall = true;
                             }

@@ -221,17 +221,17 @@ namespace SpaceGame.Entities {
         #region Networking
 
         /// <summary>
-        /// Writes packet type, ID, X, Y in that order.
+        /// Writes entity type, ID, X, Y in that order.
         /// </summary>
         public override void NetworkSerialize(Lidgren.Network.NetOutgoingMessage outmsg) {
-            outmsg.Write((byte)PacketTypes.ENTITY_UPDATE);
+            outmsg.Write((byte)LivingEntityType.KANGIT);
             outmsg.Write(LivingEntityID);//int
             outmsg.Write(X);//float
             outmsg.Write(Y);//float
         }
 
         /// <summary>
-        /// Reads ID, X and Y in the order NetworkSerialize writes them after the packet type byte.
+        /// Reads ID, X and Y in the order NetworkSerialize writes them after the entity type byte.
         /// The new instance is marked PooBrain so it follows the server.
         /// </summary>
         public static Kangit NetworkDeserializeKangit(Lidgren.Network.NetIncomingMessage inmsg) {

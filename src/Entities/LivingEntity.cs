@@ -161,6 +161,12 @@ namespace SpaceGame.Entities
                 case LivingEntityType.POPPER:
                     entity = Popper.NetworkDeserializePopper(inmsg);
                     break;
+                case LivingEntityType.HOG:
+                    entity = Hog.NetworkDeserializeHog(inmsg);
+                    break;
+                case LivingEntityType.FLYER:
+                    entity = Flyer.NetworkDeserializeFlyer(inmsg);
+                    break;
             }
             
             return entity;

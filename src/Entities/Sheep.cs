@@ -258,7 +258,7 @@ namespace SpaceGame.Entities
         /// </summary>
         public override void NetworkSerialize(NetOutgoingMessage outmsg)
         {
-            outmsg.Write((byte)NetworkMessageType.SPAWN_ENTITY);
+            outmsg.Write((byte)LivingEntityType.SHEEP);
 
             outmsg.Write(LivingEntityID);
             outmsg.Write(X);

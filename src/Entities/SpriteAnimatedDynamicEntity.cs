@@ -26,6 +26,12 @@ namespace SpaceGame.Entities
         protected bool _isClockwise;
         protected int _curDirection;
 
+        // Values of _curDirection.
+        protected const int RIGHT = 0;
+        protected const int DOWN = 1;
+        protected const int LEFT = 2;
+        protected const int UP = 3;
+
         protected Dictionary<String, CompiledSpriteAnimation> _compiledSpriteAnimations = new Dictionary<string, CompiledSpriteAnimation>();
         #endregion
 

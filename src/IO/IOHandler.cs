@@ -24,7 +24,10 @@ namespace SpaceGame.IO
         private static string _myGamesPath = _myDocumentsPath + "/My Games";
         private static string _rootDocumentsFolder = _myGamesPath + "/Signs of Life";
         private static string _fullSavePath = _rootDocumentsFolder + "/Saves";
-        private static string _fullPlayersDBPath = _fullSavePath + "/Players.s3db";
+        /// <summary>
+        /// Follows _saveDirectoryPath, where NewSaveHandler also opens Players.s3db.
+        /// </summary>
+        private static string _fullPlayersDBPath { get { return _saveDirectoryPath + "/Players.s3db"; } }
         private static string _fullSettingsDBPath = _fullSavePath + "/Settings.s3db";
 
         /// <summary>
@@ -460,6 +463,26 @@ namespace SpaceGame.IO
             }
 
             return playersData;
+        }
+
+        /// <summary>
+        /// Saves a new character as a new row of the players table. The row's ID becomes the
+        /// player's ID and local ID, as when a saved player is read back.
+        /// </summary>
+        public static void InsertNewPlayer(PlayerEntity playerEntity)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _fullPlayersDBPath))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = conn.CreateCommand())
+                {
+                    playerEntity.SerializeInsert(cmd);
+                    int id = Convert.ToInt32(cmd.ExecuteScalar());
+                    playerEntity.PlayerId = id;
+                    playerEntity.LocalPlayerId = id;
+                }
+                conn.Close();
+            }
         }
 
         /// <summary>

@@ -74,9 +74,14 @@ namespace SpaceGame.Network
         PLAYER_FLIP_ITEM,
         PLAYER_ROTATE_ITEM,
         PLAYER_SUCK_ITEMS_UPDATE,
+        REMOVE_ITEM,
         /// <summary>
-        /// REMOVE_ITEM is the last member; new packet kinds added after it keep existing numbers.
+        /// Later packet kinds are added after REMOVE_ITEM, so every earlier member keeps its number.
         /// </summary>
-        REMOVE_ITEM
+        PLAYER_SUCK_ITEMS,
+        CONNECTION_REQUEST,
+        REQUEST_SURROUNDING_CHUNKS,
+        PLAYER_MELEE_HIT_BLOCK,
+        CREATE_ITEM_LOCAL
     }
 }

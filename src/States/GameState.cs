@@ -42,6 +42,11 @@ namespace SpaceGame.States
         private InGameMenuState _inGameMenuState;
         private Vector2 tempVector;
         private bool _stopUpdate;
+        /// <summary>
+        /// Set by the start menu to join another player's game from this one instead of hosting
+        /// it; used by the next Start.
+        /// </summary>
+        public static string _joinAddress;
 
         public GameState(bool centerPlayer)
         {
@@ -305,9 +310,13 @@ namespace SpaceGame.States
         {
             base.Start();
             // The server listens on this fixed port, and the client below connects to it on the
-            // loopback address.
+            // loopback address. A player who joins another game hosts none: the client goes to
+            // the host's address on the same port.
             int port = 25565;
-            SpaceGame._server.Start(port);
+            if (_joinAddress == null)
+            {
+                SpaceGame._server.Start(port);
+            }
             UI.NewHUD.BeginGame();
 
             // This only logs a missing map; the calls below still dereference it.
@@ -352,7 +361,15 @@ namespace SpaceGame.States
             }
 
             SpaceGame._client.Start();
-            SpaceGame._client.ConnectToOwnServer("127.0.0.1", port);
+            if (_joinAddress == null)
+            {
+                SpaceGame._client.ConnectToOwnServer("127.0.0.1", port);
+            }
+            else
+            {
+                SpaceGame._client.ConnectToServer(_joinAddress, port);
+                _joinAddress = null;
+            }
 
             // Two updates run before spawn placement, so the centring below happens after the
             // first simulated frames.
@@ -498,8 +515,12 @@ namespace SpaceGame.States
         {
             base.End();
             // The map is saved synchronously before the server stops, so the save completes while
-            // the session is still intact.
-            IO.NewSaveHandler.SyncSave(SpaceGame._map);
+            // the session is still intact. Only the host saves: a player who joined holds a copy
+            // of the host's map, which is not in its saves.
+            if (SpaceGame._server._serverRunning)
+            {
+                IO.NewSaveHandler.SyncSave(SpaceGame._map);
+            }
             SpaceGame._server.ClearInventoryItemDictionary();
             SpaceGame._client.ClearInventoryItemDictionary();
             SpaceGame._server.Stop();

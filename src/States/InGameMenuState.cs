@@ -106,8 +106,6 @@ namespace SpaceGame.States
             _spriteBatch = new SpriteBatch(graphicsDevice);
 
             _startMenuButtons = new List<StartMenuButton>();
-
-            _lastPlayerEntity = IOHandler.RetrieveLastPlayer();
         }
 
         public override void LoadContent(GraphicsDevice graphicsDevice) {
@@ -597,7 +595,7 @@ namespace SpaceGame.States
             if (_curMenu != null)
             {
                 //start transition
-                AudioHandler.PlaySoundFX("LaserScaner");
+                AudioHandler.PlaySoundFX("LaserScanner");
                 _transitionBounds.X = (int)_curMenu.X;
                 _transitionBounds.Y = (int)_curMenu.Y;
                 _transitionBounds.Width = _curMenu.Width;

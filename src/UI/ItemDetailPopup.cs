@@ -2145,7 +2145,7 @@ namespace SpaceGame.UI
                     }
                     // Set rows step 12 pixels each, starting 14 pixels below the header so the
                     // first row clears the set name.
-                    DrawStrokedString(spriteBatch, _spriteFont, setWords[i], new Vector2((float)Math.Floor(detailX + detailWidth - (int)(setWidth / 2) - mes.X / 2), (float)Math.Floor(detailY + 2) + i * (12) + 14), col);
+                    DrawStrokedString(spriteBatch, _spriteFont, setWords[i], new Vector2((float)Math.Floor(detailX + detailWidth - (int)(setWidth / 2) - mes.X / 2), (float)Math.Floor((float)(detailY + 2)) + i * (12) + 14), col);
                 }
             }
 

@@ -38,6 +38,10 @@ namespace Lidgren.Network
 
         public bool ReadBoolean() { return _reader.ReadBoolean(); }
         public byte ReadByte() { return _reader.ReadByte(); }
+        /// <summary>
+        /// The next byte, left to be read again.
+        /// </summary>
+        public byte PeekByte() { return _data[PositionInBytes]; }
         public int ReadInt32() { return _reader.ReadInt32(); }
         public float ReadFloat() { return _reader.ReadSingle(); }
         public float ReadSingle() { return _reader.ReadSingle(); }

@@ -41,10 +41,10 @@ namespace SpaceGame.Entities.Enemies
 
       //determines the initial rotational direction
       if (MathUtils.random.NextDouble() < 0.5)
-        al = true;
+        _isClockwise = true;
       else
       {
-        al = false;
+        _isClockwise = false;
       }
     }
 
@@ -111,7 +111,7 @@ namespace SpaceGame.Entities.Enemies
 
                 Vector2 forwardLoc = curLoc + forwardVec * ((Width / 2) + 1);
                 Vector2 curveLeft;
-                if (al)
+                if (_isClockwise)
                     curveLeft = curLoc - curveVec * ((Width / 2) + 1);
                 else
                     curveLeft = curLoc + curveVec * ((Width / 2) + 1);
@@ -145,7 +145,7 @@ namespace SpaceGame.Entities.Enemies
 
                             if (!map.IsTileWalkable(nextTile.X, nextTile.Y))
                             {
-                                if (al)
+                                if (_isClockwise)
                                 {
                                     if (_curDirection == DOWN)
                                     {
@@ -296,7 +296,7 @@ namespace SpaceGame.Entities.Enemies
                 {
                     this.isMoving = true;
 
-                    if (al)
+                    if (_isClockwise)
                         Direction = -1;
                     else
                         Direction = 1;
@@ -311,7 +311,7 @@ namespace SpaceGame.Entities.Enemies
 
         public override bool IsPointColliding(int checkX, int checkY)
         {
-            if (!al)
+            if (!_isClockwise)
                 isFlipped = true;
             else
                 isFlipped = false;
@@ -328,7 +328,7 @@ namespace SpaceGame.Entities.Enemies
 
 
 
-            if (!al)
+            if (!_isClockwise)
                 isFlipped = true;
             else
                 isFlipped = false;
@@ -367,7 +367,7 @@ namespace SpaceGame.Entities.Enemies
         {
             outmsg.Write(this.X);
             outmsg.Write(this.Y);
-            outmsg.Write(this.al);
+            outmsg.Write(this._isClockwise);
             outmsg.Write(this._rotation);
             outmsg.Write(this._destRot);
             outmsg.Write(this._isStuck);
@@ -382,7 +382,7 @@ namespace SpaceGame.Entities.Enemies
         {
             this.X = inmsg.ReadFloat();
             this.Y = inmsg.ReadFloat();
-            this.al = inmsg.ReadBoolean();
+            this._isClockwise = inmsg.ReadBoolean();
             this._rotation = inmsg.ReadFloat();
             this._destRot = inmsg.ReadFloat();
             this._isStuck = inmsg.ReadBoolean();

@@ -154,12 +154,12 @@ namespace SpaceGame.Entities.Enemies
 
         public override void NetworkSerialize(NetOutgoingMessage outmsg)
         {
-            outmsg.Write((byte)(int)EntityType.CRAWLER);
+            outmsg.Write((byte)(int)LivingEntityType.CRAWLER);
 
             outmsg.Write(this.LivingEntityID);
             outmsg.Write(this.X);
             outmsg.Write(this.Y);
-            outmsg.Write(this.al);
+            outmsg.Write(this._isClockwise);
             outmsg.Write(this.Speed);
             outmsg.Write(this._lightThreshhold);
             outmsg.Write(this._rotation);
@@ -183,7 +183,7 @@ namespace SpaceGame.Entities.Enemies
             crawler.LivingEntityID = id;
             crawler.X = x;
             crawler.Y = y;
-            crawler.al = inmsg.ReadBoolean();
+            crawler._isClockwise = inmsg.ReadBoolean();
             crawler.Speed = inmsg.ReadFloat();
             crawler._lightThreshhold = inmsg.ReadByte();
             crawler._rotation = inmsg.ReadFloat();

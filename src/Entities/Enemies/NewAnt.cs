@@ -115,16 +115,16 @@ namespace SpaceGame.Entities.Enemies
 
 
         /// <summary>
-        /// Field order must match NetworkDeserializeAnt exactly; the packet type byte is written
+        /// Field order must match NetworkDeserializeAnt exactly; the entity type byte is written
         /// here but not read there, so the reader must consume it first.
         /// </summary>
         public override void NetworkSerialize(NetOutgoingMessage outmsg)
         {
-            outmsg.Write((byte)ServerPacketType.LIVING_ENTITY_MAYBE_NEW);
+            outmsg.Write((byte)LivingEntityType.ANT);
             outmsg.Write(this.LivingEntityID);
             outmsg.Write(this.X);
             outmsg.Write(this.Y);
-            outmsg.Write(this.al);
+            outmsg.Write(this._isClockwise);
             outmsg.Write(this.Speed);
             outmsg.Write(this._lightThreshhold);
 
@@ -153,7 +153,7 @@ namespace SpaceGame.Entities.Enemies
             newAnt.LivingEntityID = livingEntityId;
             newAnt.X = x;
             newAnt.Y = y;
-            newAnt.al = inmsg.ReadBoolean();
+            newAnt._isClockwise = inmsg.ReadBoolean();
             newAnt.Speed = inmsg.ReadFloat();
             // Read back as a byte, so the serialized field must also be written as one byte.
             newAnt._lightThreshhold = inmsg.ReadByte();

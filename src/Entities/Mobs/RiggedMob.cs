@@ -176,6 +176,16 @@ namespace SpaceGame.Entities.Mobs
         }
 
         /// <summary>
+        /// True when the target is gone, dead or dying, or farther away than ViewRange.
+        /// </summary>
+        protected bool HasLostTarget()
+        {
+            LivingEntity livingTarget = Target as LivingEntity;
+            return Target == null || Target.IsDead || (livingTarget != null && livingTarget.Dying) ||
+                !GeomUtils.isWithin(CurGlobalCenter.X, CurGlobalCenter.Y, Target.CurGlobalCenter.X, Target.CurGlobalCenter.Y, ViewRange);
+        }
+
+        /// <summary>
         /// Walks every pixel on the Bresenham line and converts it to a tile by integer division.
         /// It returns false at the first tile that is not walkable.
         /// </summary>

@@ -109,7 +109,7 @@ namespace SpaceGame.Generators.Terrain
             {
                 for (int tileY = 0; tileY < _mapHeight; tileY++)
                 {
-                    mapData[tileY, tileX] = (int)GameServer.TileType.FILL;
+                    mapData[tileY, tileX] = (int)TileType.TILE_ASTEROID_ROCK;
                 }
             }
 
@@ -178,7 +178,7 @@ namespace SpaceGame.Generators.Terrain
 
                     if (Math.Abs(noise) < (0.0125 + factorAmount))
                     {
-                        mapData[tileY, tileX] = (int)GameServer.TileType.AIR_SPACE;
+                        mapData[tileY, tileX] = (int)TileType.TILE_AIR;
                     }
                 }
             }

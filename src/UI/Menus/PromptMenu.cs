@@ -88,12 +88,12 @@ namespace SpaceGame.UI.Menus
       if (x > acceptPressPosition.X && x < acceptPressPosition.X + 22 && y > acceptPressPosition.Y && y < acceptPressPosition.Y + 22)
       {
         // Invoke throws if no handler is attached.
-        CancelPressed.Invoke(this, new EventArgs());
+        ConfirmPressed.Invoke(this, new EventArgs());
         CleanUp();
       }
       else if (x > cancelPressPosition.X && x < cancelPressPosition.X + 22 && y > cancelPressPosition.Y && y < cancelPressPosition.Y + 22)
       {
-        ConfirmPressed.Invoke(this, new EventArgs());
+        CancelPressed.Invoke(this, new EventArgs());
         CleanUp();
       }
     }

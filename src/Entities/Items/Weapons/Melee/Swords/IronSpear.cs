@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities.Items;
 using Microsoft.Xna.Framework.Graphics;
-using LibNoise.Modifier;
 using SpaceGame.Items;
 using Demina;
 

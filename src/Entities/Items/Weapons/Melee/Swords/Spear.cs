@@ -6,7 +6,6 @@ using SpaceGame;
 using SpaceGame.Entities.Items;
 using Microsoft.Xna.Framework.Graphics;
 using System.Data.SQLite;
-using LibNoise.Modifier;
 using Demina;
 
 namespace SpaceGame.Entities.Items.Weapons.Melee.Swords

@@ -11,9 +11,7 @@ using SpaceGame.Particles;
 using SpaceGame.Items;
 using SpaceGame.Entities.HeldItems;
 using ProjectMercury.Emitters;
-using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
-using ProjectMercury.Particles;
 using ProjectMercury;
 
 namespace SpaceGame.Entities.Items.Weapons.Melee.Swords
