@@ -85,7 +85,10 @@ namespace SpaceGame
 
             _graphicsDeviceManager.PreferredBackBufferWidth = SCREEN_WIDTH;
             _graphicsDeviceManager.PreferredBackBufferHeight = SCREEN_HEIGHT;
-            _graphicsDeviceManager.PreferMultiSampling = true;
+            // The device is made without multisampling, which a display without it (a virtual
+            // one) would fail to make at all, unlike in XNA; Initialize then applies the saved
+            // anti-aliasing setting.
+            _graphicsDeviceManager.PreferMultiSampling = false;
 
             _graphicsDeviceManager.IsFullScreen = false;
             _graphicsDeviceManager.ApplyChanges();

@@ -1,22 +1,30 @@
 using System;
 using System.Linq;
+using SpaceGame.Background;
 using SpaceGame.Crafting;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Items;
 using SpaceGame.XML;
 using Xunit;
 
 namespace SpaceGame.Tests
 {
+    /// <summary>
+    /// In the started game's collection: LoadData loads the biome sheets through its
+    /// ContentHandler, and no other test reloads the data meanwhile.
+    /// </summary>
+    [Collection(StartedGameCollection.Name)]
     public class ConfigTests
     {
-        public ConfigTests()
+        public ConfigTests(StartedGame game)
         {
-            Config.ReadDataFiles();
+            ContentHandler.Initialize(game.Game.Services, "Content", game.Game.Content);
+            Config.LoadData();
         }
 
         [Fact]
-        public void ReadsEveryShippedFile()
+        public void LoadDataReadsTheShippedFilesAndTheBiomeSheets()
         {
             Assert.Equal("Stone", Config.GetTileConfigData(3).Name);
             Assert.Equal(3, Config.GetMeleeWeaponConfigData("Iron Pick").CollisionPoints.Count);
@@ -26,9 +34,16 @@ namespace SpaceGame.Tests
             Assert.NotEmpty(Config.GetRecipes());
             Assert.NotEmpty(Config.GetBlueprints());
             Assert.NotEmpty(Config._smeltingRecipes);
-            Assert.Equal("tree", Config.GetBackgroundObjectType("tree_pine_0").Type);
-            Assert.NotNull(Config.GetBiomeConfigData("default").GetGroundScatterTypeList("grass"));
             Assert.Equal(2, Config.GetDialogueData(6).GetNode(1).NextID);
+
+            // Objects and ground scatter alike are drawn from their biome's sheet.
+            BiomeData biome = Config.GetBiomeConfigData("default");
+            BackgroundObjectType tree = Config.GetBackgroundObjectType("tree_pine_0");
+            BackgroundObjectType grass = biome.GetGroundScatterTypeList("grass")[0];
+            Assert.NotNull(biome.BackgroundObjectsTexture);
+            Assert.Same(biome.BackgroundObjectsTexture, Config._backgroundObjectName2Texture[tree.ImageName]);
+            Assert.Same(biome.BackgroundObjectsTexture, Config._backgroundObjectName2Texture[grass.ImageName]);
+            Assert.Equal(ContentHandler.GetCompiledRectangle(biome.BackgroundObjectsTextureMapPath, "tree_pine_0"), tree.SpriteBounds);
         }
 
         [Fact]
@@ -41,14 +56,24 @@ namespace SpaceGame.Tests
                 Assert.Equal(id, Config.GetTileConfigData(id).ID);
             }
 
-            var stone = Config.GetTileConfigData((int)TileType.TILE_STONE);
+            TileData stone = Config.GetTileConfigData((int)TileType.TILE_STONE);
             Assert.Equal(InventoryItemType.GREY_ROCK, stone.Drops.Single()._itemType);
             Assert.Equal(stone.ID, stone.DropId);
             // An activated elevator part gives back the deactivated block.
             Assert.Equal((int)TileType.TILE_ELEVATOR_TOP_RIGHT_DEACTIVATED, Config.GetTileConfigData((int)TileType.TILE_ELEVATOR_TOP_RIGHT_ACTIVATED).DropId);
         }
 
-        [Fact(Skip = "Needs Content/: items load their textures when made")]
+        [Fact]
+        public void UnknownIdsAndNamesGiveNull()
+        {
+            // Chunks write 0 for an empty slot; it must read back as no tile.
+            Assert.Null(TileHandler.GetNewTileByID(0));
+            Assert.Null(TileHandler.GetNewTileByID(12345));
+            Assert.Null(Config.GetMeleeWeaponConfigData("No Such Sword"));
+            Assert.Null(Config.GetDialogueData(-1));
+        }
+
+        [Fact]
         public void RecipesSmeltingAndTileDropsNameItemsThatCanBeMade()
         {
             foreach (Recipe recipe in Config.GetRecipes())
@@ -84,15 +109,6 @@ namespace SpaceGame.Tests
         static void AssertMakes(InventoryItemType itemType)
         {
             Assert.Equal(itemType, InventoryItemHandler.GetNewItemByItemType(itemType).NewInventoryItemType);
-        }
-
-        [Fact]
-        public void UnknownIdsAndNamesGiveNull()
-        {
-            Assert.Null(Config.GetTileConfigData(0));
-            Assert.Null(Config.GetTileConfigData(12345));
-            Assert.Null(Config.GetMeleeWeaponConfigData("No Such Sword"));
-            Assert.Null(Config.GetDialogueData(-1));
         }
     }
 }
