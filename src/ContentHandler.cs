@@ -83,7 +83,7 @@ namespace SpaceGame
 		/// Unlike GetAnimation, this bypasses the animation cache.
 		/// </summary>
 		public static Animation LoadNewAnimationInstance(string path) {
-			return _contentManager.Load<Animation>(path);
+			return _myContentManager.Load<Animation>(path);
 		}
 		/// <summary>
 		/// Caches by exact path string, so two spellings of the same asset are stored as two

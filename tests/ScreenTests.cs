@@ -23,9 +23,9 @@ namespace SpaceGame.Tests
 
         public StartedGame()
         {
-            // The saves go under the documents folder, which is the home folder here.
+            // The saves go under the documents folder, here the Documents of a home of its own.
             string home = Path.Combine(Path.GetTempPath(), "screens-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
 
             Game = new TheGame();
@@ -51,14 +51,12 @@ namespace SpaceGame.Tests
     [Collection(StartedGameCollection.Name)]
     public class ScreenTests
     {
-        const string NeedsContent = "Needs Content/: the start menu, its pages and the player load fonts, textures and animations";
-
         private static GameTime Frame(int milliseconds)
         {
             return new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(milliseconds));
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void StartMenuButtonsOpenThePagesTheyName()
         {
             StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
@@ -73,7 +71,7 @@ namespace SpaceGame.Tests
             Assert.IsType<SettingsMenu>(start.CurrentMenu);
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void ThePromptsLeftButtonIsTheYes()
         {
             bool confirmed = false, cancelled = false;
@@ -90,7 +88,7 @@ namespace SpaceGame.Tests
             Assert.True(prompt._isDead);
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void AVolumeRaisedInTheSettingsMenuIsSavedAndReadBack()
         {
             SettingsMenu menu = new SettingsMenu();
@@ -117,7 +115,7 @@ namespace SpaceGame.Tests
             Assert.Equal(before + 1, Settings.MusicVolume);
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void QuickSlotItemsFollowTheQuickKeysAndTheNumberKeysPickTheSlot()
         {
             PlayerEntity player = new PlayerEntity(0, 0, 37, 112);

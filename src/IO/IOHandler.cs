@@ -182,6 +182,7 @@ namespace SpaceGame.IO
                             string machineName = Convert.ToString(rdr["MachineName"]);
                             _playerNames.Add(machineName);
                         }
+                        rdr.Close();
                     }
                     trans.Commit();
                 }
@@ -359,6 +360,7 @@ namespace SpaceGame.IO
                             MapData mapData = DBReadMapData(rdr, universeName);
                             mapsData.Add(mapData);
                         }
+                        rdr.Close();
                         trans.Commit();
                     }
                     conn.Close();
@@ -392,6 +394,7 @@ namespace SpaceGame.IO
                                 MapData mapData = DBReadMapData(rdr, "sandbox");
                                 mapsData.Add(mapData);
                             }
+                            rdr.Close();
                             trans.Commit();
                         }
                     }
@@ -456,6 +459,7 @@ namespace SpaceGame.IO
 
                             playersData.Add(new PlayerData(machineName, id));
                         }
+                        rdr.Close();
                     }
                     trans.Commit();
                 }

@@ -1,12 +1,13 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using SpaceGame.Particles;
 
 namespace SpaceGame.States
 {
     /// <summary>
     /// One screen of the game. SpaceGame.SetState runs Initialize, LoadContent and Start on the new
     /// state, after End and Dispose on the old one; Update and Draw run once a frame in between.
-    /// Every step does nothing here, so a state overrides only what it needs.
+    /// Only Dispose does something here, so a state overrides only what it needs.
     /// </summary>
     abstract class State
     {
@@ -18,8 +19,13 @@ namespace SpaceGame.States
         {
         }
 
+        /// <summary>
+        /// Drops every particle effect and particle cache, so the next state can cache the same
+        /// effects again.
+        /// </summary>
         public virtual void Dispose()
         {
+            ParticleHandler.CleanUp();
         }
 
         public virtual void Start()
