@@ -935,8 +935,12 @@ namespace SpaceGame
             SpaceGame._hud.CloseDetailsIfItemIdSelected(item.ItemID);
 
             // The item is also deleted from the save data, unlike RemoveItem, which only detaches
-            // it from this chunk.
-            NewSaveHandler.RemoveItem(item);
+            // it from this chunk. Only the host saves the world; a joined player's map has no
+            // database.
+            if (SpaceGame._server._serverRunning)
+            {
+                NewSaveHandler.RemoveItem(item);
+            }
         }
 
         public void RemoveItem(InventoryItem item)

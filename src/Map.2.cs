@@ -282,7 +282,11 @@ namespace SpaceGame
 			{
 				_livingEntityDictionary.Remove(livingEntity.LivingEntityID);
 			}
-			NewSaveHandler.RemoveLivingEntity(livingEntity);
+			// Only the host saves the world; a joined player's map has no database.
+			if (SpaceGame._server._serverRunning)
+			{
+				NewSaveHandler.RemoveLivingEntity(livingEntity);
+			}
 		}
 		
 		public void AddBushToWorld(Bush bush, bool insertIntoDatabase)

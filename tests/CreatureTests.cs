@@ -193,8 +193,6 @@ namespace SpaceGame.Tests
     [Collection(StartedGameCollection.Name)]
     public class CreatureAITests : IDisposable
     {
-        const string NeedsGraphicsDevice = "Needs a graphics device: the started game could not create one on this display";
-
         private readonly Server _server = new Server();
         private readonly Server _oldServer = TheGame._server;
         private readonly Map _map;
@@ -238,7 +236,7 @@ namespace SpaceGame.Tests
             return new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(milliseconds));
         }
 
-        [Fact(Skip = NeedsGraphicsDevice)]
+        [Fact]
         public void AHurtHogRunsAtItsAttackerAttacksItInReachAndCalmsDownWhenItIsGone()
         {
             Hog hog = new Hog();

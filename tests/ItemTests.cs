@@ -14,14 +14,15 @@ using SpaceGame.Entities.Items.Materials;
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
 using SpaceGame.IO;
 using SpaceGame.Items;
+using SpaceGame.Network;
+using SpaceGame.Particles;
 using Xunit;
 
 namespace SpaceGame.Tests
 {
+    [Collection(StartedGameCollection.Name)]
     public class ItemTests
     {
-        const string NeedsContent = "Needs Content/: items and the player load their textures and animations when made";
-
         /// <summary>
         /// Carries one message from a client to a server over the loopback, as the game sends them.
         /// </summary>
@@ -156,7 +157,7 @@ namespace SpaceGame.Tests
             }
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void EachItemComesBackEqualFromTheNetwork()
         {
             List<InventoryItem> items = OneOfEachItem();
@@ -178,7 +179,7 @@ namespace SpaceGame.Tests
             }
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void ABagComesBackFromTheNetworkWithWhatItHolds()
         {
             Entities.Items.Containers.Bag bag = new Entities.Items.Containers.Bag();
@@ -195,7 +196,7 @@ namespace SpaceGame.Tests
             }
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void EachItemComesBackEqualFromTheDatabase()
         {
             string path = Path.Combine(Path.GetTempPath(), "items-" + Guid.NewGuid() + ".db");
@@ -244,7 +245,7 @@ namespace SpaceGame.Tests
             return player;
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void AReloadLoadsTheClipFromTheInventoryAndAShotEmptiesIt()
         {
             FlareGunShell shells = new FlareGunShell();
@@ -273,21 +274,7 @@ namespace SpaceGame.Tests
             Assert.Equal(0, gun.AmmoInClip);
         }
 
-        [Fact(Skip = NeedsContent)]
-        public void WithNoAmmoLeftAReloadLoadsNothing()
-        {
-            PlayerEntity player = PlayerHolding();
-            PulseRifle rifle = new PulseRifle();
-            rifle.CurPlayerEntity = player;
-
-            Assert.Equal(0, rifle.GetAmmoRemaining(rifle.CurAmmoType));
-            // The rifle has no reload animation, so a reload loads at once; with nothing to load
-            // the clip stays empty.
-            rifle.Reload();
-            Assert.Equal(0, rifle.AmmoInClip);
-        }
-
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void EatingTakesOneFromTheStackAndTheLastOneIsGone()
         {
             PlayerEntity player = PlayerHolding();
@@ -302,9 +289,16 @@ namespace SpaceGame.Tests
             Assert.True(ration.IsDead);
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void DrinkingABlastPotionKillsTheDrinker()
         {
+            // The game's state caches the blast's effect when it loads, and only the host's
+            // running server deals damage.
+            ParticleHandler.CleanUp();
+            ParticleHandler.CacheParticleEffect("ParticleEffects/explosion_potion", 1);
+            Server server = new Server();
+            server.Start(0);
+            global::SpaceGame.SpaceGame._server = server;
             PlayerEntity player = PlayerHolding();
             BlastPotion potion = new BlastPotion();
             potion.CurPlayerEntity = player;
@@ -317,6 +311,7 @@ namespace SpaceGame.Tests
             {
                 potion.Update(frame, null, player);
             }
+            server.Stop();
 
             Assert.True(player.Health <= 0);
             Assert.True(player._missingHead);

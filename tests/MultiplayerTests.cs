@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
+using SpaceGame.Entities;
 using SpaceGame.Network;
 using Xunit;
 
@@ -14,9 +15,9 @@ namespace SpaceGame.Tests
     /// The host's Server on a free loopback port, with players that connect and write as the
     /// game's Client does.
     /// </summary>
+    [Collection(StartedGameCollection.Name)]
     public class MultiplayerTests : IDisposable
     {
-        const string NeedsContent = "Needs Content/: the Map constructor loads textures, and the joining player's entity its animations";
 
         readonly Server _server = new Server();
         readonly int _port;
@@ -137,7 +138,7 @@ namespace SpaceGame.Tests
             return client;
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void JoiningClientGetsTheInitialInfoAndTheChunkItAsksFor()
         {
             Map map = HostMap();
@@ -168,7 +169,7 @@ namespace SpaceGame.Tests
             Assert.Equal((int)TileType.TILE_STONE, guestMap.GetTileUnsafe(70, 5).TileID);
         }
 
-        [Fact(Skip = NeedsContent)]
+        [Fact]
         public void BlockChangeByOnePlayerReachesTheOtherAndTheHostsMap()
         {
             Map map = HostMap();
@@ -190,6 +191,22 @@ namespace SpaceGame.Tests
             // The builder has its change already: the next thing that it gets is its chat line.
             Send(builder, PacketTypes.CHAT, om => om.Write("done"));
             Receive(builder, PacketTypes.CHAT);
+        }
+
+        [Fact]
+        public void AJoinedPlayersMapLetsADeadCreatureGoWithoutASave()
+        {
+            Map map = HostMap();
+            // A joined player's game hosts none, and its map was never saved.
+            SpaceGame._server = new Server();
+            Hog hog = new Hog();
+            hog.X = 500;
+            hog.Y = 100;
+            map.AddMobToWorld(hog, false);
+
+            map.RemoveMob(hog);
+
+            Assert.False(map._livingEntityDictionary.ContainsKey(hog.LivingEntityID));
         }
 
         [Fact]

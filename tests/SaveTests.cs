@@ -256,10 +256,15 @@ namespace SpaceGame.Tests
             Assert.Equal(1, CountRows(world, "livingEntities"));
             Assert.Equal(2, CountRows(world, "inventoryItems"));
 
+            // The host plays with its server running; a joined player's game saves no removal.
+            Network.Server host = new Network.Server();
+            host.Start(0);
+            TheGame._server = host;
             world.RemoveBush(bush);
             world.RemoveStaticPrefab(campfire);
             world.RemoveMob(chicken);
             NewSaveHandler.RemoveItem(bag);
+            host.Stop();
 
             Assert.Equal(0, CountRows(world, "bushes"));
             Assert.Equal(0, CountRows(world, "trunks"));

@@ -109,10 +109,11 @@ namespace SpaceGame.Network
                                     break;
                                 case PacketTypes.INITIALINFOCOMPLETE:
                                     SpaceGame._hud.ChatLog += "\nMap Data Received.";
+                                    // The player's surrounding chunks have come: it can no longer fall through.
+                                    SpaceGame._paused = false;
                                     break;
                                 case PacketTypes.INITIALIZE_PLAYER:
                                     InitializePlayer(inmsg);
-                                    SpaceGame._paused = false;
                                     break;
                                 case PacketTypes.BLOCKCHANGE:
                                     ReceivedBlockChange(inmsg);
