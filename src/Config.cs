@@ -13,14 +13,16 @@ using SpaceGame.Entities;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Items;
 using SpaceGame.Prefabs;
+using SpaceGame.Utils;
 using SpaceGame.XML;
 
 namespace SpaceGame
 {
     /// <summary>
     /// Game data read once at start-up from the XML files in the Data folder beside the program:
-    /// tiles, melee weapons, armour, containers, crafting, biomes, dialogue and songs. Lookups by
-    /// an unknown id or name return null.
+    /// tiles, melee weapons, armour, containers, crafting, biomes, bushes and trees, dialogue and
+    /// songs. Lookups by an unknown id or name return null; bushes and trees are looked up in
+    /// BiomeHandler.
     /// </summary>
     class Config
     {
@@ -38,6 +40,12 @@ namespace SpaceGame
         private static Dictionary<int, DialogueData> _dialogueDataByID;
         private static List<SongData> _songDatas;
 
+        // The sheet of the bush trunks and leaf clusters, and the image name of each leaf cluster
+        // by its ID (its data keeps only the bounds).
+        private static string _floraTexturePath;
+        private static string _floraTextureMapPath;
+        private static Dictionary<int, string> _leafClusterImageNameByID;
+
         public static List<SmeltingRecipe> _smeltingRecipes;
 
         /// <summary>
@@ -50,6 +58,7 @@ namespace SpaceGame
         {
             ReadDataFiles();
             LoadBackgroundObjectTextures();
+            LoadFloraTextures();
         }
 
         /// <summary>
@@ -63,6 +72,7 @@ namespace SpaceGame
             ReadContainers(LoadXml("Containers.xml"));
             ReadCrafting(LoadXml("Crafting.xml"));
             ReadBiomes(LoadXml("Biomes.xml"));
+            ReadFlora(LoadXml("Flora.xml"));
             ReadDialogues(LoadXml("Dialogue.xml"));
             ReadSongs(LoadXml("Songs.xml"));
         }
@@ -90,6 +100,25 @@ namespace SpaceGame
                     backgroundObjectType.SpriteBounds = ContentHandler.GetCompiledRectangle(biomeData.BackgroundObjectsTextureMapPath, backgroundObjectType.ImageName);
                     _backgroundObjectName2Texture[backgroundObjectType.ImageName] = texture;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Bush trunks and leaf clusters are drawn from the flora sheet, each with the bounds of its
+        /// image name in the sheet's map.
+        /// </summary>
+        private static void LoadFloraTextures()
+        {
+            Texture2D texture = ContentHandler.GetTexture(_floraTexturePath);
+            foreach (BushTrunkData trunkData in BiomeHandler.BushTrunkDataList)
+            {
+                trunkData.SpriteSheet = texture;
+                trunkData.SpriteBounds = ContentHandler.GetCompiledRectangle(_floraTextureMapPath, trunkData.ImageName);
+            }
+            foreach (BushLeafClusterData leafClusterData in BiomeHandler.BushLeafClusterDataList)
+            {
+                leafClusterData.SpriteSheet = texture;
+                leafClusterData.SpriteBounds = ContentHandler.GetCompiledRectangle(_floraTextureMapPath, _leafClusterImageNameByID[leafClusterData.ID]);
             }
         }
 
@@ -345,6 +374,7 @@ namespace SpaceGame
                 }
 
                 _biomeDataByName.Add(data.Name, data);
+                BiomeHandler.AddBiomeDataToDict(data);
             }
         }
 
@@ -359,7 +389,82 @@ namespace SpaceGame
             type.MaxScale = (float)e.Attribute("MaxScale");
             type.Weight = (int)e.Attribute("Weight");
             _backgroundObjectTypeByName.Add(type.ImageName, type);
+            BiomeHandler.AddBackgroundObjectToDict(type);
             return type;
+        }
+
+        /// <summary>
+        /// Bushes and trees go to BiomeHandler, where the map's generation, seeds, seedlings and
+        /// the save look them up: trunks and leaf clusters by ID, bushes and trees by ID and by the
+        /// seed they grow from, bushes also by their fruit.
+        /// </summary>
+        private static void ReadFlora(XElement root)
+        {
+            _floraTexturePath = (string)root.Attribute("Texture");
+            _floraTextureMapPath = (string)root.Attribute("TextureMap");
+
+            BiomeHandler.BushTrunkDataList = new List<BushTrunkData>();
+            BiomeHandler.BushTrunkDataDict = new Dictionary<int, BushTrunkData>();
+            foreach (XElement e in root.Elements("Trunk"))
+            {
+                BushTrunkData data = new BushTrunkData();
+                data.ID = (int)e.Attribute("ID");
+                data.ImageName = (string)e.Attribute("Image");
+                data.BaseStartX = (int)e.Attribute("BaseStartX");
+                data.BaseEndX = (int)e.Attribute("BaseEndX");
+                data.RequiredLimbTips = ParseIntPoints((string)e.Attribute("RequiredLimbTips"));
+                data.OptionalLimbTips = ParseIntPoints((string)e.Attribute("OptionalLimbTips"));
+                data.MinRequiredLeafClusters = (int)e.Attribute("MinRequired");
+                data.MaxRequiredLeafClusters = (int)e.Attribute("MaxRequired");
+                data.MinOptionalLeafClusters = (int)e.Attribute("MinOptional");
+                data.MaxOptionalLeafClusters = (int)e.Attribute("MaxOptional");
+                data.TipDeviationX = (float)e.Attribute("TipDeviationX");
+                data.TipDeviationY = (float)e.Attribute("TipDeviationY");
+                BiomeHandler.BushTrunkDataList.Add(data);
+                BiomeHandler.BushTrunkDataDict.Add(data.ID, data);
+            }
+
+            BiomeHandler.BushLeafClusterDataList = new List<BushLeafClusterData>();
+            BiomeHandler.BushLeafClusterDataDict = new Dictionary<int, BushLeafClusterData>();
+            _leafClusterImageNameByID = new Dictionary<int, string>();
+            foreach (XElement e in root.Elements("LeafCluster"))
+            {
+                BushLeafClusterData data = new BushLeafClusterData();
+                data.ID = (int)e.Attribute("ID");
+                data.Origin = ParsePoints((string)e.Attribute("Origin"))[0];
+                BiomeHandler.BushLeafClusterDataList.Add(data);
+                BiomeHandler.BushLeafClusterDataDict.Add(data.ID, data);
+                _leafClusterImageNameByID.Add(data.ID, (string)e.Attribute("Image"));
+            }
+
+            BiomeHandler.BushDataDict = new Dictionary<int, BushData>();
+            BiomeHandler.BushDataBySeedTypeIDDict = new Dictionary<int, BushData>();
+            BiomeHandler.BushDataByFruitTypeIDDict = new Dictionary<int, BushData>();
+            foreach (XElement e in root.Elements("Bush"))
+            {
+                BushData data = new BushData((int)e.Attribute("ID"), (string)e.Attribute("Name"),
+                    ParseIDs((string)e.Attribute("LeafClusters"), BiomeHandler.BushLeafClusterDataDict),
+                    ParseIDs((string)e.Attribute("SmallTrunks"), BiomeHandler.BushTrunkDataDict),
+                    ParseIDs((string)e.Attribute("MediumTrunks"), BiomeHandler.BushTrunkDataDict),
+                    ParseIDs((string)e.Attribute("LargeTrunks"), BiomeHandler.BushTrunkDataDict),
+                    (int)ParseItemType(e, "Seed"), (int)ParseItemType(e, "Fruit"),
+                    (int)e.Attribute("MinGrowSeconds"), (int)e.Attribute("MaxGrowSeconds"), (int)ParseItemType(e, "Seedling"),
+                    (int)e.Attribute("MinSeedlingGrowSeconds"), (int)e.Attribute("MaxSeedlingGrowSeconds"));
+                BiomeHandler.BushDataDict.Add(data._id, data);
+                BiomeHandler.BushDataBySeedTypeIDDict.Add(data._seedItemTypeID, data);
+                BiomeHandler.BushDataByFruitTypeIDDict.Add(data._fruitItemTypeID, data);
+            }
+
+            BiomeHandler.TreeDataDict = new Dictionary<int, TreeData>();
+            BiomeHandler.TreeDataBySeedTypeIDDict = new Dictionary<int, TreeData>();
+            foreach (XElement e in root.Elements("Tree"))
+            {
+                TreeData data = new TreeData((int)e.Attribute("ID"), (string)e.Attribute("Name"), (int)ParseItemType(e, "Seed"),
+                    (int)e.Attribute("MinGrowSeconds"), (int)e.Attribute("MaxGrowSeconds"), (int)ParseItemType(e, "Seedling"),
+                    (int)e.Attribute("MinSeedlingGrowSeconds"), (int)e.Attribute("MaxSeedlingGrowSeconds"));
+                BiomeHandler.TreeDataDict.Add(data._id, data);
+                BiomeHandler.TreeDataBySeedTypeIDDict.Add(data._seedItemTypeID, data);
+            }
         }
 
         private static void ReadDialogues(XElement root)
@@ -435,6 +540,32 @@ namespace SpaceGame
         {
             string[] parts = value.Split(',');
             return new Rectangle(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]));
+        }
+
+        /// <summary>
+        /// "x,y x,y ..." in whole numbers.
+        /// </summary>
+        private static List<IntPoint> ParseIntPoints(string value)
+        {
+            List<IntPoint> points = new List<IntPoint>();
+            foreach (Vector2 point in ParsePoints(value))
+            {
+                points.Add(new IntPoint((int)point.X, (int)point.Y));
+            }
+            return points;
+        }
+
+        /// <summary>
+        /// "id id ...", each looked up in the given dictionary.
+        /// </summary>
+        private static List<V> ParseIDs<V>(string value, Dictionary<int, V> byID)
+        {
+            List<V> values = new List<V>();
+            foreach (string id in value.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                values.Add(byID[int.Parse(id)]);
+            }
+            return values;
         }
 
         /// <summary>

@@ -56,10 +56,14 @@ namespace SpaceGame.Background
         }
 
         /// <summary>
-        /// Draws the parallax terrain, farthest first, in a batch of its own.
+        /// Draws the parallax terrain, farthest first, in a batch of its own into the graphics'
+        /// stencil target, which the game state lays over the sky once the map has drawn it.
         /// </summary>
         protected void DrawParallaxBackground(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition, Color tintColor, float worldRotationDeg)
         {
+            GraphicsDevice device = SpaceGame.GetGraphicsDevice();
+            device.SetRenderTarget(Graphics.StencilRenderTarget);
+            device.Clear(Color.Transparent);
             spriteBatch.Begin();
             foreach (ParallaxBackgroundObject pbo in _parallaxTerrain)
             {

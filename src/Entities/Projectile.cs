@@ -135,7 +135,7 @@ namespace SpaceGame.Entities
                 {
                     continue;
                 }
-                if (livingEntity.IsWithinRoughBoundingRadius(point) && livingEntity.IsPointColliding((int)point.X, (int)point.Y))
+                if (livingEntity.IsAtPointSemiOptimized(point))
                 {
                     _isColliding = true;
                     _attachedToDynamicEntity = livingEntity;

@@ -315,8 +315,8 @@ namespace SpaceGame.Background.ParallaxMaps
             
             DrawParallaxBackground(spriteBatch,screenGameFieldPosition,tintColor,worldRotationDeg);
 
-            // The parallax terrain is drawn first; then the current target is cleared to
-            // transparent, so anything drawn into it earlier is discarded here.
+            // The parallax terrain goes to a target of its own, laid over the sky afterwards; the
+            // sky is then drawn into the current target.
             device.SetRenderTarget(curRenderTarget);
             device.Clear(Color.Transparent);
             spriteBatch.Begin();

@@ -96,7 +96,7 @@ namespace SpaceGame.Entities.NPCs.Dog.DogEquipment
 
             // Now, we need the position of the energy barrel
             index = _animationPlayer.GetBoneTransformIndex(_barrelBoneName);
-            bt = dog._animationPlayer.BoneTransformations[index];
+            bt = _animationPlayer.BoneTransformations[index];
 
             Vector2 barrelPos = new Vector2(dog.X + dog._animationOffsetX, dog.Y + dog._animationOffsetY);
             if (dog.isFlipped)
