@@ -15,12 +15,12 @@ namespace SpaceGame
     /// <summary>
     /// In-game keyboard and mouse. GameState calls update for the keys, then HandleMouse, once a
     /// frame. The keys set the local player's input flags (which HandleState turns into movement
-    /// and attacks) and the display switches below; typed characters come from EventInput while
-    /// the chat is open. With the menu open the mouse works the HUD: windows are dragged, items
-    /// are grabbed from containers and dropped into other containers, the equip window or the
-    /// world, and items in the world are picked up. Otherwise the buttons go to the player, and a
-    /// right-click on a static prefab reaches the prefab. While a prefab from the build window is
-    /// being placed, a left-click puts it where it fits.
+    /// and attacks), show or hide the HUD's windows and set the display switches below; typed
+    /// characters come from EventInput while the chat is open. With the menu open the mouse works
+    /// the HUD: windows are dragged, items are grabbed from containers and dropped into other
+    /// containers, the equip window or the world, and items in the world are picked up. Otherwise
+    /// the buttons go to the player, and a right-click on a static prefab reaches the prefab. While
+    /// a prefab from the build window is being placed, a left-click puts it where it fits.
     /// </summary>
     class GameInput
     {
@@ -109,6 +109,11 @@ namespace SpaceGame
             {
                 playerEntity.EquipHeldItem(null, true);
             }
+            if (WasKeyPressed(Keys.C)) { ToggleWindow(playerEntity, hud._craftingWindow); }
+            if (WasKeyPressed(Keys.B)) { ToggleWindow(playerEntity, hud._buildWindow); }
+            if (WasKeyPressed(Keys.I)) { ToggleWindow(playerEntity, hud._equipWindow); }
+            if (WasKeyPressed(Keys.K)) { ToggleWindow(playerEntity, hud._gumpMEG); }
+            if (WasKeyPressed(Keys.O)) { ToggleWindow(playerEntity, SpaceGame._creativeContainer); }
 
             if (WasKeyPressed(Keys.F1)) { displayKeys = !displayKeys; }
             if (WasKeyPressed(Keys.F2)) { goodLighting = !goodLighting; }
@@ -190,6 +195,23 @@ namespace SpaceGame
                 if (SpaceGame._hud != null)
                 {
                     SpaceGame._hud.RemoveAllTempUIElements();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows a HUD window, on top and with the menu opened, or hides it again; the windows
+        /// start hidden and their minimize buttons hide them.
+        /// </summary>
+        public static void ToggleWindow(PlayerEntity playerEntity, UIElement window)
+        {
+            window.Hidden = !window.Hidden;
+            if (!window.Hidden)
+            {
+                SpaceGame._hud.MoveUIElementToTop(window);
+                if (!playerEntity.IsMenuOpen)
+                {
+                    toggleMenu(playerEntity);
                 }
             }
         }

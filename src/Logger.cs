@@ -5,6 +5,9 @@ using System.IO;
 using log4net;
 using log4net.Util;
 
+// log4net reads its settings, the log file in the install directory, before the first logger.
+[assembly: log4net.Config.XmlConfigurator(ConfigFile = "log4net.config")]
+
 namespace SpaceGame
 {
     /// <summary>

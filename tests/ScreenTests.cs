@@ -13,6 +13,21 @@ using TheGame = SpaceGame.SpaceGame;
 
 namespace SpaceGame.Tests
 {
+    static class TestHome
+    {
+        /// <summary>
+        /// The saves go under the documents folder, here the Documents of a home of its own, set
+        /// before any test reaches IOHandler, which reads its paths once.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Set()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "screens-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+    }
+
     /// <summary>
     /// Starts the game for one frame, as the program does, with its saves in a folder of its own:
     /// the start menu is then the current state.
@@ -23,11 +38,6 @@ namespace SpaceGame.Tests
 
         public StartedGame()
         {
-            // The saves go under the documents folder, here the Documents of a home of its own.
-            string home = Path.Combine(Path.GetTempPath(), "screens-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-
             Game = new TheGame();
             Game.RunOneFrame();
         }

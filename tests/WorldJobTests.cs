@@ -88,9 +88,12 @@ namespace SpaceGame.Tests
             Map map = TheGame._map;
             PlayerEntity player = TheGame._playerEntity;
 
-            // The chunks around the player spawn creatures out of sight as the world runs.
+            // The chunks around the player spawn creatures out of sight as the world runs; one is
+            // taken that the player can come within its sight of, not one deep in a cave.
             Hog hog = null;
-            Assert.True(RunUntil(state, 500, 3000, () => (hog = ActiveMobs(map).OfType<Hog>().FirstOrDefault(h => h.isOnGround())) != null));
+            Func<Hog, bool> nearTheSurface = h => h.isOnGround() &&
+                Math.Abs(h.CurGlobalCenter.Y - map.GetHighestBlock((int)((h.CurGlobalCenter.X - 200) / Map.TILE_WIDTH)) * Map.TILE_HEIGHT) < 500;
+            Assert.True(RunUntil(state, 500, 3000, () => (hog = ActiveMobs(map).OfType<Hog>().FirstOrDefault(nearTheSurface)) != null));
             float health = hog.Health;
 
             // The player comes up to it, standing on the ground a few steps away.
@@ -119,7 +122,7 @@ namespace SpaceGame.Tests
 
             // Grassy dirt near the player, away from other plants, hoed bare.
             int playerTileX = (int)(player.CurGlobalCenter.X / Map.TILE_WIDTH);
-            int tileX = Enumerable.Range(playerTileX - 20, 40).First(x =>
+            int tileX = Enumerable.Range(playerTileX - 60, 120).First(x =>
             {
                 int y = map.GetHighestBlock(x);
                 Vector2 spot = new Vector2(x * Map.TILE_WIDTH + 16, y * Map.TILE_HEIGHT);
@@ -175,6 +178,9 @@ namespace SpaceGame.Tests
             DateTime until = DateTime.Now.AddSeconds(20);
             while (map.GetLightLevelAtTile(tileX, floor - 2) == 0 && DateTime.Now < until)
             {
+                // The light is worked out on another thread and stamped by the next refresh, which
+                // any change on screen asks for.
+                player._refreshStaticLightingNextUpdate = true;
                 RunUntil(state, 16, 1, () => false);
                 Thread.Sleep(10);
             }

@@ -134,7 +134,7 @@ namespace SpaceGame.Flora
             if (_fruitGrowTimeRemainingMS <= 0)
             {
                 ResetFruitGrowTime();
-                if (SpaceGame._server._serverRunning && _curChunk != null)
+                if (SpaceGame._server._serverRunning)
                 {
                     GrowFruit();
                 }

@@ -770,7 +770,7 @@ namespace SpaceGame.IO
                 "ID",
                 "InventoryItemTypeID",
                 "ItemID",
-
+                "InventoryItemType",
                 "SecondType",
                 "ThirdType", "FourthType", "WorldId",
                 "ChunkId", "ContainerId", "LastX",
@@ -778,13 +778,13 @@ namespace SpaceGame.IO
                 "LastLocalX", "LastLocalY", "Amount",
                 "Val", "Val2", "Rotation",
                 "Flipped", "RotByte", "Floating",
-                "AttachedBushID", "CustomName", "DisplayNameInInventory"
+                "AttachedBushID", "AttachedTreeID", "CustomName", "DisplayNameInInventory"
             };
             dataTypes = new List<string>() {
                 "INTEGER PRIMARY KEY",
                 "int",
                 "int",
-
+                "int",
                 "int",
                 "int", "int", "int",
                 "int", "int", "real",
@@ -792,7 +792,7 @@ namespace SpaceGame.IO
                 "int", "int", "int",
                 "int", "int", "real",
                 "int", "int", "int",
-                "int", "TEXT", "INTEGER"
+                "int", "int DEFAULT '-1'", "TEXT", "INTEGER"
             };
             VerifyAndUpdateTable(path, "bank", columnHeaders, dataTypes);
         }

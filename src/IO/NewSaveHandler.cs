@@ -590,7 +590,7 @@ namespace SpaceGame.IO
 
         /// <summary>
         /// Writes the map's time and rotation, the queued chunks and the chunks still active, then
-        /// the map's players to Players.s3db, and empties the queue.
+        /// the map's players and the bank to Players.s3db, and empties the queue.
         /// </summary>
         public static void SyncSave(Map map)
         {
@@ -647,6 +647,20 @@ namespace SpaceGame.IO
                                 cmd.ExecuteNonQuery();
                             }
                         }
+
+                        // The bank is the local player's.
+                        if (SpaceGame._bank != null && map.Players.Contains(SpaceGame._playerEntity))
+                        {
+                            using (SQLiteCommand cmd = cn.CreateCommand())
+                            {
+                                cmd.CommandText = "DELETE FROM bank;";
+                                cmd.ExecuteNonQuery();
+                            }
+                            foreach (InventoryItem item in SpaceGame._bank.Contents)
+                            {
+                                WriteBankItem(cn, SpaceGame._playerEntity.CurChunk, item, -1);
+                            }
+                        }
                     }
                 }
 
@@ -669,7 +683,7 @@ namespace SpaceGame.IO
         /// <summary>
         /// The chunk's item rows are written again from what it holds now, including items queued
         /// to join it; an item's rows elsewhere in the world go first, so a moved item is stored
-        /// once. The living entities in it have their rows updated.
+        /// once. The living entities and prefabs in it have their rows updated.
         /// </summary>
         private static void WriteChunkContents(SQLiteConnection cn, Chunk chunk)
         {
@@ -695,6 +709,17 @@ namespace SpaceGame.IO
             {
                 livingEntity.SerializeUpdate(cn);
             }
+
+            foreach (StaticPrefab staticPrefab in chunk.StaticPrefabs)
+            {
+                using (SQLiteCommand cmd = cn.CreateCommand())
+                {
+                    cmd.CommandText = "UPDATE staticPrefabs SET State=@state WHERE ID=@id;";
+                    cmd.Parameters.AddWithValue("@state", staticPrefab.State);
+                    cmd.Parameters.AddWithValue("@id", staticPrefab.ID);
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
         /// <summary>
@@ -710,6 +735,23 @@ namespace SpaceGame.IO
                 foreach (InventoryItem content in ((ContainerItem)item).GetContainerUI().Contents)
                 {
                     WriteItem(cn, chunk, content, item.ItemID);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The items write their bank rows as they write their rows in a chunk, so they are given
+        /// the player's chunk, whose ids the bank does not read back.
+        /// </summary>
+        private static void WriteBankItem(SQLiteConnection cn, Chunk chunk, InventoryItem item, int containerId)
+        {
+            item.CurChunk = chunk;
+            item.SerializeInsert(cn, containerId, "bank");
+            if (item is ContainerItem)
+            {
+                foreach (InventoryItem content in ((ContainerItem)item).GetContainerUI().Contents)
+                {
+                    WriteBankItem(cn, chunk, content, item.ItemID);
                 }
             }
         }

@@ -47,6 +47,10 @@ namespace SpaceGame.States
         /// it; used by the next Start.
         /// </summary>
         public static string _joinAddress;
+        /// <summary>
+        /// The port that the server listens on and the client connects to.
+        /// </summary>
+        public static int _port = 25565;
 
         public GameState(bool centerPlayer)
         {
@@ -298,6 +302,7 @@ namespace SpaceGame.States
             SpaceGame._server.ClearInventoryItemDictionary();
             SpaceGame._server.CleanUp();
             Containers.Container._containerByIdDict.Clear();
+            Prefabs.StaticPrefab._staticPrefabByIDDict.Clear();
             SpaceGame._playerEntity = null;
             SpaceGame._hud = null;
             GameInput.CleanUp();
@@ -309,10 +314,10 @@ namespace SpaceGame.States
         public override void Start()
         {
             base.Start();
-            // The server listens on this fixed port, and the client below connects to it on the
+            // The server listens on the game's port, and the client below connects to it on the
             // loopback address. A player who joins another game hosts none: the client goes to
             // the host's address on the same port.
-            int port = 25565;
+            int port = _port;
             if (_joinAddress == null)
             {
                 SpaceGame._server.Start(port);
@@ -885,6 +890,7 @@ namespace SpaceGame.States
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "f1-this, f2-lighting quality, f3 - lighting blur", new Vector2(10, 100), Color.White);
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "(F)-blockywater, (M)-Shadows, (L)-Minimap", new Vector2(10, 110), Color.White);
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "(H)holster, (T)alk, (Esc)-close chat, (Tab)-Menu", new Vector2(10, 120), Color.White);
+                _spriteBatch.DrawString(Entities.Hud._spriteFont2, "(C)rafting, (B)uild, (I)-Equipment, (K)-Wrist tool, (O)-Creative", new Vector2(10, 150), Color.White);
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "RMB + (G)rass, (W)ater, (E)-Dirt", new Vector2(10, 130), Color.White);
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "RMB + (G)rass, (W)ater, (E)-Dirt", new Vector2(10, 130), Color.White);
                 _spriteBatch.DrawString(Entities.Hud._spriteFont2, "(P)-LoadedParticle, (N)-Nothing", new Vector2(10, 140), Color.White);

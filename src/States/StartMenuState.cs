@@ -99,6 +99,8 @@ namespace SpaceGame.States
 
             _graphicsDevice = graphicsDevice;
             _input = new Input();
+            // A button still held from the click that left the last screen is no new press.
+            _input.CurrentMouseState = Mouse.GetState();
 
             _spriteBatch = new SpriteBatch(graphicsDevice);
 

@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using SpaceGame.Entities;
+using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Armor;
+using SpaceGame.Entities.Items.Consumables.Potions;
+using SpaceGame.Entities.Items.Materials;
+using SpaceGame.Entities.Items.Weapons.Melee;
+using SpaceGame.Entities.HeldItems.Guns;
+using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
+using SpaceGame.Items;
+using SpaceGame.IO;
+using SpaceGame.States;
+using SpaceGame.UI;
+using Xunit;
+using TheGame = SpaceGame.SpaceGame;
+
+namespace SpaceGame.Tests
+{
+    /// <summary>
+    /// The player's jobs in a world made by the game, played by the game's state: a new character,
+    /// a new world, the game state started as the loading screen starts it. A frame runs what
+    /// GameState.Update runs after reading the keyboard and mouse; the tests set what the keys
+    /// and the mouse would (the player's input flags, GameInput's key and mouse states) or call
+    /// what a key or click calls.
+    /// </summary>
+    [Collection(StartedGameCollection.Name)]
+    public class JobTests : IDisposable
+    {
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(16));
+
+        readonly string _oldMapDirectory = IOHandler._mapDirectoryPath;
+        readonly string _worldsDirectory = Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
+        readonly PlayerEntity _player;
+        readonly Map _map;
+        /// <summary>
+        /// The tile column under the player's middle and the row of the ground it stands on,
+        /// levelled before each test so the terrain is the same in every world.
+        /// </summary>
+        readonly int _column, _groundRow;
+
+        public JobTests(StartedGame game)
+        {
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            // The world is saved in a folder of its own, gone after the test.
+            Directory.CreateDirectory(_worldsDirectory);
+            IOHandler._mapDirectoryPath = _worldsDirectory;
+            PlayerEntity player = new PlayerEntity(0, 0, 37, 112);
+            player.MachineName = "Jobs";
+            start.CreateCharacter(player, new List<ArmorItem>());
+            TheGame._map = TheGame.CreateNewMap("Jobs" + Guid.NewGuid().ToString("N"), MapSize.SMALL, MapGenType.HEPHAESTUS, "sandbox");
+
+            // A port of its own, as a game that someone runs on this machine may hold the usual one.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            GameState._port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            TheGame.SetState(new GameState(true));
+
+            _player = TheGame._playerEntity;
+            _map = TheGame._map;
+            _column = (int)(_player.CurGlobalCenter.X / Map.TILE_WIDTH);
+            _groundRow = (int)((_player.Y + _player.Height) / Map.TILE_HEIGHT);
+            for (int x = _column - 12; x <= _column + 12; x++)
+            {
+                for (int y = _groundRow - 24; y < _groundRow; y++)
+                {
+                    _map.SetTile(x, y, null, false);
+                }
+                _map.SetTileByID(x, _groundRow, (int)TileType.TILE_DIRT, false, 0, false);
+            }
+            Frames(30);
+        }
+
+        /// <summary>
+        /// Back to the start menu, which saves the world, before its folder goes.
+        /// </summary>
+        public void Dispose()
+        {
+            GameState._port = 25565;
+            TheGame.SetState(new StartMenuState());
+            IOHandler._mapDirectoryPath = _oldMapDirectory;
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(_worldsDirectory, true);
+        }
+
+        void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                TheGame._server.Update(Frame);
+                TheGame._client.Update(Frame);
+                TheGame._map.Update(Frame, _player);
+                TheGame._hud.Update(Frame, _player);
+                TheGame._server.UpdateComplete();
+                TheGame._client.UpdateComplete();
+                NewHUD.Update(Frame);
+                GameInput._oldMouseState = GameInput._currentMouseState;
+            }
+        }
+
+        /// <summary>
+        /// One frame with the key down after one with it up, as the HUD reads the keys.
+        /// </summary>
+        void PressKey(Keys key)
+        {
+            GameInput._oldKeyboardState = new KeyboardState();
+            GameInput._currentKeyboardState = new KeyboardState(key);
+            Frames(1);
+            GameInput._oldKeyboardState = GameInput._currentKeyboardState;
+            GameInput._currentKeyboardState = new KeyboardState();
+        }
+
+        /// <summary>
+        /// Puts the mouse over a point of the world, as the screen shows it.
+        /// </summary>
+        void MouseAt(Vector2 globalPoint)
+        {
+            Vector2 screen = globalPoint - _map._screenGameFieldPosition;
+            GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        }
+
+        /// <summary>
+        /// A left click at a point of the screen: a frame with the button down, one with it up.
+        /// </summary>
+        void Click(float screenX, float screenY)
+        {
+            GameInput._currentMouseState = new MouseState((int)screenX, (int)screenY, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            Frames(1);
+            GameInput._currentMouseState = new MouseState((int)screenX, (int)screenY, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            Frames(1);
+        }
+
+        static Vector2 TileCenter(int x, int y)
+        {
+            return new Vector2(x * Map.TILE_WIDTH + Map.TILE_WIDTH / 2, y * Map.TILE_HEIGHT + Map.TILE_HEIGHT / 2);
+        }
+
+        [Fact]
+        public void WalkingMovesThePlayerTheWayItsKeyGoes()
+        {
+            float x = _player.X;
+            _player.MovingRight = true;
+            Frames(30);
+            Assert.True(_player.VelX > 0);
+            Assert.True(_player.X > x + 20, "from " + x + " to " + _player.X);
+
+            _player.MovingRight = false;
+            _player.MovingLeft = true;
+            Frames(60);
+            Assert.True(_player.X < x, "from " + x + " to " + _player.X);
+        }
+
+        [Fact]
+        public void AJumpLeavesTheGroundAndComesBackDown()
+        {
+            float y = _player.Y;
+            _player.HoldingSpace = true;
+            Frames(1);
+            _player.HoldingSpace = false;
+            Assert.True(_player.VelY < 0);
+            Frames(10);
+            Assert.True(_player.Y < y - 20, "from " + y + " to " + _player.Y);
+            Frames(120);
+            Assert.Equal(y, _player.Y);
+            Assert.True(_player.isOnGround());
+        }
+
+        [Fact]
+        public void AJetpackOnTheBackLiftsThePlayerWhileSpaceIsHeld()
+        {
+            Jetpack jetpack = new Jetpack();
+            _player.GetInventory().AddItem(jetpack);
+            GameInput.ToggleWindow(_player, TheGame._hud._equipWindow);
+            EquipWindow equipWindow = TheGame._hud._equipWindow;
+            // Dropped on the back slot of the equip window, as a drag from the inventory ends.
+            _player.GetInventory().RemoveItem(jetpack);
+            Rectangle back = equipWindow._equipBackBounds;
+            Assert.True(equipWindow.Equip(_player, jetpack, equipWindow.X + back.Center.X, equipWindow.Y + back.Center.Y));
+
+            float y = _player.Y;
+            _player.HoldingSpace = true;
+            Frames(90);
+            // Far higher than a jump goes, and still climbing.
+            Assert.True(_player.Y < y - 300, "from " + y + " to " + _player.Y);
+            Assert.True(_player.VelY < 0);
+        }
+
+        [Fact]
+        public void TheWristToolBurnsAwayTheBlockUnderTheMouseAndTheBlockDrops()
+        {
+            PressKey(Keys.D1);
+            Frames(30);
+            Assert.IsType<WristLaser>(_player.HeldItem);
+
+            int x = _column + 2, y = _groundRow;
+            MouseAt(TileCenter(x, y));
+            _player.LeftMouseDown = true;
+            for (int i = 0; i < 600 && _map.GetTileUnsafe(x, y) != null; i++)
+            {
+                Frames(1);
+            }
+            _player.LeftMouseDown = false;
+            Assert.Null(_map.GetTileUnsafe(x, y));
+            Frames(5);
+
+            // What the block gives (its own block, or what its data says it drops) lies where it was.
+            Assert.Contains(_map.GetChunkAtTile(x, y).NearbyItems, item => (int)(item.CurGlobalCenter.X / Map.TILE_WIDTH) == x);
+        }
+
+        [Fact]
+        public void ABlockFromTheBlocksSlotIsPlacedWhereTheMouseIs()
+        {
+            BlockItem dirt = new BlockItem(Config.GetTileConfigData((int)TileType.TILE_DIRT));
+            dirt.Amount = 3;
+            _player.GetInventory().AddItem(dirt);
+            PressKey(Keys.D3);
+            Frames(30);
+            Assert.Same(dirt, _player.HeldItem);
+
+            int x = _column + 3, y = _groundRow - 1;
+            MouseAt(TileCenter(x, y));
+            _player.LeftMouseDown = true;
+            Frames(5);
+            _player.LeftMouseDown = false;
+
+            Assert.Equal((int)TileType.TILE_DIRT, _map.GetTileUnsafe(x, y).TileID);
+            Assert.Equal(2, dirt.Amount);
+        }
+
+        [Fact]
+        public void AnItemClickedInTheWorldGoesIntoTheInventory()
+        {
+            FlareGunShell shells = new FlareGunShell();
+            shells.Amount = 4;
+            Vector2 place = TileCenter(_column + 2, _groundRow - 1);
+            _map.AddNewItem(place.X, place.Y, shells);
+            Frames(30);
+
+            GameInput.toggleMenu(_player);
+            // What a click in the world does: the item under the mouse is picked up.
+            InventoryItem clicked = _map.getInventoryItemAtPoint(shells.CurGlobalCenter);
+            Assert.Same(shells, clicked);
+            TheGame._client.PickUpItemFromWorld(clicked);
+            Frames(10);
+
+            Assert.Contains(shells, _player.GetInventory().Contents);
+            Assert.False(shells.IsInWorld);
+            Assert.DoesNotContain(shells, _map.GetChunkAtTile(_column + 2, _groundRow - 1).NearbyItems);
+        }
+
+        [Fact]
+        public void APotionFromTheConsumablesSlotIsDrunkWithAClick()
+        {
+            _player.GetInventory().AddItem(new BlastPotion());
+            PressKey(Keys.D4);
+            Frames(30);
+            Assert.IsType<BlastPotion>(_player.HeldItem);
+
+            _player.LeftMouseDown = true;
+            for (int i = 0; i < 300 && !_player.Dying; i++)
+            {
+                Frames(1);
+            }
+            _player.LeftMouseDown = false;
+            // This one kills the drinker.
+            Assert.True(_player.Dying);
+        }
+
+        [Fact]
+        public void ARecipePickedInTheCraftingWindowTakesItsMaterialsAndGivesItsItem()
+        {
+            MaterialBoard boards = new MaterialBoard();
+            boards.Amount = 3;
+            _player.GetInventory().AddItem(boards);
+
+            CraftingWindow window = TheGame._hud._craftingWindow;
+            GameInput.ToggleWindow(_player, window);
+            Assert.False(window.Hidden);
+            Assert.True(_player.IsMenuOpen);
+
+            // The list starts folded: the first header is Melee Weapons; opened, its newest recipe
+            // is the line below it. Lines are as tall as their text in the list's font, left of the
+            // scroll bar.
+            SpriteFont font = ContentHandler.GetFont("Fonts/PFTempestaFiveNormal");
+            float header = new ChatLine(font, "Melee Weapons", 117 - 5).Height;
+            float club = new ChatLine(font, "Wooden Club", 117 - 5).Height;
+            Click(window.X + 20, window.Y + 56 + header / 2);
+            Click(window.X + 20, window.Y + 56 + header + club / 2);
+
+            // The boards dragged from the inventory onto the first material slot.
+            _player.GetInventory().RemoveItem(boards);
+            boards.LocalX = 150 + 4;
+            boards.LocalY = 201 + 4;
+            window.AddItem(boards);
+            boards.DroppedInBag();
+            Frames(1);
+
+            // The craft button, at 218, 267 in the window.
+            Click(window.X + 218 + 4, window.Y + 267 + 4);
+
+            Assert.DoesNotContain(boards, window.Contents);
+            Assert.Contains(_player.GetInventory().Contents, item => item is WoodenClub);
+        }
+    }
+}

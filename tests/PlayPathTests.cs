@@ -1,0 +1,168 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SpaceGame.IO;
+using SpaceGame.Prefabs;
+using SpaceGame.Prefabs.StaticPrefabs;
+using SpaceGame.States;
+using SpaceGame.UI.Menus;
+using SpaceGame.Utils;
+using Xunit;
+using TheGame = SpaceGame.SpaceGame;
+using FlareGunShell = SpaceGame.Entities.Items.Weapons.Guns.Projectiles.FlareGunShell;
+
+namespace SpaceGame.Tests
+{
+    /// <summary>
+    /// The started game played from its start menu, as a player does: the menus' own handlers
+    /// make the character and the world, and the loading screen's thread makes and loads the
+    /// world while the game runs frame by frame.
+    /// </summary>
+    [Collection(StartedGameCollection.Name)]
+    public class PlayPathTests : IDisposable
+    {
+        private readonly TheGame _game;
+
+        public PlayPathTests(StartedGame game)
+        {
+            _game = game.Game;
+            // Other test classes read the data files again without the textures that the game's
+            // LoadContent gives them.
+            Config.LoadData();
+            // The game hosts on a free port, apart from other games on this machine.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            GameState._port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+        }
+
+        public void Dispose()
+        {
+            if (TheGame.GetState() is StartMenuState == false)
+            {
+                TheGame.SetState(new StartMenuState());
+            }
+        }
+
+        [Fact]
+        public void TheStartMenuLeadsThroughANewCharacterAndANewWorldIntoPlay()
+        {
+            string worldName = PlayANewWorld();
+
+            Assert.IsType<GameState>(TheGame.GetState());
+            Assert.Equal(worldName, TheGame._map.Name);
+            Assert.Contains(TheGame._playerEntity, TheGame._map.Players);
+            Assert.Contains(IOHandler.GetExistingMapsData(), m => m._mapName == worldName);
+        }
+
+        [Fact]
+        public void QuittingSavesTheWorldAndLoadingItAgainBringsBackItsChanges()
+        {
+            string worldName = PlayANewWorld();
+            Map map = TheGame._map;
+            int x = (int)(TheGame._playerEntity.X / Map.TILE_WIDTH) + 12;
+            int y = map.GetHighestBlock(x);
+            // A dug tile, a door left locked open and an item put in the bank.
+            map.SetTile(x, y, null, true);
+            SP_TechDoor door = new SP_TechDoor();
+            map.AddStaticPrefab(door, new IntPoint(x + 4, map.GetHighestBlock(x + 4) - 7));
+            door.SetState("locked-open", true);
+            FlareGunShell shell = new FlareGunShell();
+            NewSaveHandler.ApplyLocalItemIDRecursively(shell);
+            TheGame._bank.AddItem(shell);
+
+            // Quit to Main Menu, then Load World and yes.
+            TheGame.SetState(new StartMenuState());
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            start.LoadWorld(IOHandler.GetExistingMapsData().Find(m => m._mapName == worldName));
+            FramesUntilPlay();
+
+            Assert.Null(TheGame._map.GetTileUnsafe(x, y));
+            StaticPrefab loadedDoor = StaticPrefab._staticPrefabByIDDict[door.ID];
+            Assert.IsType<SP_TechDoor>(loadedDoor);
+            Assert.Equal("locked-open", loadedDoor.State);
+            Assert.Contains(TheGame._bank.Contents, item => item is FlareGunShell && item.ItemID == shell.ItemID);
+        }
+
+        /// <summary>
+        /// New Character, a name and yes; New World, a name and yes; the frames until play and a
+        /// few of play. Gives the world's name.
+        /// </summary>
+        private string PlayANewWorld()
+        {
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            // Names are unique among the saves of the started game.
+            string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string characterName = "Ada" + suffix;
+            string worldName = "World" + suffix;
+
+            start.ButtonPressed("New Character");
+            Type(characterName);
+            Frame();
+            AnswerYes(start);
+            Assert.Equal(characterName, TheGame._playerEntity.MachineName);
+
+            Frame();
+            start.ButtonPressed("New World");
+            Type(worldName);
+            Frame();
+            AnswerYes(start);
+            Assert.IsType<MapLoadingState>(TheGame.GetState());
+            FramesUntilPlay();
+            for (int i = 0; i < 5; i++)
+            {
+                Frame();
+            }
+            return worldName;
+        }
+
+        /// <summary>
+        /// Typed characters and then Enter, as the window hands them to EventInput.
+        /// </summary>
+        private static void Type(string text)
+        {
+            MethodInfo charEntered = typeof(EventInput).GetMethod("OnCharEntered", BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo keyDown = typeof(EventInput).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (char c in text)
+            {
+                charEntered.Invoke(null, new object[] { c });
+            }
+            keyDown.Invoke(null, new object[] { Keys.Enter });
+        }
+
+        /// <summary>
+        /// A click on the open prompt's yes button.
+        /// </summary>
+        private static void AnswerYes(StartMenuState start)
+        {
+            Assert.True(start.IsPromptOpen);
+            PromptMenu prompt = (PromptMenu)typeof(StartMenuState).GetField("_promptMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start);
+            prompt.Pressed(prompt.X + 99 + 11, prompt.Y + prompt.Height + 5 + 11);
+        }
+
+        /// <summary>
+        /// One frame as Game.Run's loop runs it: the frame, then the work that other threads (the
+        /// loading screen's) hand to this one.
+        /// </summary>
+        private void Frame()
+        {
+            _game.RunOneFrame();
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        private void FramesUntilPlay()
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (TheGame.GetState() is GameState == false)
+            {
+                Assert.True(stopwatch.Elapsed < TimeSpan.FromMinutes(2), "The loading screen never handed on to play.");
+                Frame();
+            }
+        }
+    }
+}
