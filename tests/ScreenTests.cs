@@ -30,9 +30,11 @@ namespace SpaceGame.Tests
 
     /// <summary>
     /// Starts the game for one frame, as the program does, with its saves in a folder of its own:
-    /// the start menu is then the current state.
+    /// the start menu is then the current state. The game is not disposed: the fixture's end runs
+    /// on another thread than the one that opened the window, where SDL's shutdown can wait
+    /// forever; the process's end closes the window.
     /// </summary>
-    public sealed class StartedGame : IDisposable
+    public sealed class StartedGame
     {
         internal readonly TheGame Game;
 
@@ -40,11 +42,6 @@ namespace SpaceGame.Tests
         {
             Game = new TheGame();
             Game.RunOneFrame();
-        }
-
-        public void Dispose()
-        {
-            Game.Dispose();
         }
     }
 
