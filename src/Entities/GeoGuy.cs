@@ -233,15 +233,6 @@ namespace SpaceGame.Entities
             }
         }
 
-        /// <summary>
-        /// The sprite is flipped when facing right.
-        /// </summary>
-        private void Face(int direction)
-        {
-            Direction = direction;
-            isFlipped = direction == 1;
-        }
-
         private void Smash(int direction, string animationName)
         {
             Face(direction);

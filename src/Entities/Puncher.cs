@@ -263,15 +263,6 @@ namespace SpaceGame.Entities
             }
         }
 
-        /// <summary>
-        /// The sprite is flipped when facing right.
-        /// </summary>
-        private void Face(int direction)
-        {
-            Direction = direction;
-            isFlipped = direction == 1;
-        }
-
         private void Punch(int direction, string animationName)
         {
             Face(direction);

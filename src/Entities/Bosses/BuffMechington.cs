@@ -275,15 +275,6 @@ namespace SpaceGame.Entities.Bosses
             }
         }
 
-        /// <summary>
-        /// The sprite is flipped when facing right.
-        /// </summary>
-        private void Face(int direction)
-        {
-            Direction = direction;
-            isFlipped = direction == 1;
-        }
-
         protected override void StartDeath()
         {
             base.StartDeath();

@@ -176,6 +176,15 @@ namespace SpaceGame.Entities.Mobs
         }
 
         /// <summary>
+        /// The sprite is flipped when facing right.
+        /// </summary>
+        protected void Face(int direction)
+        {
+            Direction = direction;
+            isFlipped = direction == 1;
+        }
+
+        /// <summary>
         /// True when the target is gone, dead or dying, or farther away than ViewRange.
         /// </summary>
         protected bool HasLostTarget()
