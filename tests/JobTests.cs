@@ -236,6 +236,17 @@ namespace SpaceGame.Tests
         }
 
         [Fact]
+        public void TheCreativeWindowOpensAndIsDrawnWithItsItems()
+        {
+            GameInput.ToggleWindow(_player, TheGame._creativeContainer);
+            Frames(1);
+            TheGame.GetState().Draw(Frame);
+
+            Assert.False(TheGame._creativeContainer.Hidden);
+            Assert.Contains(TheGame._creativeContainer.Contents, item => item is BlockItem);
+        }
+
+        [Fact]
         public void AnItemClickedInTheWorldGoesIntoTheInventory()
         {
             FlareGunShell shells = new FlareGunShell();

@@ -5,10 +5,13 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using SpaceGame.Entities.Items;
 using SpaceGame.IO;
+using SpaceGame.Items;
 using SpaceGame.Prefabs;
 using SpaceGame.Prefabs.StaticPrefabs;
 using SpaceGame.States;
+using SpaceGame.UI;
 using SpaceGame.UI.Menus;
 using SpaceGame.Utils;
 using Xunit;
@@ -74,6 +77,11 @@ namespace SpaceGame.Tests
             FlareGunShell shell = new FlareGunShell();
             NewSaveHandler.ApplyLocalItemIDRecursively(shell);
             TheGame._bank.AddItem(shell);
+            // A block in the bag, which comes back as a block item given its tile.
+            BlockItem stone = (BlockItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.BLOCK_ITEM);
+            stone.SetTileDataByID((int)TileType.TILE_STONE);
+            NewSaveHandler.ApplyLocalItemIDRecursively(stone);
+            TheGame._playerEntity.GetInventory().AddItem(stone);
 
             // Quit to Main Menu, then Load World and yes.
             TheGame.SetState(new StartMenuState());
@@ -86,6 +94,17 @@ namespace SpaceGame.Tests
             Assert.IsType<SP_TechDoor>(loadedDoor);
             Assert.Equal("locked-open", loadedDoor.State);
             Assert.Contains(TheGame._bank.Contents, item => item is FlareGunShell && item.ItemID == shell.ItemID);
+
+            // Held from the blocks slot (key 3), it is drawn in the hand and as the placing beam.
+            GameInput._oldKeyboardState = new KeyboardState();
+            GameInput._currentKeyboardState = new KeyboardState(Keys.D3);
+            NewHUD.Update(new GameTime());
+            for (int i = 0; i < 30; i++)
+            {
+                Frame();
+            }
+            BlockItem held = Assert.IsType<BlockItem>(TheGame._playerEntity.HeldItem);
+            Assert.Equal((int)TileType.TILE_STONE, held.TileData.ID);
         }
 
         /// <summary>

@@ -395,7 +395,9 @@ namespace SpaceGame.Entities.Items
                     item = new WristLaser();
                     break;
                 case InventoryItemType.BLOCK_ITEM:
-                    item = new BlockItem();
+                    // Made whole as dirt: the tile data constructor loads what a block item draws
+                    // with; a save or message then gives it its own tile.
+                    item = new BlockItem(Config.GetTileConfigData((int)TileType.TILE_DIRT));
                     break;
                 case InventoryItemType.WRIST_LASER_GRAB:
                     item = new GrabLaser();
