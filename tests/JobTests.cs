@@ -97,6 +97,7 @@ namespace SpaceGame.Tests
             {
                 TheGame._server.Update(Frame);
                 TheGame._client.Update(Frame);
+                EntityHandler.updateProjectiles(TheGame._map, Frame);
                 TheGame._map.Update(Frame, _player);
                 TheGame._hud.Update(Frame, _player);
                 TheGame._server.UpdateComplete();
@@ -265,6 +266,29 @@ namespace SpaceGame.Tests
             Assert.Contains(shells, _player.GetInventory().Contents);
             Assert.False(shells.IsInWorld);
             Assert.DoesNotContain(shells, _map.GetChunkAtTile(_column + 2, _groundRow - 1).NearbyItems);
+        }
+
+        [Fact]
+        public void APistolFromTheWeaponsSlotFiresItsRoundsAndEachFrameIsDrawn()
+        {
+            Ammo_9mm rounds = new Ammo_9mm();
+            rounds.Amount = 20;
+            _player.GetInventory().AddItem(rounds);
+            _player.GetInventory().AddItem(new Pistol_9mm());
+            PressKey(Keys.D2);
+            Frames(30);
+            Assert.IsType<Pistol_9mm>(_player.HeldItem);
+
+            MouseAt(TileCenter(_column + 10, _groundRow - 2));
+            _player.LeftMouseDown = true;
+            for (int i = 0; i < 120; i++)
+            {
+                Frames(1);
+                TheGame.GetState().Draw(Frame);
+            }
+            _player.LeftMouseDown = false;
+            // Rounds are loaded from the bag, and more than one of them fired.
+            Assert.True(((Pistol_9mm)_player.HeldItem).AmmoInClip < 20 - rounds.Amount - 1);
         }
 
         [Fact]

@@ -26,6 +26,11 @@ namespace SpaceGame.Entities
             : base(x, y, width, height)
         {
             Owner = owner;
+            // Drawn from the frame it is fired in, before its first update.
+            if (owner != null && owner._map != null)
+            {
+                CurChunk = owner._map.GetChunkAtPoint(GetGlobalCenter());
+            }
         }
 
         /// <summary>

@@ -134,12 +134,13 @@ namespace SpaceGame.Entities.HeldItems.Guns
         }
 
         /// <summary>
-        /// A shot needs the fire delay to have passed and a round in the clip. An empty clip starts
-        /// a reload instead, or reports that the ammo is out when none is left to load.
+        /// A shot needs the fire delay to have passed, no reload under way and a round in the clip.
+        /// An empty clip starts a reload instead, or reports that the ammo is out when none is left
+        /// to load.
         /// </summary>
         protected override bool AllowAttack(PlayerEntity playerEntity)
         {
-            if (_curFireTime < _fireDelay)
+            if (_curFireTime < _fireDelay || _holdAnimationPlayer.Transitioning || _holdAnimationPlayer.CurrentAnimation == "reload")
             {
                 return false;
             }
