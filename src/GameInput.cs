@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame.Containers;
+using SpaceGame.Dialogue;
 using SpaceGame.Entities;
 using SpaceGame.Items;
 using SpaceGame.Prefabs;
@@ -18,9 +19,11 @@ namespace SpaceGame
     /// and attacks), show or hide the HUD's windows and set the display switches below; typed
     /// characters come from EventInput while the chat is open. With the menu open the mouse works
     /// the HUD: windows are dragged, items are grabbed from containers and dropped into other
-    /// containers, the equip window or the world, and items in the world are picked up. Otherwise
-    /// the buttons go to the player, and a right-click on a static prefab reaches the prefab. While
-    /// a prefab from the build window is being placed, a left-click puts it where it fits.
+    /// containers, the equip window or the world, items in the world are picked up, and a
+    /// right-click uses an item in a container. Otherwise the buttons go to the player, a
+    /// right-click on a static prefab reaches the prefab, one on an item in reach uses the item,
+    /// and a left-click on a dialogue box moves its conversation on. While a prefab from the build
+    /// window is being placed, a left-click puts it where it fits.
     /// </summary>
     class GameInput
     {
@@ -56,6 +59,7 @@ namespace SpaceGame
         private static IntPoint _grabStartLocal;
 
         private static UIElement _draggedElement;
+        private static bool _leftDownOnDialogue;
         private static Vector2 _dragOffset;
 
         private static Hud _chatHud;
@@ -222,7 +226,14 @@ namespace SpaceGame
         {
             _oldMouseState = _currentMouseState;
             _currentMouseState = Mouse.GetState();
+            HandleMouse(playerEntity, hud);
+        }
 
+        /// <summary>
+        /// What the mouse does, from this frame's state and the last one's.
+        /// </summary>
+        public static void HandleMouse(PlayerEntity playerEntity, Hud hud)
+        {
             int mouseX = _currentMouseState.X;
             int mouseY = _currentMouseState.Y;
             Map map = playerEntity._map;
@@ -258,23 +269,37 @@ namespace SpaceGame
                     // The HUD takes the mouse; the player does not attack through a window.
                     playerEntity.LeftMouseDown = false;
                     playerEntity.RightMouseDown = false;
+                    if (rightPressed && elementAtMouse is Container)
+                    {
+                        InventoryItem item = ((Container)elementAtMouse).getInventoryItemAtPoint(mouseX, mouseY);
+                        if (item != null)
+                        {
+                            item.Use(playerEntity);
+                        }
+                    }
                     HandleMenuMouse(playerEntity, hud, elementAtMouse, mouseX, mouseY, globalMouse, leftPressed, leftDown, leftReleased);
                     return;
                 }
-                // Items are looked up only within reach and inside the world's height, where a
-                // chunk is found.
-                if (leftPressed && IsWithinGrabRange(playerEntity, globalMouse) && globalMouse.Y >= 0 && globalMouse.Y < map.GetWorldBounds().Height)
+                InventoryItem worldItem = leftPressed ? GetWorldItemInReach(playerEntity, globalMouse) : null;
+                if (worldItem != null)
                 {
-                    InventoryItem worldItem = map.getInventoryItemAtPoint(globalMouse);
-                    if (worldItem != null)
-                    {
-                        SpaceGame._client.PickUpItemFromWorld(worldItem);
-                        return;
-                    }
+                    SpaceGame._client.PickUpItemFromWorld(worldItem);
+                    return;
                 }
             }
 
-            playerEntity.LeftMouseDown = leftDown;
+            // A left-click on a dialogue box moves its conversation on; the held item gets none of
+            // that click, even once the box is gone.
+            if (leftPressed)
+            {
+                DialogueBox dialogueBox = DialogueHandler.GetDialogueBoxAtPoint(globalMouse);
+                _leftDownOnDialogue = dialogueBox != null;
+                if (dialogueBox != null)
+                {
+                    dialogueBox.Touched(globalMouse);
+                }
+            }
+            playerEntity.LeftMouseDown = leftDown && !_leftDownOnDialogue;
             playerEntity.RightMouseDown = rightDown;
 
             if (rightPressed)
@@ -283,6 +308,14 @@ namespace SpaceGame
                 if (staticPrefab != null)
                 {
                     staticPrefab.RightClicked(globalMouse.X, globalMouse.Y);
+                }
+                else
+                {
+                    InventoryItem worldItem = GetWorldItemInReach(playerEntity, globalMouse);
+                    if (worldItem != null)
+                    {
+                        worldItem.Use(playerEntity);
+                    }
                 }
             }
         }
@@ -475,6 +508,20 @@ namespace SpaceGame
                 container = physicalItem.getContainer();
             }
             return false;
+        }
+
+        /// <summary>
+        /// The item in the world at the point, looked up only within reach and inside the world's
+        /// height, where a chunk is found; null where there is none.
+        /// </summary>
+        private static InventoryItem GetWorldItemInReach(PlayerEntity playerEntity, Vector2 globalPoint)
+        {
+            Map map = playerEntity._map;
+            if (!IsWithinGrabRange(playerEntity, globalPoint) || globalPoint.Y < 0 || globalPoint.Y >= map.GetWorldBounds().Height)
+            {
+                return null;
+            }
+            return map.getInventoryItemAtPoint(globalPoint);
         }
 
         private static bool IsWithinGrabRange(PlayerEntity playerEntity, Vector2 globalPoint)

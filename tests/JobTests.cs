@@ -7,10 +7,13 @@ using System.Net.Sockets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using SpaceGame.Containers;
+using SpaceGame.Dialogue;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Consumables.Potions;
+using SpaceGame.Entities.Items.Furniture;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.Entities.Items.Weapons.Melee;
 using SpaceGame.Entities.HeldItems.Guns;
@@ -102,6 +105,7 @@ namespace SpaceGame.Tests
                 TheGame._hud.Update(Frame, _player);
                 TheGame._server.UpdateComplete();
                 TheGame._client.UpdateComplete();
+                DialogueHandler.Update(Frame);
                 NewHUD.Update(Frame);
                 GameInput._oldMouseState = GameInput._currentMouseState;
             }
@@ -137,6 +141,21 @@ namespace SpaceGame.Tests
             Frames(1);
             GameInput._currentMouseState = new MouseState((int)screenX, (int)screenY, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
             Frames(1);
+        }
+
+        /// <summary>
+        /// A click at a point of the screen as GameInput's mouse handling takes it: frames with
+        /// the button down, as long as a quick click holds it, then one with it up.
+        /// </summary>
+        void MouseClick(Vector2 screen, bool right)
+        {
+            foreach (ButtonState button in new[] { ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Released })
+            {
+                GameInput._oldMouseState = GameInput._currentMouseState;
+                GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, right ? ButtonState.Released : button, ButtonState.Released, right ? button : ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                GameInput.HandleMouse(_player, TheGame._hud);
+                Frames(1);
+            }
         }
 
         static Vector2 TileCenter(int x, int y)
@@ -245,6 +264,73 @@ namespace SpaceGame.Tests
 
             Assert.False(TheGame._creativeContainer.Hidden);
             Assert.Contains(TheGame._creativeContainer.Contents, item => item is BlockItem);
+        }
+
+        [Fact]
+        public void ARationRightClickedInTheBagIsEaten()
+        {
+            FoodRation rations = new FoodRation();
+            rations.Amount = 2;
+            Container bag = _player.GetInventory();
+            bag.AddItem(rations);
+            GameInput.toggleMenu(_player);
+            Frames(1);
+
+            MouseClick(new Vector2(bag.X + rations.LocalX + rations.Width / 2, bag.Y + rations.LocalY + rations.Height / 2), true);
+
+            Assert.Equal(1, rations.Amount);
+            Assert.Contains(rations, bag.Contents);
+        }
+
+        [Fact]
+        public void AChairRightClickedInTheWorldIsWalkedToAndSatOn()
+        {
+            WoodChair chair = new WoodChair();
+            Vector2 place = TileCenter(_column + 3, _groundRow - 1);
+            _map.AddNewItem(place.X, place.Y, chair);
+            Frames(30);
+
+            MouseClick(chair.CurGlobalCenter - _map._screenGameFieldPosition, true);
+            for (int i = 0; i < 300 && !_player.IsSitting; i++)
+            {
+                Frames(1);
+            }
+
+            Assert.True(_player.IsSitting);
+            Assert.Same(_player, chair.EntitySittingOnMe);
+        }
+
+        [Fact]
+        public void ClicksOnTheAIsDialogueBoxTakeItNodeByNodeToItsEnd()
+        {
+            // The tools slot, and the mouse wheel on to the AI activator.
+            PressKey(Keys.D1);
+            for (int i = 0; i < 4 && !(_player.HeldItem is AIActivator); i++)
+            {
+                GameInput._currentMouseState = new MouseState(0, 0, GameInput._oldMouseState.ScrollWheelValue - 120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                Frames(30);
+            }
+            Assert.IsType<AIActivator>(_player.HeldItem);
+
+            // Used in the world, it opens the AI's dialogue over the player; the box is laid out
+            // as it is drawn.
+            MouseClick(TileCenter(_column + 6, _groundRow - 4) - _map._screenGameFieldPosition, false);
+            TheGame.GetState().Draw(Frame);
+            Vector2 onTheBox = new Vector2(_player.X, _player.Y - 40);
+            DialogueBox box = DialogueHandler.GetDialogueBoxAtPoint(onTheBox);
+            Assert.NotNull(box);
+
+            MouseClick(onTheBox - _map._screenGameFieldPosition, false);
+            TheGame.GetState().Draw(Frame);
+            Assert.Same(box, DialogueHandler.GetDialogueBoxAtPoint(onTheBox));
+
+            // The last node's click ends it, and the held activator does not open it again.
+            MouseClick(onTheBox - _map._screenGameFieldPosition, false);
+            Frames(30);
+            TheGame.GetState().Draw(Frame);
+            Assert.True(box.IsDead);
+            Assert.Null(DialogueHandler.GetDialogueBoxAtPoint(onTheBox));
+            Assert.False(_player.AIEntity.IsActive);
         }
 
         [Fact]
