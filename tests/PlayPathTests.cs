@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
 using SpaceGame.IO;
 using SpaceGame.Items;
@@ -66,6 +67,7 @@ namespace SpaceGame.Tests
         public void QuittingSavesTheWorldAndLoadingItAgainBringsBackItsChanges()
         {
             string worldName = PlayANewWorld();
+            FramesUntilTheIntroEnds();
             Map map = TheGame._map;
             int x = (int)(TheGame._playerEntity.X / Map.TILE_WIDTH) + 12;
             int y = map.GetHighestBlock(x);
@@ -105,6 +107,27 @@ namespace SpaceGame.Tests
             }
             BlockItem held = Assert.IsType<BlockItem>(TheGame._playerEntity.HeldItem);
             Assert.Equal((int)TileType.TILE_STONE, held.TileData.ID);
+        }
+
+        [Fact]
+        public void ANewEarthWorldOpensWithTheIntroAndPlayGoesOnOnTheGround()
+        {
+            PlayANewWorld();
+            PlayerEntity player = TheGame._playerEntity;
+            Map map = TheGame._map;
+            // The player comes down seated in the pod, at dawn, with the clock stopped.
+            Assert.NotNull(player.CurVehicle);
+            Assert.False(map.UpdatingTime);
+
+            FramesUntilTheIntroEnds();
+
+            Assert.Null(player.CurVehicle);
+            Assert.True(player.isOnGround());
+            Assert.True(Graphics.DrawLighting);
+            Assert.True(map.SpawningEnabled);
+            int time = map._timeMS;
+            Frame();
+            Assert.NotEqual(time, map._timeMS);
         }
 
         /// <summary>
@@ -172,6 +195,27 @@ namespace SpaceGame.Tests
             _game.RunOneFrame();
             typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
                 .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        /// <summary>
+        /// The game's own update in frames of 50 ms of game time, drawn now and then, until the
+        /// intro's pod has landed and the day has come; then a second of frames.
+        /// </summary>
+        private void FramesUntilTheIntroEnds()
+        {
+            GameState state = Assert.IsType<GameState>(TheGame.GetState());
+            for (int i = 0; i < 4000 && (TheGame._playerEntity.CurVehicle != null || !TheGame._map.UpdatingTime); i++)
+            {
+                state.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(50)));
+                if (i % 50 == 0)
+                {
+                    Frame();
+                }
+            }
+            for (int i = 0; i < 60; i++)
+            {
+                Frame();
+            }
         }
 
         private void FramesUntilPlay()

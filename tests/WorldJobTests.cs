@@ -44,7 +44,9 @@ namespace SpaceGame.Tests
 
         /// <summary>
         /// The loading screen's work done here: the world is made on this thread, as its worker
-        /// thread would, and the loading screen then hands over to the game.
+        /// thread would, and the loading screen then hands over to the game. The player stands
+        /// in the middle of the world, where a first arrival puts it, and plays at once (a first
+        /// arrival would begin with the intro).
         /// </summary>
         private GameState Play()
         {
@@ -52,8 +54,12 @@ namespace SpaceGame.Tests
             PlayerEntity player = new PlayerEntity(0, 0, 37, 112);
             player.MachineName = "Tester";
             start.CreateCharacter(player, new List<ArmorItem>());
-            TheGame._map = TheGame.CreateNewMap("World" + (++_worlds), MapSize.SMALL, MapGenType.NEW_EARTH, "sandbox");
-            TheGame.SetState(new MapLoadingState(true));
+            Map map = TheGame.CreateNewMap("World" + (++_worlds), MapSize.SMALL, MapGenType.NEW_EARTH, "sandbox");
+            TheGame._map = map;
+            int middleColumn = map.GetNumCols() / 2;
+            player.X = middleColumn * Map.TILE_WIDTH + 16 - player.Width / 2;
+            player.Y = map.GetHighestBlock(middleColumn) * Map.TILE_HEIGHT - player.Height;
+            TheGame.SetState(new MapLoadingState(false));
             _game.RunOneFrame();
             _game.RunOneFrame();
             return Assert.IsType<GameState>(TheGame.GetState());

@@ -658,7 +658,7 @@ namespace SpaceGame.IO
                             }
                             foreach (InventoryItem item in SpaceGame._bank.Contents)
                             {
-                                WriteBankItem(cn, SpaceGame._playerEntity.CurChunk, item, -1);
+                                WriteBankItem(cn, map.GetChunk(0, 0), item, -1);
                             }
                         }
                     }
@@ -741,7 +741,8 @@ namespace SpaceGame.IO
 
         /// <summary>
         /// The items write their bank rows as they write their rows in a chunk, so they are given
-        /// the player's chunk, whose ids the bank does not read back.
+        /// the world's first chunk (the player may be above the world, in none), whose ids the
+        /// bank does not read back.
         /// </summary>
         private static void WriteBankItem(SQLiteConnection cn, Chunk chunk, InventoryItem item, int containerId)
         {

@@ -306,6 +306,9 @@ namespace SpaceGame.States
             SpaceGame._playerEntity = null;
             SpaceGame._hud = null;
             GameInput.CleanUp();
+            // An intro left part way gives back the lighting and the camera that it took.
+            Graphics.DrawLighting = true;
+            CameraHandler._cameraOffset = Vector2.Zero;
             // A full collection runs only after all static references to the session have been
             // cleared.
             GC.Collect();
@@ -360,6 +363,12 @@ namespace SpaceGame.States
             SpaceGame._map.AddPlayer(SpaceGame._playerEntity);
 
             SpaceGame._map.RefreshStaticLighting(SpaceGame._playerEntity, SpaceGame.SCREEN_WIDTH, SpaceGame.SCREEN_HEIGHT);
+            // A character's first arrival in a New Earth world that this game hosts plays the
+            // intro.
+            if (_centerPlayer && _joinAddress == null && SpaceGame._map.MapGenType == MapGenType.NEW_EARTH)
+            {
+                this._curCutscene = new Cutscenes.CS_Intro(SpaceGame._playerEntity, SpaceGame._map);
+            }
             if (this._curCutscene != null)
             {
                 this._curCutscene.Start();

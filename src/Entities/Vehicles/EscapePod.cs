@@ -14,15 +14,17 @@ namespace SpaceGame.Entities.Vehicles
     class EscapePod : Vehicle
     {
         /// <summary>
-        /// Pixels per second: the fall speed before the thrusters fire, the speed they brake it
-        /// to, and how much speed they take off each second.
+        /// The seconds of the intro's pod entry, 2 s after it fires the thrusters: until then the
+        /// pod falls at the speed that would take it to the ground in that time. Then, in pixels
+        /// per second, the speed that the thrusters brake it to and how much they take off each
+        /// second.
         /// </summary>
-        private static float ENTRY_SPEED = 400f;
+        private static float ENTRY_SECONDS = 16f;
         private static float LANDING_SPEED = 80f;
         private static float THRUSTER_BRAKING = 300f;
 
         private CS_Intro _cutscene;
-        private float _fallSpeed = ENTRY_SPEED;
+        private float _fallSpeed;
         private bool _highThrusters;
 
         /// <summary>
@@ -34,6 +36,8 @@ namespace SpaceGame.Entities.Vehicles
             : base(map, position, 256, 256)
         {
             _cutscene = cutscene;
+            int groundRow = map.GetHighestBlock((int)((position.X + Width / 2) / Map.TILE_WIDTH));
+            _fallSpeed = (groundRow * Map.TILE_HEIGHT - position.Y - Height) / ENTRY_SECONDS;
 
             AddAnimation("fall", ContentHandler.GetAnimation("Animations/Vehicles/escape_pod"));
             StartAnimation("fall");
@@ -84,10 +88,8 @@ namespace SpaceGame.Entities.Vehicles
         {
             if (_highThrusters)
             {
-                spriteBatch.Begin();
                 _thrusterAnimationPlayer.Draw(spriteBatch, new Vector2(X - screenGameFieldPosition.X + _animationOffsetX,
                                                                        Y - screenGameFieldPosition.Y + _animationOffsetY));
-                spriteBatch.End();
             }
         }
     }
