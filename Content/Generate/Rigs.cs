@@ -24,6 +24,11 @@ namespace ContentGenerate
     //                    An animation has keyframes at frame 0, at each trigger's frame and at its
     //                    last frame (10 unless given; a trigger without a frame is on the last);
     //                    "all" gives it a texture line for every region of the dictionary.
+    //                    "<bone>@<frame>=<x>,<y>,<rotation>" poses a bone, relative to its parent,
+    //                    at a frame (a keyframe there); at a keyframe between two of its poses it is
+    //                    on the straight line between them, before the first and after the last it
+    //                    keeps them. "pose <name> <word>..." names such words (with {a,b}), which
+    //                    "+<name>" in an animation line takes in.
     // effects.txt        "effect <name>..." starts the text of the effects ParticleEffects/<name>;
     //                    the lines up to the next "effect" are that text.
     // A line that starts with a space goes on from the line before it; {a,b} in a word stands for
@@ -122,6 +127,7 @@ namespace ContentGenerate
         private static void WriteAnimations(string source, string outputDir, Dictionary<string, List<string>> dictionaries)
         {
             Dictionary<string, Skeleton> skeletons = new Dictionary<string, Skeleton>();
+            Dictionary<string, string[]> poses = new Dictionary<string, string[]>();
             Skeleton skeleton = null;
             string folder = null;
             foreach (string[] words in Lines(source))
@@ -157,10 +163,15 @@ namespace ContentGenerate
                 {
                     folder = string.Join(" ", words.Skip(1));
                 }
+                else if (words[0] == "pose")
+                {
+                    poses.Add(words[1], words.Skip(2).SelectMany(Expand).ToArray());
+                }
                 else
                 {
                     string asset = folder + "/" + words[0];
-                    WriteXnb(outputDir, asset, AnimationReader, Animation(asset, skeleton, dictionaries[skeleton.Dictionary], words));
+                    string[] takenIn = words.SelectMany(w => w.StartsWith("+") ? poses[w.Substring(1)] : new[] { w }).ToArray();
+                    WriteXnb(outputDir, asset, AnimationReader, Animation(asset, skeleton, dictionaries[skeleton.Dictionary], takenIn));
                 }
             }
         }
@@ -175,10 +186,23 @@ namespace ContentGenerate
             bool all = false;
             int lastFrame = DefaultLastFrame;
             List<KeyValuePair<string, int>> triggers = new List<KeyValuePair<string, int>>();
+            // Each posed bone's "x y rotation" by frame.
+            Dictionary<string, SortedDictionary<int, float[]>> poses = new Dictionary<string, SortedDictionary<int, float[]>>();
             for (int i = 1; i < words.Length; i++)
             {
                 int number;
-                if (words[i] == "loop")
+                if (words[i].Contains('='))
+                {
+                    string[] bonePose = words[i].Split('=');
+                    string[] boneFrame = bonePose[0].Split('@');
+                    if (!skeleton.Bones.Any(b => b.Name == boneFrame[0]))
+                        throw new FormatException(asset + ": no bone " + boneFrame[0] + " to pose");
+                    if (!poses.ContainsKey(boneFrame[0]))
+                        poses.Add(boneFrame[0], new SortedDictionary<int, float[]>());
+                    poses[boneFrame[0]].Add(int.Parse(boneFrame[1], CultureInfo.InvariantCulture),
+                        bonePose[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray());
+                }
+                else if (words[i] == "loop")
                     loop = true;
                 else if (words[i] == "all")
                     all = true;
@@ -215,6 +239,13 @@ namespace ContentGenerate
                     throw new FormatException(asset + ": trigger " + trigger.Key + " at frame " + frame);
                 keyframes[frame] = trigger.Key;
             }
+            foreach (int frame in poses.Values.SelectMany(p => p.Keys))
+            {
+                if (frame > lastFrame)
+                    throw new FormatException(asset + ": pose at frame " + frame);
+                if (!keyframes.ContainsKey(frame))
+                    keyframes[frame] = null;
+            }
 
             StringBuilder text = new StringBuilder();
             text.Append("loop ").Append(loop ? "true" : "false").Append('\n');
@@ -229,7 +260,7 @@ namespace ContentGenerate
                     text.Append(" trigger ").Append(keyframe.Value);
                 text.Append('\n');
                 // The first and last keyframes hold the rest pose (so a loop joins up); those
-                // between turn each child bone a little.
+                // between turn each child bone a little. A posed bone takes its pose.
                 string rotation = keyframe.Key == 0 || keyframe.Key == lastFrame ? "0" : "0.25";
                 for (int i = 0; i < skeleton.Bones.Count; i++)
                 {
@@ -238,10 +269,26 @@ namespace ContentGenerate
                     if (bone.Parent != null && (parent < 0 || parent >= i))
                         throw new FormatException(asset + ": bone " + bone.Name + " has no parent " + bone.Parent + " before it");
                     text.Append("bone ").Append(bone.Name).Append(' ').Append(parent).Append(' ').Append(boneTextures[i])
-                        .Append(parent < 0 ? " 0 0 0" : " 0 8 " + rotation).Append(" 1 1\n");
+                        .Append(poses.ContainsKey(bone.Name) ? Pose(poses[bone.Name], keyframe.Key) : parent < 0 ? " 0 0 0" : " 0 8 " + rotation).Append(" 1 1\n");
                 }
             }
             return text.ToString();
+        }
+
+        /// <summary>
+        /// " x y rotation" of a posed bone at a frame: on the straight line between its poses before
+        /// and after the frame, or its nearest pose.
+        /// </summary>
+        private static string Pose(SortedDictionary<int, float[]> poses, int frame)
+        {
+            KeyValuePair<int, float[]> before = poses.LastOrDefault(p => p.Key <= frame);
+            KeyValuePair<int, float[]> after = poses.FirstOrDefault(p => p.Key >= frame);
+            if (before.Value == null)
+                before = after;
+            if (after.Value == null)
+                after = before;
+            float amount = after.Key == before.Key ? 0 : (float)(frame - before.Key) / (after.Key - before.Key);
+            return string.Concat(before.Value.Select((v, i) => " " + (v + (after.Value[i] - v) * amount).ToString(CultureInfo.InvariantCulture)));
         }
 
         private static void WriteEffects(string source, string outputDir)
