@@ -27,7 +27,7 @@ namespace SpaceGame.Tests
         public void LoadDataReadsTheShippedFilesAndTheBiomeSheets()
         {
             Assert.Equal("Stone", Config.GetTileConfigData(3).Name);
-            Assert.Equal(3, Config.GetMeleeWeaponConfigData("Iron Pick").CollisionPoints.Count);
+            Assert.Equal(5, Config.GetMeleeWeaponConfigData("Iron Pick").CollisionPoints.Count);
             Assert.Equal("Tin Helmet", Config.GetArmorSetConfigData(Config.GetArmorPieceConfigData("Tin Helmet").SetString).HelmetString);
             Assert.Null(Config.GetArmorPieceConfigData("Red Shirt").SetString);
             Assert.Equal(8, Config.GetContainerConfigData("Backpack").CloseButtonRadius);

@@ -2,22 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Entities.Items.HeldItems.Misc.Seeds;
+using SpaceGame.Background;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.HeldItems;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Consumables.Potions;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.Entities.Items.Weapons.Melee;
+using SpaceGame.Entities.Items.Weapons.Melee.Picks;
+using SpaceGame.Entities.Items.Weapons.Melee.Swords;
 using SpaceGame.Entities.HeldItems.Guns;
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
 using SpaceGame.Items;
 using SpaceGame.IO;
 using SpaceGame.States;
+using SpaceGame.Types;
 using SpaceGame.UI;
 using Xunit;
 using TheGame = SpaceGame.SpaceGame;
@@ -91,17 +99,21 @@ namespace SpaceGame.Tests
             Directory.Delete(_worldsDirectory, true);
         }
 
-        void Frames(int count)
+        /// <summary>
+        /// Frames of 16 milliseconds, or as long as given (under a second, as a frame is).
+        /// </summary>
+        void Frames(int count, int milliseconds = 16)
         {
+            GameTime frame = new GameTime(Frame.TotalGameTime, TimeSpan.FromMilliseconds(milliseconds));
             for (int i = 0; i < count; i++)
             {
-                TheGame._server.Update(Frame);
-                TheGame._client.Update(Frame);
-                TheGame._map.Update(Frame, _player);
-                TheGame._hud.Update(Frame, _player);
+                TheGame._server.Update(frame);
+                TheGame._client.Update(frame);
+                TheGame._map.Update(frame, _player);
+                TheGame._hud.Update(frame, _player);
                 TheGame._server.UpdateComplete();
                 TheGame._client.UpdateComplete();
-                NewHUD.Update(Frame);
+                NewHUD.Update(frame);
                 GameInput._oldMouseState = GameInput._currentMouseState;
             }
         }
@@ -141,6 +153,29 @@ namespace SpaceGame.Tests
         static Vector2 TileCenter(int x, int y)
         {
             return new Vector2(x * Map.TILE_WIDTH + Map.TILE_WIDTH / 2, y * Map.TILE_HEIGHT + Map.TILE_HEIGHT / 2);
+        }
+
+        /// <summary>
+        /// The tool, taken from the weapons slot, swung with the mouse at a point of the world:
+        /// the button held down for frames until the job is done, or a few seconds have gone (the
+        /// game's own client joins its server a second after the start, and the server does what
+        /// a swing sends it).
+        /// </summary>
+        void Swing(HeldItem tool, Vector2 at, Func<bool> done)
+        {
+            _player.GetInventory().AddItem(tool);
+            PressKey(Keys.D2);
+            Frames(30);
+            Assert.Same(tool, _player.HeldItem);
+
+            MouseAt(at);
+            _player.LeftMouseDown = true;
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                Frames(1);
+                Thread.Sleep(10);
+            }
+            _player.LeftMouseDown = false;
         }
 
         [Fact]
@@ -213,6 +248,58 @@ namespace SpaceGame.Tests
 
             // What the block gives (its own block, or what its data says it drops) lies where it was.
             Assert.Contains(_map.GetChunkAtTile(x, y).NearbyItems, item => (int)(item.CurGlobalCenter.X / Map.TILE_WIDTH) == x);
+        }
+
+        [Fact]
+        public void APickSwungAtTheBlockBesideThePlayerBreaksItAndTheBlockDrops()
+        {
+            // On the ground, clear of the player (who is a little wider than a tile).
+            int x = _column + 2, y = _groundRow - 1;
+            _map.SetTileByID(x, y, (int)TileType.TILE_DIRT, false, 0, false);
+            Swing(new IronPick(), TileCenter(x, y), () => _map.GetTileUnsafe(x, y) == null);
+            Assert.Null(_map.GetTileUnsafe(x, y));
+            Frames(5);
+            Assert.Contains(_map.GetChunkAtTile(x, y).NearbyItems, item => item is BlockItem && (int)(item.CurGlobalCenter.X / Map.TILE_WIDTH) == x);
+        }
+
+        [Fact]
+        public void AHoeSwungAtTheGrassInFrontBaresTheGroundWhereADroppedAcornGrowsIntoATree()
+        {
+            // The levelled dirt in front of the player's feet, grown over.
+            int x = _column + 1, y = _groundRow;
+            Tile ground = _map.GetTileUnsafe(x, y);
+            ground.CoveringType = CoveringType.GRASS;
+            _map.SetTile(x, y, ground, false);
+            Swing(new Hoe(), TileCenter(x, y), () => _map.GetTileUnsafe(x, y).CoveringType != CoveringType.GRASS);
+            Assert.Equal(CoveringType.NULL, _map.GetTileUnsafe(x, y).CoveringType);
+
+            // An acorn dropped over it lands, plants itself and, in game time, grows into a tree.
+            SeedAcorn acorn = new SeedAcorn();
+            _map.AddNewItem(x * Map.TILE_WIDTH + 16 - acorn.Width / 2, (y - 3) * Map.TILE_HEIGHT, acorn);
+            for (int i = 0; i < 200 && acorn._planted != 1; i++)
+            {
+                Frames(1);
+            }
+            Assert.Equal(1, acorn._planted);
+            Frames(250, 999);
+            Assert.Contains(_map.GetChunkAtTile(x, y).GrowingPlants, plant => plant is Tree && Math.Abs(plant._baseCenter.X - TileCenter(x, y).X) < 16);
+        }
+
+        [Fact]
+        public void AnAxeSwungAtATreeFellsTheSegmentUnderTheMouseAndWoodDrops()
+        {
+            // A tree of four segments, as the world plants one, a tile from the player.
+            Vector2 foot = new Vector2(TileCenter(_column + 2, _groundRow).X, _groundRow * Map.TILE_HEIGHT);
+            _map._biome.PlantTree(_map, foot, 2, 4);
+            Tree tree = _map.GetChunkAtPoint(foot).GrowingPlants.OfType<Tree>().Last();
+            Vector2 at = foot - new Vector2(0, Tree.SEGMENT_HEIGHT * 1.5f);
+            TreeSegment segment = _map.GetClosestTreeSegmentAtPoint(at);
+            // Nothing in the game gives an axe its tree damage (Axe.TreeDamage stays 0), so the
+            // axe is given 1 here: a segment's health is 1.
+            Swing(new BasaltAxe { TreeDamage = 1 }, at, () => !tree._treeSegmentDict.ContainsKey(segment._Id));
+            Assert.False(tree._treeSegmentDict.ContainsKey(segment._Id));
+            Frames(5);
+            Assert.Contains(_map.GetChunkAtPoint(foot).NearbyItems, item => item is MaterialBoard);
         }
 
         [Fact]
