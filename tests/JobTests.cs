@@ -273,7 +273,8 @@ namespace SpaceGame.Tests
             Swing(new Hoe(), TileCenter(x, y), () => _map.GetTileUnsafe(x, y).CoveringType != CoveringType.GRASS);
             Assert.Equal(CoveringType.NULL, _map.GetTileUnsafe(x, y).CoveringType);
 
-            // An acorn dropped over it lands, plants itself and, in game time, grows into a tree.
+            // An acorn dropped over it lands, plants itself and, in game time, grows into a tree;
+            // the acorn is gone then.
             SeedAcorn acorn = new SeedAcorn();
             _map.AddNewItem(x * Map.TILE_WIDTH + 16 - acorn.Width / 2, (y - 3) * Map.TILE_HEIGHT, acorn);
             for (int i = 0; i < 200 && acorn._planted != 1; i++)
@@ -283,6 +284,7 @@ namespace SpaceGame.Tests
             Assert.Equal(1, acorn._planted);
             Frames(250, 999);
             Assert.Contains(_map.GetChunkAtTile(x, y).GrowingPlants, plant => plant is Tree && Math.Abs(plant._baseCenter.X - TileCenter(x, y).X) < 16);
+            Assert.True(acorn.IsDead);
         }
 
         [Fact]

@@ -215,6 +215,7 @@ namespace SpaceGame.Entities.Items.Consumables
                     // the tree persists.
                     _map._biome.PlantTree(_map, CurGlobalCenter, 2,
                        MathUtils.random.Next(3, 5));
+                    IsDead = true;
 
                     NewSaveHandler.AddChunkToUpdate(CurChunk);
                 }
