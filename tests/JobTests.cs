@@ -11,11 +11,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities.Items.HeldItems.Misc.Seeds;
 using SpaceGame.Background;
+using SpaceGame.Containers;
+using SpaceGame.Dialogue;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.HeldItems;
 using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Consumables.Potions;
+using SpaceGame.Entities.Items.Furniture;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.Entities.Items.Weapons.Melee;
 using SpaceGame.Entities.Items.Weapons.Melee.Picks;
@@ -109,10 +112,12 @@ namespace SpaceGame.Tests
             {
                 TheGame._server.Update(frame);
                 TheGame._client.Update(frame);
+                EntityHandler.updateProjectiles(TheGame._map, frame);
                 TheGame._map.Update(frame, _player);
                 TheGame._hud.Update(frame, _player);
                 TheGame._server.UpdateComplete();
                 TheGame._client.UpdateComplete();
+                DialogueHandler.Update(frame);
                 NewHUD.Update(frame);
                 GameInput._oldMouseState = GameInput._currentMouseState;
             }
@@ -148,6 +153,21 @@ namespace SpaceGame.Tests
             Frames(1);
             GameInput._currentMouseState = new MouseState((int)screenX, (int)screenY, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
             Frames(1);
+        }
+
+        /// <summary>
+        /// A click at a point of the screen as GameInput's mouse handling takes it: frames with
+        /// the button down, as long as a quick click holds it, then one with it up.
+        /// </summary>
+        void MouseClick(Vector2 screen, bool right)
+        {
+            foreach (ButtonState button in new[] { ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Pressed, ButtonState.Released })
+            {
+                GameInput._oldMouseState = GameInput._currentMouseState;
+                GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, right ? ButtonState.Released : button, ButtonState.Released, right ? button : ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                GameInput.HandleMouse(_player, TheGame._hud);
+                Frames(1);
+            }
         }
 
         static Vector2 TileCenter(int x, int y)
@@ -325,6 +345,84 @@ namespace SpaceGame.Tests
         }
 
         [Fact]
+        public void TheCreativeWindowOpensAndIsDrawnWithItsItems()
+        {
+            GameInput.ToggleWindow(_player, TheGame._creativeContainer);
+            Frames(1);
+            TheGame.GetState().Draw(Frame);
+
+            Assert.False(TheGame._creativeContainer.Hidden);
+            Assert.Contains(TheGame._creativeContainer.Contents, item => item is BlockItem);
+        }
+
+        [Fact]
+        public void ARationRightClickedInTheBagIsEaten()
+        {
+            FoodRation rations = new FoodRation();
+            rations.Amount = 2;
+            Container bag = _player.GetInventory();
+            bag.AddItem(rations);
+            GameInput.toggleMenu(_player);
+            Frames(1);
+
+            MouseClick(new Vector2(bag.X + rations.LocalX + rations.Width / 2, bag.Y + rations.LocalY + rations.Height / 2), true);
+
+            Assert.Equal(1, rations.Amount);
+            Assert.Contains(rations, bag.Contents);
+        }
+
+        [Fact]
+        public void AChairRightClickedInTheWorldIsWalkedToAndSatOn()
+        {
+            WoodChair chair = new WoodChair();
+            Vector2 place = TileCenter(_column + 3, _groundRow - 1);
+            _map.AddNewItem(place.X, place.Y, chair);
+            Frames(30);
+
+            MouseClick(chair.CurGlobalCenter - _map._screenGameFieldPosition, true);
+            for (int i = 0; i < 300 && !_player.IsSitting; i++)
+            {
+                Frames(1);
+            }
+
+            Assert.True(_player.IsSitting);
+            Assert.Same(_player, chair.EntitySittingOnMe);
+        }
+
+        [Fact]
+        public void ClicksOnTheAIsDialogueBoxTakeItNodeByNodeToItsEnd()
+        {
+            // The tools slot, and the mouse wheel on to the AI activator.
+            PressKey(Keys.D1);
+            for (int i = 0; i < 4 && !(_player.HeldItem is AIActivator); i++)
+            {
+                GameInput._currentMouseState = new MouseState(0, 0, GameInput._oldMouseState.ScrollWheelValue - 120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                Frames(30);
+            }
+            Assert.IsType<AIActivator>(_player.HeldItem);
+
+            // Used in the world, it opens the AI's dialogue over the player; the box is laid out
+            // as it is drawn.
+            MouseClick(TileCenter(_column + 6, _groundRow - 4) - _map._screenGameFieldPosition, false);
+            TheGame.GetState().Draw(Frame);
+            Vector2 onTheBox = new Vector2(_player.X, _player.Y - 40);
+            DialogueBox box = DialogueHandler.GetDialogueBoxAtPoint(onTheBox);
+            Assert.NotNull(box);
+
+            MouseClick(onTheBox - _map._screenGameFieldPosition, false);
+            TheGame.GetState().Draw(Frame);
+            Assert.Same(box, DialogueHandler.GetDialogueBoxAtPoint(onTheBox));
+
+            // The last node's click ends it, and the held activator does not open it again.
+            MouseClick(onTheBox - _map._screenGameFieldPosition, false);
+            Frames(30);
+            TheGame.GetState().Draw(Frame);
+            Assert.True(box.IsDead);
+            Assert.Null(DialogueHandler.GetDialogueBoxAtPoint(onTheBox));
+            Assert.False(_player.AIEntity.IsActive);
+        }
+
+        [Fact]
         public void AnItemClickedInTheWorldGoesIntoTheInventory()
         {
             FlareGunShell shells = new FlareGunShell();
@@ -343,6 +441,29 @@ namespace SpaceGame.Tests
             Assert.Contains(shells, _player.GetInventory().Contents);
             Assert.False(shells.IsInWorld);
             Assert.DoesNotContain(shells, _map.GetChunkAtTile(_column + 2, _groundRow - 1).NearbyItems);
+        }
+
+        [Fact]
+        public void APistolFromTheWeaponsSlotFiresItsRoundsAndEachFrameIsDrawn()
+        {
+            Ammo_9mm rounds = new Ammo_9mm();
+            rounds.Amount = 20;
+            _player.GetInventory().AddItem(rounds);
+            _player.GetInventory().AddItem(new Pistol_9mm());
+            PressKey(Keys.D2);
+            Frames(30);
+            Assert.IsType<Pistol_9mm>(_player.HeldItem);
+
+            MouseAt(TileCenter(_column + 10, _groundRow - 2));
+            _player.LeftMouseDown = true;
+            for (int i = 0; i < 120; i++)
+            {
+                Frames(1);
+                TheGame.GetState().Draw(Frame);
+            }
+            _player.LeftMouseDown = false;
+            // Rounds are loaded from the bag, and more than one of them fired.
+            Assert.True(((Pistol_9mm)_player.HeldItem).AmmoInClip < 20 - rounds.Amount - 1);
         }
 
         [Fact]
