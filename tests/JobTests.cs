@@ -279,7 +279,8 @@ namespace SpaceGame.Tests
             Swing(new IronPick(), TileCenter(x, y), () => _map.GetTileUnsafe(x, y) == null);
             Assert.Null(_map.GetTileUnsafe(x, y));
             Frames(5);
-            Assert.Contains(_map.GetChunkAtTile(x, y).NearbyItems, item => item is BlockItem && (int)(item.CurGlobalCenter.X / Map.TILE_WIDTH) == x);
+            // Its block, or now and then what its data says it drops.
+            Assert.Contains(_map.GetChunkAtTile(x, y).NearbyItems, item => (int)(item.CurGlobalCenter.X / Map.TILE_WIDTH) == x);
         }
 
         [Fact]
