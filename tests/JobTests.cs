@@ -317,9 +317,7 @@ namespace SpaceGame.Tests
             Tree tree = _map.GetChunkAtPoint(foot).GrowingPlants.OfType<Tree>().Last();
             Vector2 at = foot - new Vector2(0, Tree.SEGMENT_HEIGHT * 1.5f);
             TreeSegment segment = _map.GetClosestTreeSegmentAtPoint(at);
-            // Nothing in the game gives an axe its tree damage (Axe.TreeDamage stays 0), so the
-            // axe is given 1 here: a segment's health is 1.
-            Swing(new BasaltAxe { TreeDamage = 1 }, at, () => !tree._treeSegmentDict.ContainsKey(segment._Id));
+            Swing(new BasaltAxe(), at, () => !tree._treeSegmentDict.ContainsKey(segment._Id));
             Assert.False(tree._treeSegmentDict.ContainsKey(segment._Id));
             Frames(5);
             Assert.Contains(_map.GetChunkAtPoint(foot).NearbyItems, item => item is MaterialBoard);

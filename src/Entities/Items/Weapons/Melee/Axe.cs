@@ -26,7 +26,10 @@ namespace SpaceGame.Entities.Items.Weapons.Melee
         protected TextureDictionary _axeDict;
         protected static String _axeBoneName = "axe";
 
-        private int _treeDamage;
+        /// <summary>
+        /// A tree segment's health is 1, so each hit takes one.
+        /// </summary>
+        private int _treeDamage = 1;
 
         public Axe(String itemName, String itemTextureName, String heldTextureName, String collisionBoneName)
             : base(itemName, itemTextureName, collisionBoneName)
