@@ -302,20 +302,18 @@ namespace SpaceGame
             playerEntity.LeftMouseDown = leftDown && !_leftDownOnDialogue;
             playerEntity.RightMouseDown = rightDown;
 
+            // An item within reach is used before the static prefab whose box it lies in.
             if (rightPressed)
             {
+                InventoryItem worldItem = GetWorldItemInReach(playerEntity, globalMouse);
                 StaticPrefab staticPrefab = map.GetStaticPrefabAtPoint(globalMouse.X, globalMouse.Y);
-                if (staticPrefab != null)
+                if (worldItem != null)
+                {
+                    worldItem.Use(playerEntity);
+                }
+                else if (staticPrefab != null)
                 {
                     staticPrefab.RightClicked(globalMouse.X, globalMouse.Y);
-                }
-                else
-                {
-                    InventoryItem worldItem = GetWorldItemInReach(playerEntity, globalMouse);
-                    if (worldItem != null)
-                    {
-                        worldItem.Use(playerEntity);
-                    }
                 }
             }
         }

@@ -27,9 +27,11 @@ using SpaceGame.Entities.HeldItems.Guns;
 using SpaceGame.Entities.Items.Weapons.Guns.Projectiles;
 using SpaceGame.Items;
 using SpaceGame.IO;
+using SpaceGame.Prefabs.StaticPrefabs;
 using SpaceGame.States;
 using SpaceGame.Types;
 using SpaceGame.UI;
+using SpaceGame.Utils;
 using Xunit;
 using TheGame = SpaceGame.SpaceGame;
 
@@ -371,10 +373,12 @@ namespace SpaceGame.Tests
         }
 
         [Fact]
-        public void AChairRightClickedInTheWorldIsWalkedToAndSatOn()
+        public void AChairRightClickedInTheWorldIsWalkedToAndSatOnEvenInsideTheEscapePod()
         {
             WoodChair chair = new WoodChair();
             Vector2 place = TileCenter(_column + 3, _groundRow - 1);
+            // The pod's box holds the chair; its floor is the ground.
+            _map.AddStaticPrefab(new SP_EscapePod(), new IntPoint(_column - 1, _groundRow - 7));
             _map.AddNewItem(place.X, place.Y, chair);
             Frames(30);
 
