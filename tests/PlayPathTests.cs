@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -128,6 +129,28 @@ namespace SpaceGame.Tests
             int time = map._timeMS;
             Frame();
             Assert.NotEqual(time, map._timeMS);
+        }
+
+        [Fact]
+        public void ANewEarthWorldLoadedAfterAnotherWasPlayedStartsWithNoIntroAndHoldsOnePod()
+        {
+            string worldName = PlayANewWorld();
+            FramesUntilTheIntroEnds();
+            TheGame.SetState(new StartMenuState());
+            PlayANewWorld();
+
+            TheGame.SetState(new StartMenuState());
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            start.LoadWorld(IOHandler.GetExistingMapsData().Find(m => m._mapName == worldName));
+            FramesUntilPlay();
+            for (int i = 0; i < 60; i++)
+            {
+                Frame();
+            }
+
+            Assert.Null(TheGame._playerEntity.CurVehicle);
+            Assert.True(TheGame._map.UpdatingTime);
+            Assert.Single(TheGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs), sp => sp is SP_EscapePod);
         }
 
         /// <summary>

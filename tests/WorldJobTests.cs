@@ -45,8 +45,8 @@ namespace SpaceGame.Tests
         /// <summary>
         /// The loading screen's work done here: the world is made on this thread, as its worker
         /// thread would, and the loading screen then hands over to the game. The player stands
-        /// in the middle of the world, where a first arrival puts it, and plays at once (a first
-        /// arrival would begin with the intro).
+        /// in the middle of the world, where a first arrival puts it, and plays at once (New
+        /// World would begin with the intro).
         /// </summary>
         private GameState Play()
         {

@@ -51,6 +51,10 @@ namespace SpaceGame.States
         /// The port that the server listens on and the client connects to.
         /// </summary>
         public static int _port = 25565;
+        /// <summary>
+        /// Set by the start menu for a world made with New World; the next Start plays its intro.
+        /// </summary>
+        public static bool _newWorld;
 
         public GameState(bool centerPlayer)
         {
@@ -363,12 +367,12 @@ namespace SpaceGame.States
             SpaceGame._map.AddPlayer(SpaceGame._playerEntity);
 
             SpaceGame._map.RefreshStaticLighting(SpaceGame._playerEntity, SpaceGame.SCREEN_WIDTH, SpaceGame.SCREEN_HEIGHT);
-            // A character's first arrival in a New Earth world that this game hosts plays the
-            // intro.
-            if (_centerPlayer && _joinAddress == null && SpaceGame._map.MapGenType == MapGenType.NEW_EARTH)
+            // The first start of a New Earth world made with New World plays the intro.
+            if (_newWorld && SpaceGame._map.MapGenType == MapGenType.NEW_EARTH)
             {
                 this._curCutscene = new Cutscenes.CS_Intro(SpaceGame._playerEntity, SpaceGame._map);
             }
+            _newWorld = false;
             if (this._curCutscene != null)
             {
                 this._curCutscene.Start();

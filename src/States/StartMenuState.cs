@@ -653,11 +653,12 @@ namespace SpaceGame.States
 
         /// <summary>
         /// Generates and saves a new world on the loading screen, then plays it with the player in
-        /// its middle.
+        /// its middle, after the intro where it has one.
         /// </summary>
         public void CreateWorld(string worldName, MapSize mapSize, MapGenType mapGenType)
         {
             SpaceGame._map = null;
+            GameState._newWorld = true;
             MapLoadingState mapLoadingState = new MapLoadingState(true);
             // The loading screen is set first, as it makes the list its progress lines go to.
             SpaceGame.SetState(mapLoadingState);
