@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -7,7 +8,9 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities;
+using SpaceGame.Containers;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Materials;
 using SpaceGame.IO;
 using SpaceGame.Items;
 using SpaceGame.Prefabs;
@@ -86,11 +89,7 @@ namespace SpaceGame.Tests
             NewSaveHandler.ApplyLocalItemIDRecursively(stone);
             TheGame._playerEntity.GetInventory().AddItem(stone);
 
-            // Quit to Main Menu, then Load World and yes.
-            TheGame.SetState(new StartMenuState());
-            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
-            start.LoadWorld(IOHandler.GetExistingMapsData().Find(m => m._mapName == worldName));
-            FramesUntilPlay();
+            QuitAndLoad(worldName);
 
             Assert.Null(TheGame._map.GetTileUnsafe(x, y));
             StaticPrefab loadedDoor = StaticPrefab._staticPrefabByIDDict[door.ID];
@@ -151,6 +150,63 @@ namespace SpaceGame.Tests
             Assert.Null(TheGame._playerEntity.CurVehicle);
             Assert.True(TheGame._map.UpdatingTime);
             Assert.Single(TheGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs), sp => sp is SP_EscapePod);
+        }
+
+        [Fact]
+        public void ItemsFromASavedBagDroppedIntoTheWorldAreThereAfterItIsSavedAndLoaded()
+        {
+            string worldName = PlayANewWorld();
+            FramesUntilTheIntroEnds();
+            TheGame._playerEntity.GetInventory().AddItem(new FoodRation());
+            TheGame._playerEntity.GetInventory().AddItem(new MaterialBoard { LocalX = 40 });
+            QuitAndLoad(worldName);
+
+            // Tab, and each item dragged from the bag onto the ground beside the player.
+            PlayerEntity player = TheGame._playerEntity;
+            Container bag = player.GetInventory();
+            GameInput.toggleMenu(player);
+            Frame();
+            int side = 0;
+            foreach (InventoryItem item in bag.Contents.Where(i => i is FoodRation || i is MaterialBoard).ToList())
+            {
+                side += 40;
+                Vector2 ground = player.CurGlobalCenter + new Vector2(side, -20) - TheGame._map._screenGameFieldPosition;
+                Mouse(new Vector2(bag.X + item.LocalX + item.Width / 2, bag.Y + item.LocalY + item.Height / 2), ButtonState.Pressed);
+                Mouse(ground, ButtonState.Released);
+                Assert.DoesNotContain(item, bag.Contents);
+            }
+            for (int i = 0; i < 30; i++)
+            {
+                Frame();
+            }
+            QuitAndLoad(worldName);
+
+            List<InventoryItem> onTheGround = TheGame._map._chunks.Cast<Chunk>().SelectMany(c => c.InventoryItems).ToList();
+            Assert.Contains(onTheGround, i => i is FoodRation);
+            Assert.Contains(onTheGround, i => i is MaterialBoard);
+        }
+
+        /// <summary>
+        /// The mouse at a point of the screen with the left button as given, as GameInput's mouse
+        /// handling takes it.
+        /// </summary>
+        private static void Mouse(Vector2 screen, ButtonState left)
+        {
+            GameInput._oldMouseState = GameInput._currentMouseState;
+            GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            GameInput.HandleMouse(TheGame._playerEntity, TheGame._hud);
+        }
+
+        /// <summary>
+        /// Quit to Main Menu, which saves the world and reads the character back, then Load World
+        /// and the frames until play.
+        /// </summary>
+        private void QuitAndLoad(string worldName)
+        {
+            TheGame.SetState(new StartMenuState());
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            start.LoadWorld(IOHandler.GetExistingMapsData().Find(m => m._mapName == worldName));
+            FramesUntilPlay();
         }
 
         /// <summary>

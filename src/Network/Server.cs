@@ -1003,8 +1003,8 @@ namespace SpaceGame.Network
         }
 
         /// <summary>
-        /// A dropped item leaves the player's hands on its side and lands in the host's world;
-        /// every joined player, the one who dropped it too, sees it land.
+        /// A dropped item leaves the player's hands on its side and lands in the host's world with
+        /// an id of its own there; every joined player, the one who dropped it too, sees it land.
         /// </summary>
         private void ReceivedPlayerDropItem(NetIncomingMessage inmsg)
         {
@@ -1014,6 +1014,7 @@ namespace SpaceGame.Network
             {
                 return;
             }
+            NewSaveHandler.ApplyItemIDRecursively(SpaceGame._map, item);
             SpaceGame._map.GetChunkAtPoint(item.Pos).AddItem(item);
             AddInventoryItemToDictionaryRecursively(item);
 
