@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities;
 using SpaceGame.Containers;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Explosives;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.IO;
 using SpaceGame.Items;
@@ -138,10 +139,7 @@ namespace SpaceGame.Tests
             TheGame.SetState(new StartMenuState());
             PlayANewWorld();
 
-            TheGame.SetState(new StartMenuState());
-            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
-            start.LoadWorld(IOHandler.GetExistingMapsData().Find(m => m._mapName == worldName));
-            FramesUntilPlay();
+            QuitAndLoad(worldName);
             for (int i = 0; i < 60; i++)
             {
                 Frame();
@@ -186,14 +184,41 @@ namespace SpaceGame.Tests
             Assert.Contains(onTheGround, i => i is MaterialBoard);
         }
 
+        [Fact]
+        public void ABombSavedInAWorldAndLoadedAgainExplodesWhenRightClicked()
+        {
+            string worldName = PlayANewWorld();
+            FramesUntilTheIntroEnds();
+            Map map = TheGame._map;
+            int column = (int)(TheGame._playerEntity.CurGlobalCenter.X / Map.TILE_WIDTH) - 4;
+            map.AddNewItem(column * Map.TILE_WIDTH, (map.GetHighestBlock(column) - 3) * Map.TILE_HEIGHT, new BarrelBombMedium());
+            for (int i = 0; i < 60; i++)
+            {
+                Frame();
+            }
+            QuitAndLoad(worldName);
+
+            map = TheGame._map;
+            InventoryItem bomb = map._chunks.Cast<Chunk>().SelectMany(c => c.InventoryItems).Single(i => i is BarrelBombMedium);
+            int ground = map.GetHighestBlock(column);
+            Mouse(bomb.CurGlobalCenter - map._screenGameFieldPosition, ButtonState.Released, ButtonState.Pressed);
+            for (int i = 0; i < 600 && bomb.IsInWorld; i++)
+            {
+                Frame();
+            }
+
+            Assert.False(bomb.IsInWorld);
+            Assert.Null(map.GetTileUnsafe(column, ground));
+        }
+
         /// <summary>
-        /// The mouse at a point of the screen with the left button as given, as GameInput's mouse
+        /// The mouse at a point of the screen with the buttons as given, as GameInput's mouse
         /// handling takes it.
         /// </summary>
-        private static void Mouse(Vector2 screen, ButtonState left)
+        private static void Mouse(Vector2 screen, ButtonState left, ButtonState right = ButtonState.Released)
         {
             GameInput._oldMouseState = GameInput._currentMouseState;
-            GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, left, ButtonState.Released, right, ButtonState.Released, ButtonState.Released);
             GameInput.HandleMouse(TheGame._playerEntity, TheGame._hud);
         }
 

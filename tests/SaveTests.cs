@@ -185,6 +185,7 @@ namespace SpaceGame.Tests
             NewSaveHandler.SyncSave(world);
 
             Map loaded = NewSaveHandler.RetrieveWorld("sandbox", "Terra");
+            NewSaveHandler.RetrieveWorldItems(loaded);
             Bag loadedBag = Assert.IsType<Bag>(Assert.Single(loaded.GetChunk(1, 1)._newItems));
             Assert.Equal(bag.ItemID, loadedBag.ItemID);
             InventoryItem held = Assert.Single(loadedBag.GetContainerUI().Contents);

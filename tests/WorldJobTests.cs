@@ -56,10 +56,7 @@ namespace SpaceGame.Tests
             start.CreateCharacter(player, new List<ArmorItem>());
             Map map = TheGame.CreateNewMap("World" + (++_worlds), MapSize.SMALL, MapGenType.NEW_EARTH, "sandbox");
             TheGame._map = map;
-            int middleColumn = map.GetNumCols() / 2;
-            player.X = middleColumn * Map.TILE_WIDTH + 16 - player.Width / 2;
-            player.Y = map.GetHighestBlock(middleColumn) * Map.TILE_HEIGHT - player.Height;
-            TheGame.SetState(new MapLoadingState(false));
+            TheGame.SetState(new MapLoadingState(true));
             _game.RunOneFrame();
             _game.RunOneFrame();
             return Assert.IsType<GameState>(TheGame.GetState());

@@ -233,8 +233,8 @@ namespace SpaceGame.IO
 
         /// <summary>
         /// Builds the map from its row, then fills each chunk with its tiles, plants, background
-        /// objects, items, prefabs and bushes. Living entities are read by RetrieveLivingEntities.
-        /// Returns null when the database holds no world of that name.
+        /// objects, prefabs and bushes. Living entities are read by RetrieveLivingEntities, items
+        /// by RetrieveWorldItems. Returns null when the database holds no world of that name.
         /// </summary>
         public static Map RetrieveWorld(string universeName, string worldName)
         {
@@ -287,7 +287,6 @@ namespace SpaceGame.IO
                             chunk.DeSerializeBackgroundObjects(map, Convert.ToString(rdr["ChunkBackgroundObjectData"]));
                             chunk.DeSerializeGroundScatter(map, Convert.ToString(rdr["ChunkGroundScatterData"]));
 
-                            chunk.DeSerializeInventoryItemsDB(cn);
                             chunk.DeSerializePrefabsDB(cn, map);
                             chunk.DeSerializeBushesDB(map, cn);
 
@@ -300,6 +299,20 @@ namespace SpaceGame.IO
 
             _map = map;
             return map;
+        }
+
+        /// <summary>
+        /// Reads the items lying in each chunk, and those in the containers among them.
+        /// </summary>
+        public static void RetrieveWorldItems(Map map)
+        {
+            using (SQLiteConnection cn = OpenMapDB(map))
+            {
+                foreach (Chunk chunk in map._chunks)
+                {
+                    chunk.DeSerializeInventoryItemsDB(cn);
+                }
+            }
         }
 
         public static List<LivingEntity> RetrieveLivingEntities(Map map, string universeName)

@@ -343,6 +343,12 @@ namespace SpaceGame.States
             {
                 IO.NewSaveHandler.CreatePlayersDatabase();
             }
+            // The character, with a new HUD, and the world's items are read from the saves here,
+            // where the particle effects are cached: a bomb takes its fuse's when it is made.
+            SpaceGame._hud = new Entities.Hud();
+            SpaceGame._playerEntity = IO.NewSaveHandler.RetrievePlayerEntity(SpaceGame._playerEntity.LocalPlayerId);
+            SpaceGame._hud.LoadContent();
+            IO.NewSaveHandler.RetrieveWorldItems(SpaceGame._map);
 
             if (SpaceGame._playerEntity != null)
             {
