@@ -249,14 +249,14 @@ namespace SpaceGame.Tests
             start.ButtonPressed("New Character");
             Type(characterName);
             Frame();
-            AnswerYes(start);
+            Answer(start);
             Assert.Equal(characterName, TheGame._playerEntity.MachineName);
 
             Frame();
             start.ButtonPressed("New World");
             Type(worldName);
             Frame();
-            AnswerYes(start);
+            Answer(start);
             Assert.IsType<MapLoadingState>(TheGame.GetState());
             FramesUntilPlay();
             for (int i = 0; i < 5; i++)
@@ -281,13 +281,13 @@ namespace SpaceGame.Tests
         }
 
         /// <summary>
-        /// A click on the open prompt's yes button.
+        /// A click on the open prompt's yes button, or its no button.
         /// </summary>
-        private static void AnswerYes(StartMenuState start)
+        internal static void Answer(StartMenuState start, bool yes = true)
         {
             Assert.True(start.IsPromptOpen);
             PromptMenu prompt = (PromptMenu)typeof(StartMenuState).GetField("_promptMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start);
-            prompt.Pressed(prompt.X + 99 + 11, prompt.Y + prompt.Height + 5 + 11);
+            prompt.Pressed(prompt.X + (yes ? 99 : 127) + 11, prompt.Y + prompt.Height + 5 + 11);
         }
 
         /// <summary>

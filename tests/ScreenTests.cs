@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities;
 using SpaceGame.Entities.HeldItems.Guns;
 using SpaceGame.IO;
+using SpaceGame.Maps;
 using SpaceGame.States;
 using SpaceGame.UI;
 using SpaceGame.UI.Menus;
@@ -120,6 +121,38 @@ namespace SpaceGame.Tests
             Settings.MusicVolume = 0;
             IOHandler.Initialize();
             Assert.Equal(before + 1, Settings.MusicVolume);
+        }
+
+        [Fact]
+        public void AWorldDeletedFromTheLoadWorldMenuIsGoneOnceTheStartMenuHasUpdated()
+        {
+            StartMenuState start = Assert.IsType<StartMenuState>(TheGame.GetState());
+            string name = "Doomed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            TheGame.CreateNewMap(name, MapSize.SMALL, MapGenType.HEPHAESTUS, "sandbox");
+            string path = IOHandler._mapDirectoryPath + "/" + name + "-Map.s3db";
+            Assert.True(File.Exists(path));
+            start.ButtonPressed("Load World");
+            LoadWorldMenu menu = Assert.IsType<LoadWorldMenu>(start.CurrentMenu);
+
+            // Its line in the list picked, no to loading it; Delete under the list, yes.
+            int index = IOHandler.GetExistingMapsData().FindIndex(m => m._mapName == name);
+            float lineHeight = ContentHandler.GetFont("Fonts/PFTempestaFiveNormal").MeasureString(name).Y;
+            Click(menu, new Vector2(20, 50 + (index + 0.5f) * lineHeight));
+            PlayPathTests.Answer(start, false);
+            Click(menu, new Vector2(150, 300 + 40 + 16));
+            PlayPathTests.Answer(start);
+            start.Update(Frame(16));
+
+            Assert.DoesNotContain(IOHandler.GetExistingMapsData(), m => m._mapName == name);
+            Assert.False(File.Exists(path));
+        }
+
+        private static void Click(Menu menu, Vector2 local)
+        {
+            Input.ScreenMousePosition = new Vector2(menu.X, menu.Y) + local;
+            Input.LeftMouseButtonPressed = true;
+            menu.Update(Frame(16));
+            Input.LeftMouseButtonPressed = false;
         }
 
         [Fact]
