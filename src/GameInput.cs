@@ -5,6 +5,8 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.Containers;
 using SpaceGame.Dialogue;
 using SpaceGame.Entities;
+using SpaceGame.Entities.Items.Containers;
+using SpaceGame.IO;
 using SpaceGame.Items;
 using SpaceGame.Prefabs;
 using SpaceGame.UI;
@@ -20,10 +22,12 @@ namespace SpaceGame
     /// characters come from EventInput while the chat is open. With the menu open the mouse works
     /// the HUD: windows are dragged, items are grabbed from containers and dropped into other
     /// containers, the equip window or the world, items in the world are picked up, and a
-    /// right-click uses an item in a container. Otherwise the buttons go to the player, a
-    /// right-click on a static prefab reaches the prefab, one on an item in reach uses the item,
-    /// and a left-click on a dialogue box moves its conversation on. While a prefab from the build
-    /// window is being placed, a left-click puts it where it fits.
+    /// right-click uses an item in a container, or opens the window of a container item. Moves
+    /// into and out of a container lying in the world are told to the host. Otherwise the buttons
+    /// go to the player, a right-click on a static prefab reaches the prefab, one on an item in
+    /// reach uses the item or opens its window, and a left-click on a dialogue box moves its
+    /// conversation on. While a prefab from the build window is being placed, a left-click puts
+    /// it where it fits.
     /// </summary>
     class GameInput
     {
@@ -274,7 +278,7 @@ namespace SpaceGame
                         InventoryItem item = ((Container)elementAtMouse).getInventoryItemAtPoint(mouseX, mouseY);
                         if (item != null)
                         {
-                            item.Use(playerEntity);
+                            UseOrOpen(playerEntity, hud, item);
                         }
                     }
                     HandleMenuMouse(playerEntity, hud, elementAtMouse, mouseX, mouseY, globalMouse, leftPressed, leftDown, leftReleased);
@@ -309,7 +313,7 @@ namespace SpaceGame
                 StaticPrefab staticPrefab = map.GetStaticPrefabAtPoint(globalMouse.X, globalMouse.Y);
                 if (worldItem != null)
                 {
-                    worldItem.Use(playerEntity);
+                    UseOrOpen(playerEntity, hud, worldItem);
                 }
                 else if (staticPrefab != null)
                 {
@@ -349,6 +353,10 @@ namespace SpaceGame
                     _grabbedItemContainer = container;
                     _grabStartLocal = new IntPoint(item.LocalX, item.LocalY);
                     _grabOffset = item.Grabbed(globalMouse.X, globalMouse.Y, new Vector2(mouseX - container.X - item.LocalX, mouseY - container.Y - item.LocalY));
+                    if (LiesInWorld(container))
+                    {
+                        item.LocalPlayerPickedUp();
+                    }
                     container.GrabbedItem(item);
                 }
                 else if (elementAtMouse.Draggable && hud.getDraggableUIElementAtPoint(mouseX, mouseY) == elementAtMouse)
@@ -442,6 +450,7 @@ namespace SpaceGame
                     container.AddItem(item);
                     item.DroppedInBag();
                 }
+                DroppedInContainer(playerEntity, container, item);
                 return;
             }
 
@@ -474,6 +483,54 @@ namespace SpaceGame
             {
                 container.AddItem(item);
             }
+            DroppedInContainer(SpaceGame._playerEntity, container, item);
+        }
+
+        /// <summary>
+        /// An item put into a container that lies in the world gets an id of its own in the world,
+        /// and the host and the other players are told.
+        /// </summary>
+        private static void DroppedInContainer(PlayerEntity playerEntity, Container container, InventoryItem item)
+        {
+            if (LiesInWorld(container))
+            {
+                NewSaveHandler.ApplyItemIDRecursively(playerEntity._map, item);
+                SpaceGame._client.SendPlayerDropItemInContainer(playerEntity, container, item);
+            }
+        }
+
+        /// <summary>
+        /// True when the container is the window of an item lying in the world, or of one nested
+        /// in such an item.
+        /// </summary>
+        private static bool LiesInWorld(Container container)
+        {
+            InventoryItem physicalItem = container.GetPhysicalItem();
+            while (physicalItem != null && physicalItem.getContainer() != null)
+            {
+                physicalItem = physicalItem.getContainer().GetPhysicalItem();
+            }
+            return physicalItem != null && physicalItem.IsInWorld;
+        }
+
+        /// <summary>
+        /// A container item opens its window with the menu, centred on the mouse, as the alien
+        /// wreckage opens the bank; any other item is used.
+        /// </summary>
+        private static void UseOrOpen(PlayerEntity playerEntity, Hud hud, InventoryItem item)
+        {
+            if (!(item is ContainerItem))
+            {
+                item.Use(playerEntity);
+                return;
+            }
+            Container container = ((ContainerItem)item).GetContainerUI();
+            playerEntity.IsMenuOpen = true;
+            // A window closed before (Container.Close) is dead until it is opened again.
+            container.IsDead = false;
+            hud.AddTempUIElement(container);
+            container.X = _currentMouseState.X - container.Width / 2;
+            container.Y = _currentMouseState.Y - container.Height / 2;
         }
 
         private static void ReturnGrabbedItem()

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.Entities;
 using SpaceGame.Containers;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Containers;
 using SpaceGame.Entities.Items.Explosives;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.IO;
@@ -209,6 +210,47 @@ namespace SpaceGame.Tests
 
             Assert.False(bomb.IsInWorld);
             Assert.Null(map.GetTileUnsafe(column, ground));
+        }
+
+        [Fact]
+        public void ACrateRightClickedInTheWorldOpensAndHoldsTheItemsDraggedIntoItAfterALoad()
+        {
+            string worldName = PlayANewWorld();
+            FramesUntilTheIntroEnds();
+            int column = (int)(TheGame._playerEntity.CurGlobalCenter.X / Map.TILE_WIDTH) - 4;
+            TheGame._map.AddNewItem(column * Map.TILE_WIDTH, (TheGame._map.GetHighestBlock(column) - 3) * Map.TILE_HEIGHT, new TechCrateSmall());
+            TheGame._playerEntity.GetInventory().AddItem(new FoodRation());
+            TheGame._playerEntity.GetInventory().AddItem(new MaterialBoard { LocalX = 40 });
+            QuitAndLoad(worldName);
+            for (int i = 0; i < 30; i++)
+            {
+                Frame();
+            }
+
+            // The crate right-clicked; the ration and the boards read back with the bag dragged
+            // into its window.
+            Map map = TheGame._map;
+            Container bag = TheGame._playerEntity.GetInventory();
+            TechCrateSmall crate = map._chunks.Cast<Chunk>().SelectMany(c => c.InventoryItems).OfType<TechCrateSmall>().Single();
+            Container window = crate.GetContainerUI();
+            Mouse(crate.CurGlobalCenter - map._screenGameFieldPosition, ButtonState.Released, ButtonState.Pressed);
+            Assert.True(TheGame._hud.IsTempUIElement(window));
+            int side = 0;
+            foreach (InventoryItem item in bag.Contents.Where(i => i is FoodRation || i is MaterialBoard).ToList())
+            {
+                side += 40;
+                Mouse(new Vector2(bag.X + item.LocalX + item.Width / 2, bag.Y + item.LocalY + item.Height / 2), ButtonState.Pressed);
+                Mouse(new Vector2(window.X + side, window.Y + window.Height / 2), ButtonState.Released);
+                Assert.Contains(item, window.Contents);
+            }
+            QuitAndLoad(worldName);
+
+            crate = TheGame._map._chunks.Cast<Chunk>().SelectMany(c => c.InventoryItems).OfType<TechCrateSmall>().Single();
+            List<InventoryItem> inside = crate.GetContainerUI().Contents;
+            Assert.Equal(2, inside.Count);
+            Assert.Contains(inside, i => i is FoodRation);
+            Assert.Contains(inside, i => i is MaterialBoard);
+            Assert.NotEqual(inside[0].ItemID, inside[1].ItemID);
         }
 
         /// <summary>

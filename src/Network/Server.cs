@@ -1058,7 +1058,8 @@ namespace SpaceGame.Network
         }
 
         /// <summary>
-        /// The container is named by its item's id, which is the same on every side.
+        /// The container is named by its item's id, which is the same on every side. A joined
+        /// player's item gets an id of its own in the host's world; the host's own has one already.
         /// </summary>
         private void ReceivedPlayerDropItemInContainer(NetIncomingMessage inmsg)
         {
@@ -1074,6 +1075,7 @@ namespace SpaceGame.Network
             }
             if (sender != _ownConnection)
             {
+                NewSaveHandler.ApplyItemIDRecursively(SpaceGame._map, item);
                 containerItem.GetContainerUI().AddItemRandom(item);
                 item.LocalX = localX;
                 item.LocalY = localY;
