@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using SpaceGame.Containers;
 using SpaceGame.Dialogue;
 using SpaceGame.Entities;
+using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Containers;
 using SpaceGame.IO;
 using SpaceGame.Items;
@@ -20,8 +21,8 @@ namespace SpaceGame
     /// frame. The keys set the local player's input flags (which HandleState turns into movement
     /// and attacks), show or hide the HUD's windows and set the display switches below; typed
     /// characters come from EventInput while the chat is open. With the menu open the mouse works
-    /// the HUD: windows are dragged, items are grabbed from containers and dropped into other
-    /// containers, the equip window or the world, items in the world are picked up, and a
+    /// the HUD: windows are dragged, items are grabbed from containers (a worn piece is taken off
+    /// into the bag) and dropped into other containers, the equip window or the world, items in the world are picked up, and a
     /// right-click uses an item in a container, or opens the window of a container item. Moves
     /// into and out of a container lying in the world are told to the host. Otherwise the buttons
     /// go to the player, a right-click on a static prefab reaches the prefab, one on an item in
@@ -342,17 +343,29 @@ namespace SpaceGame
                 }
 
                 InventoryItem item = null;
-                if (elementAtMouse is Container)
+                Container container = elementAtMouse as Container;
+                if (container != null)
                 {
-                    item = ((Container)elementAtMouse).getInventoryItemAtPoint(mouseX, mouseY);
+                    item = container.getInventoryItemAtPoint(mouseX, mouseY);
+                }
+                else if (elementAtMouse is EquipWindow)
+                {
+                    item = ((EquipWindow)elementAtMouse).takeEquippedItemAt(mouseX, mouseY);
                 }
                 if (item != null)
                 {
-                    Container container = (Container)elementAtMouse;
+                    Vector2 localGrab = new Vector2(mouseX - elementAtMouse.X - item.LocalX, mouseY - elementAtMouse.Y - item.LocalY);
+                    if (container == null)
+                    {
+                        // A worn piece is taken off into the bag, and grabbed from there.
+                        ((ArmorItem)item).unEquipPlayer(playerEntity, true);
+                        container = playerEntity.GetInventory();
+                        container.AddItem(item);
+                    }
                     _grabbedItem = item;
                     _grabbedItemContainer = container;
                     _grabStartLocal = new IntPoint(item.LocalX, item.LocalY);
-                    _grabOffset = item.Grabbed(globalMouse.X, globalMouse.Y, new Vector2(mouseX - container.X - item.LocalX, mouseY - container.Y - item.LocalY));
+                    _grabOffset = item.Grabbed(globalMouse.X, globalMouse.Y, localGrab);
                     if (LiesInWorld(container))
                     {
                         item.LocalPlayerPickedUp();

@@ -231,6 +231,24 @@ namespace SpaceGame.Tests
         }
 
         [Fact]
+        public void BootsDraggedFromTheirSlotToTheBagAreTakenOffAndLieInTheBag()
+        {
+            TinBoots boots = new TinBoots();
+            Container bag = _player.GetInventory();
+            GameInput.ToggleWindow(_player, TheGame._hud._equipWindow);
+            EquipWindow equipWindow = TheGame._hud._equipWindow;
+            equipWindow.X = bag.X + bag.Width + 20;
+            Vector2 feet = new Vector2(equipWindow.X + equipWindow._equipFeetBounds.Center.X, equipWindow.Y + equipWindow._equipFeetBounds.Center.Y);
+            Assert.True(equipWindow.Equip(_player, boots, feet.X, feet.Y));
+
+            PlayPathTests.Mouse(feet, ButtonState.Pressed);
+            PlayPathTests.Mouse(new Vector2(bag.X + bag.Width / 2, bag.Y + bag.Height / 2), ButtonState.Released);
+
+            Assert.Contains(boots, bag.Contents);
+            Assert.False(equipWindow.IsEquipped(boots));
+        }
+
+        [Fact]
         public void AJetpackOnTheBackLiftsThePlayerWhileSpaceIsHeld()
         {
             Jetpack jetpack = new Jetpack();

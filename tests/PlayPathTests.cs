@@ -257,7 +257,7 @@ namespace SpaceGame.Tests
         /// The mouse at a point of the screen with the buttons as given, as GameInput's mouse
         /// handling takes it.
         /// </summary>
-        private static void Mouse(Vector2 screen, ButtonState left, ButtonState right = ButtonState.Released)
+        internal static void Mouse(Vector2 screen, ButtonState left, ButtonState right = ButtonState.Released)
         {
             GameInput._oldMouseState = GameInput._currentMouseState;
             GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, left, ButtonState.Released, right, ButtonState.Released, ButtonState.Released);
