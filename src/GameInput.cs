@@ -23,7 +23,9 @@ namespace SpaceGame
     /// characters come from EventInput while the chat is open. With the menu open the mouse works
     /// the HUD: windows are dragged, items are grabbed from containers (a worn piece is taken off
     /// into the bag) and dropped into other containers, the equip window or the world, items in the world are picked up, and a
-    /// right-click uses an item in a container, or opens the window of a container item. Moves
+    /// right-click uses an item in a container, or opens the window of a container item. The HUD
+    /// shows the details of the item under the mouse; a click on an item pins them, and presses on
+    /// pinned details (or the hotbar's) work their buttons. Moves
     /// into and out of a container lying in the world are told to the host. Otherwise the buttons
     /// go to the player, a right-click on a static prefab reaches the prefab, one on an item in
     /// reach uses the item or opens its window, and a left-click on a dialogue box moves its
@@ -63,8 +65,14 @@ namespace SpaceGame
         private static Vector2 _grabOffset;
         private static IntPoint _grabStartLocal;
 
+        /// <summary>
+        /// Where the grabbed item was pressed, on the screen; let go there, it was clicked.
+        /// </summary>
+        private static Vector2 _pressPoint;
+
         private static UIElement _draggedElement;
         private static bool _leftDownOnDialogue;
+        private static bool _leftDownOnPopup;
         private static Vector2 _dragOffset;
 
         private static Hud _chatHud;
@@ -269,18 +277,42 @@ namespace SpaceGame
             if (playerEntity.IsMenuOpen)
             {
                 UIElement elementAtMouse = hud.getUIElementAtPoint(mouseX, mouseY);
+                InventoryItem itemAtMouse = null;
+                if (elementAtMouse is Container)
+                {
+                    itemAtMouse = ((Container)elementAtMouse).getInventoryItemAtPoint(mouseX, mouseY);
+                }
+                else if (elementAtMouse is EquipWindow)
+                {
+                    itemAtMouse = ((EquipWindow)elementAtMouse).GetHoveringItem(mouseX, mouseY);
+                }
+                hud.HoveringOverItem(itemAtMouse);
+                if (leftPressed)
+                {
+                    _leftDownOnPopup = TouchItemDetails(playerEntity, hud, mouseX, mouseY);
+                }
+                if (_leftDownOnPopup)
+                {
+                    // A press on a popup grabs nothing under it; its split slider follows the
+                    // mouse until the release.
+                    playerEntity.LeftMouseDown = false;
+                    playerEntity.RightMouseDown = false;
+                    hud.ItemDetailPopup.MouseMoved(mouseX, mouseY);
+                    if (!leftDown)
+                    {
+                        hud.ItemDetailPopup.MouseReleased();
+                        _leftDownOnPopup = false;
+                    }
+                    return;
+                }
                 if (_grabbedItem != null || _draggedElement != null || elementAtMouse != null)
                 {
                     // The HUD takes the mouse; the player does not attack through a window.
                     playerEntity.LeftMouseDown = false;
                     playerEntity.RightMouseDown = false;
-                    if (rightPressed && elementAtMouse is Container)
+                    if (rightPressed && elementAtMouse is Container && itemAtMouse != null)
                     {
-                        InventoryItem item = ((Container)elementAtMouse).getInventoryItemAtPoint(mouseX, mouseY);
-                        if (item != null)
-                        {
-                            UseOrOpen(playerEntity, hud, item);
-                        }
+                        UseOrOpen(playerEntity, hud, itemAtMouse);
                     }
                     HandleMenuMouse(playerEntity, hud, elementAtMouse, mouseX, mouseY, globalMouse, leftPressed, leftDown, leftReleased);
                     return;
@@ -366,6 +398,7 @@ namespace SpaceGame
                     _grabbedItemContainer = container;
                     _grabStartLocal = new IntPoint(item.LocalX, item.LocalY);
                     _grabOffset = item.Grabbed(globalMouse.X, globalMouse.Y, localGrab);
+                    _pressPoint = new Vector2(mouseX, mouseY);
                     if (LiesInWorld(container))
                     {
                         item.LocalPlayerPickedUp();
@@ -409,7 +442,14 @@ namespace SpaceGame
                 }
                 if (_grabbedItem != null)
                 {
+                    InventoryItem item = _grabbedItem;
                     DropGrabbedItem(playerEntity, hud, elementAtMouse, mouseX, mouseY, globalMouse);
+                    // An item let go where it was pressed was clicked: its details are pinned.
+                    if (_pressPoint == new Vector2(mouseX, mouseY))
+                    {
+                        hud.ItemDetailPopup.Item = item;
+                        hud.ItemDetailPopup.Clicked = true;
+                    }
                 }
                 _draggedElement = null;
             }
@@ -544,6 +584,29 @@ namespace SpaceGame
             hud.AddTempUIElement(container);
             container.X = _currentMouseState.X - container.Width / 2;
             container.Y = _currentMouseState.Y - container.Height / 2;
+        }
+
+        /// <summary>
+        /// A press on the pinned details of an item goes to their Touch, which unpins them where it
+        /// returns false; one on the hotbar's details to theirs. A press elsewhere unpins them.
+        /// True where details took the press.
+        /// </summary>
+        private static bool TouchItemDetails(PlayerEntity playerEntity, Hud hud, int mouseX, int mouseY)
+        {
+            ItemDetailPopup popup = hud.GetItemDetailAtPoint(mouseX, mouseY, hud, playerEntity._map);
+            if (popup != null)
+            {
+                popup.Clicked = popup.Touch(mouseX, mouseY, playerEntity, hud, playerEntity._map);
+                return true;
+            }
+            hud.ItemDetailPopup.Clicked = false;
+            popup = hud._scrollSlotItemDetailPopup;
+            if (popup.Item != null && popup.IsAtPoint(mouseX, mouseY))
+            {
+                popup.Touch(mouseX, mouseY, playerEntity, hud, playerEntity._map);
+                return true;
+            }
+            return false;
         }
 
         private static void ReturnGrabbedItem()

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -20,6 +21,7 @@ using SpaceGame.Entities.Items.Armor;
 using SpaceGame.Entities.Items.Consumables.Potions;
 using SpaceGame.Entities.Items.Furniture;
 using SpaceGame.Entities.Items.Materials;
+using SpaceGame.Entities.Items.Materials.MetalIngots;
 using SpaceGame.Entities.Items.Weapons.Melee;
 using SpaceGame.Entities.Items.Weapons.Melee.Picks;
 using SpaceGame.Entities.Items.Weapons.Melee.Swords;
@@ -388,6 +390,74 @@ namespace SpaceGame.Tests
 
             Assert.Equal(1, rations.Amount);
             Assert.Contains(rations, bag.Contents);
+        }
+
+        [Fact]
+        public void AStackHoveredInTheBagHasItsDetailsShownAndClickedTheirSliderAndSplitMakeTwoStacks()
+        {
+            MaterialBoard boards = new MaterialBoard { Amount = 5 };
+            Container bag = _player.GetInventory();
+            bag.AddItem(boards);
+            GameInput.toggleMenu(_player);
+            Frames(1);
+            Vector2 onBoards = new Vector2(bag.X + boards.LocalX + boards.Width / 2, bag.Y + boards.LocalY + boards.Height / 2);
+
+            PlayPathTests.Mouse(onBoards, ButtonState.Released);
+            TheGame.GetState().Draw(Frame);
+            ItemDetailPopup popup = TheGame._hud.ItemDetailPopup;
+            Assert.Same(boards, popup.Item);
+            Assert.False(popup.Clicked);
+
+            // A click pins the details; their slider is dragged to the middle, then Split.
+            PlayPathTests.Mouse(onBoards, ButtonState.Pressed);
+            PlayPathTests.Mouse(onBoards, ButtonState.Released);
+            Assert.True(popup.Clicked);
+            TheGame.GetState().Draw(Frame);
+            Rectangle knob = PopupField<Rectangle>(popup, "_lastSplitButtonBounds");
+            Rectangle strip = PopupField<Rectangle>(popup, "_splitBounds");
+            PlayPathTests.Mouse(knob.Center.ToVector2(), ButtonState.Pressed);
+            PlayPathTests.Mouse(new Vector2(strip.Center.X, knob.Center.Y), ButtonState.Released);
+            TheGame.GetState().Draw(Frame);
+            PressPopupButton(popup, "Split");
+
+            List<InventoryItem> stacks = bag.Contents.Where(i => i is MaterialBoard).ToList();
+            Assert.Equal(2, stacks.Count);
+            Assert.Equal(5, stacks.Sum(i => i.Amount));
+            Assert.False(popup.Clicked);
+        }
+
+        [Fact]
+        public void ARockClickedInTheBagIsTrashedFromItsDetails()
+        {
+            MaterialGreyRock rock = new MaterialGreyRock();
+            Container bag = _player.GetInventory();
+            bag.AddItem(rock);
+            GameInput.toggleMenu(_player);
+            Frames(1);
+            Vector2 onRock = new Vector2(bag.X + rock.LocalX + rock.Width / 2, bag.Y + rock.LocalY + rock.Height / 2);
+            PlayPathTests.Mouse(onRock, ButtonState.Pressed);
+            PlayPathTests.Mouse(onRock, ButtonState.Released);
+            TheGame.GetState().Draw(Frame);
+
+            PressPopupButton(TheGame._hud.ItemDetailPopup, "Trash");
+
+            Assert.DoesNotContain(rock, bag.Contents);
+        }
+
+        static T PopupField<T>(ItemDetailPopup popup, string name)
+        {
+            return (T)typeof(ItemDetailPopup).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
+        }
+
+        /// <summary>
+        /// A press and a release on the button of the pinned details, where they were last drawn.
+        /// </summary>
+        static void PressPopupButton(ItemDetailPopup popup, string label)
+        {
+            int index = PopupField<List<string>>(popup, "_buttonLabels").IndexOf(label);
+            Vector2 button = PopupField<List<Rectangle>>(popup, "_buttonBounds")[index].Center.ToVector2();
+            PlayPathTests.Mouse(button, ButtonState.Pressed);
+            PlayPathTests.Mouse(button, ButtonState.Released);
         }
 
         [Fact]

@@ -333,15 +333,18 @@ namespace SpaceGame.UI
                 quickSlot.Draw(spriteBatch, _hudTexture);
             }
 
-            // With the menu open, the slot under the mouse shows its item's details.
+            // With the menu open, the slot under the mouse shows its item's details, which stay
+            // while the mouse is over them, so that their ammo boxes can be pressed.
             if (_activePlayer != null && _activePlayer.IsMenuOpen && SpaceGame._hud != null)
             {
                 ItemDetailPopup popup = SpaceGame._hud._scrollSlotItemDetailPopup;
                 float mouseX = GameInput._currentMouseState.X;
                 float mouseY = GameInput._currentMouseState.Y;
+                InventoryItem shown = popup.IsAtPoint(mouseX, mouseY) ? popup.Item : null;
+                popup.Clicked = false;
                 foreach (NewScrollSlot slot in _scrollSlots)
                 {
-                    if (slot.SelectedItem != null && slot.IsAtPoint(mouseX, mouseY))
+                    if (slot.SelectedItem != null && (slot.IsAtPoint(mouseX, mouseY) || slot.SelectedItem == shown))
                     {
                         popup.Item = slot.SelectedItem;
                         popup.DrawScrollSlot(spriteBatch, slot, _font);
@@ -349,7 +352,7 @@ namespace SpaceGame.UI
                 }
                 foreach (QuickSlot quickSlot in _quickSlots)
                 {
-                    if (quickSlot.GetItem() != null && quickSlot.IsAtPoint(mouseX, mouseY))
+                    if (quickSlot.GetItem() != null && (quickSlot.IsAtPoint(mouseX, mouseY) || quickSlot.GetItem() == shown))
                     {
                         popup.Item = quickSlot.GetItem();
                         popup.DrawQuickSlot(spriteBatch, quickSlot, _font);
