@@ -22,15 +22,15 @@ namespace SpaceGame
     /// and attacks), show or hide the HUD's windows and set the display switches below; typed
     /// characters come from EventInput while the chat is open. With the menu open the mouse works
     /// the HUD: windows are dragged, items are grabbed from containers (a worn piece is taken off
-    /// into the bag) and dropped into other containers, the equip window or the world, items in the world are picked up, and a
-    /// right-click uses an item in a container, or opens the window of a container item. The HUD
-    /// shows the details of the item under the mouse; a click on an item pins them, and presses on
-    /// pinned details (or the hotbar's) work their buttons. Moves
-    /// into and out of a container lying in the world are told to the host. Otherwise the buttons
-    /// go to the player, a right-click on a static prefab reaches the prefab, one on an item in
-    /// reach uses the item or opens its window, and a left-click on a dialogue box moves its
-    /// conversation on. While a prefab from the build window is being placed, a left-click puts
-    /// it where it fits.
+    /// into the bag) and dropped into other containers, the equip window or the world, items in the
+    /// world are picked up, and a right-click uses an item in a container, or opens the window of a
+    /// container item. The HUD shows the details of the item under the mouse; a click on an item
+    /// pins them, and presses on pinned details (or the hotbar's) work their buttons. Moves into
+    /// and out of a container lying in the world are told to the host. Otherwise the buttons go to
+    /// the player, a right-click on a static prefab reaches the prefab, one on an item in reach
+    /// uses the item or opens its window, and a left-click on a dialogue box moves its conversation
+    /// on. While a prefab from the build window is being placed, a left-click puts it where it
+    /// fits.
     /// </summary>
     class GameInput
     {

@@ -381,26 +381,18 @@ namespace SpaceGame.Tests
         {
             FoodRation rations = new FoodRation();
             rations.Amount = 2;
-            Container bag = _player.GetInventory();
-            bag.AddItem(rations);
-            GameInput.toggleMenu(_player);
-            Frames(1);
 
-            MouseClick(new Vector2(bag.X + rations.LocalX + rations.Width / 2, bag.Y + rations.LocalY + rations.Height / 2), true);
+            MouseClick(InTheOpenBag(rations), true);
 
             Assert.Equal(1, rations.Amount);
-            Assert.Contains(rations, bag.Contents);
+            Assert.Contains(rations, _player.GetInventory().Contents);
         }
 
         [Fact]
         public void AStackHoveredInTheBagHasItsDetailsShownAndClickedTheirSliderAndSplitMakeTwoStacks()
         {
             MaterialBoard boards = new MaterialBoard { Amount = 5 };
-            Container bag = _player.GetInventory();
-            bag.AddItem(boards);
-            GameInput.toggleMenu(_player);
-            Frames(1);
-            Vector2 onBoards = new Vector2(bag.X + boards.LocalX + boards.Width / 2, bag.Y + boards.LocalY + boards.Height / 2);
+            Vector2 onBoards = InTheOpenBag(boards);
 
             PlayPathTests.Mouse(onBoards, ButtonState.Released);
             TheGame.GetState().Draw(Frame);
@@ -420,7 +412,7 @@ namespace SpaceGame.Tests
             TheGame.GetState().Draw(Frame);
             PressPopupButton(popup, "Split");
 
-            List<InventoryItem> stacks = bag.Contents.Where(i => i is MaterialBoard).ToList();
+            List<InventoryItem> stacks = _player.GetInventory().Contents.Where(i => i is MaterialBoard).ToList();
             Assert.Equal(2, stacks.Count);
             Assert.Equal(5, stacks.Sum(i => i.Amount));
             Assert.False(popup.Clicked);
@@ -430,18 +422,26 @@ namespace SpaceGame.Tests
         public void ARockClickedInTheBagIsTrashedFromItsDetails()
         {
             MaterialGreyRock rock = new MaterialGreyRock();
-            Container bag = _player.GetInventory();
-            bag.AddItem(rock);
-            GameInput.toggleMenu(_player);
-            Frames(1);
-            Vector2 onRock = new Vector2(bag.X + rock.LocalX + rock.Width / 2, bag.Y + rock.LocalY + rock.Height / 2);
+            Vector2 onRock = InTheOpenBag(rock);
             PlayPathTests.Mouse(onRock, ButtonState.Pressed);
             PlayPathTests.Mouse(onRock, ButtonState.Released);
             TheGame.GetState().Draw(Frame);
 
             PressPopupButton(TheGame._hud.ItemDetailPopup, "Trash");
 
-            Assert.DoesNotContain(rock, bag.Contents);
+            Assert.DoesNotContain(rock, _player.GetInventory().Contents);
+        }
+
+        /// <summary>
+        /// The item put into the bag and the menu opened; gives the item's middle on the screen.
+        /// </summary>
+        Vector2 InTheOpenBag(InventoryItem item)
+        {
+            Container bag = _player.GetInventory();
+            bag.AddItem(item);
+            GameInput.toggleMenu(_player);
+            Frames(1);
+            return new Vector2(bag.X + item.LocalX + item.Width / 2, bag.Y + item.LocalY + item.Height / 2);
         }
 
         static T PopupField<T>(ItemDetailPopup popup, string name)
