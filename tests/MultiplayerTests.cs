@@ -6,6 +6,8 @@ using System.Threading;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities;
+using SpaceGame.Entities.Items;
+using SpaceGame.Items;
 using SpaceGame.Network;
 using Xunit;
 
@@ -207,6 +209,32 @@ namespace SpaceGame.Tests
             map.RemoveMob(hog);
 
             Assert.False(map._livingEntityDictionary.ContainsKey(hog.LivingEntityID));
+        }
+
+        [Fact]
+        public void AnItemFallenBelowTheMapsLastChunkRowIsDeadAndLeavesItsChunk()
+        {
+            Map map = HostMap();
+            // A joined player's side, where a chunk that was never sent holds no tiles to land on.
+            SpaceGame._server = new Server();
+            InventoryItem rock = InventoryItemHandler.GetNewItemByItemType(InventoryItemType.GREY_ROCK);
+            rock.ItemID = 7;
+            rock.X = 100;
+            // Falling through the last row, which holds no tiles.
+            rock.Y = 2 * Map.CHUNK_HEIGHT - rock.Height / 2 - 1;
+            rock.VelY = 8;
+            Chunk bottom = map.GetChunkAtPoint(rock.Pos);
+            bottom.AddItem(rock);
+            // Active, as a chunk around any player is; the first update takes the item in.
+            bottom.DeactivateDelay = Chunk.DEACTIVATE_CHUNK_DELAY_MS;
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+            bottom.Update(frame);
+            Assert.Contains(rock, bottom.InventoryItems);
+
+            bottom.Update(frame);
+
+            Assert.True(rock.IsDead);
+            Assert.DoesNotContain(rock, bottom.InventoryItems);
         }
 
         [Fact]

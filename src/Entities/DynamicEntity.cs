@@ -410,7 +410,7 @@ namespace SpaceGame.Entities
             IntPoint newChunkLoc = new IntPoint((int)Math.Floor((double)(globalCenter.X / Map.CHUNK_WIDTH)), (int)Math.Floor((double)(globalCenter.Y / Map.CHUNK_HEIGHT)));
 
             //DynamicEntity can never be outside of the range Y_MORE_THAN and Y_LESS_THAN
-            if (newChunkLoc.Y >= mapSize.Height || newChunkLoc.Y < 0)
+            if (newChunkLoc.Y >= map.GetChunkRows() || newChunkLoc.Y < 0)
             {
                 //the entity shouldn't be deleted if it's in the player inventory
                 //player inventroy entities are only in the game for utilitarian reasons anyways
