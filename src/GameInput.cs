@@ -541,7 +541,8 @@ namespace SpaceGame
 
         /// <summary>
         /// An item put into a container that lies in the world gets an id of its own in the world,
-        /// and the host and the other players are told.
+        /// and the host and the other players are told; the host gives a joined player's item its
+        /// id and sends it back, as with a drop on the ground.
         /// </summary>
         private static void DroppedInContainer(PlayerEntity playerEntity, Container container, InventoryItem item)
         {
@@ -549,6 +550,11 @@ namespace SpaceGame
             {
                 NewSaveHandler.ApplyItemIDRecursively(playerEntity._map, item);
                 SpaceGame._client.SendPlayerDropItemInContainer(playerEntity, container, item);
+                // A joined player's copy comes back from the host with the host's id.
+                if (!SpaceGame._server._serverRunning)
+                {
+                    container.RemoveItem(item);
+                }
             }
         }
 

@@ -7,6 +7,7 @@ using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
+using SpaceGame.Entities.Items.Containers;
 using SpaceGame.Items;
 using SpaceGame.Network;
 using Xunit;
@@ -193,6 +194,34 @@ namespace SpaceGame.Tests
             // The builder has its change already: the next thing that it gets is its chat line.
             Send(builder, PacketTypes.CHAT, om => om.Write("done"));
             Receive(builder, PacketTypes.CHAT);
+        }
+
+        [Fact]
+        public void AJoinedPlayersItemPutIntoACrateComesBackWithTheHostsIdAndItsTakeOutEmptiesTheCrate()
+        {
+            Map map = HostMap();
+            ContainerItem crate = (ContainerItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.TECH_CRATE_SMALL);
+            map.AddNewItem(200, 100, crate);
+            int playerId;
+            NetClient guest = Join("guest", out playerId);
+            InventoryItem boards = InventoryItemHandler.GetNewItemByItemType(InventoryItemType.WOOD_BOARD);
+            boards.ItemID = 900; // from the joined player's own counter
+
+            // As Client.SendPlayerDropItemInContainer writes it.
+            Send(guest, PacketTypes.PLAYER_DROP_ITEM_IN_CONTAINER, om => { om.Write(5); om.Write(crate.ItemID); om.Write(16); om.Write(32); InventoryItemHandler.NetworkSerializeInventoryItem(om, boards); });
+            NetIncomingMessage back = Receive(guest, PacketTypes.PLAYER_DROP_ITEM_IN_CONTAINER);
+            Assert.Equal(crate.ItemID, back.ReadInt32());
+            back.ReadInt32();
+            back.ReadInt32();
+            int hostId = InventoryItemHandler.NetworkDeSerializeInventoryItem(back).ItemID;
+            Assert.Equal(Assert.Single(crate.GetContainerUI().Contents).ItemID, hostId);
+            Assert.NotEqual(900, hostId);
+
+            // As Client.SendPlayerPickedUpItemFromContainer writes it; the chat line comes after.
+            Send(guest, PacketTypes.PLAYER_PICK_UP_ITEM_FROM_CONTAINER, om => { om.Write(playerId); om.Write(5); om.Write(hostId); om.Write(crate.ItemID); });
+            Send(guest, PacketTypes.CHAT, om => om.Write("done"));
+            Receive(guest, PacketTypes.CHAT);
+            Assert.Empty(crate.GetContainerUI().Contents);
         }
 
         [Fact]

@@ -1059,7 +1059,8 @@ namespace SpaceGame.Network
 
         /// <summary>
         /// The container is named by its item's id, which is the same on every side. A joined
-        /// player's item gets an id of its own in the host's world; the host's own has one already.
+        /// player's item gets an id of its own in the host's world and goes back to every player,
+        /// that one included; the host's own has one already.
         /// </summary>
         private void ReceivedPlayerDropItemInContainer(NetIncomingMessage inmsg)
         {
@@ -1081,7 +1082,7 @@ namespace SpaceGame.Network
                 item.LocalY = localY;
                 AddInventoryItemToDictionaryRecursively(item);
             }
-            SendToRemotes(CreateDropItemInContainerMessage(containerItemId, localX, localY, item), sender, NetDeliveryMethod.ReliableOrdered);
+            SendToRemotes(CreateDropItemInContainerMessage(containerItemId, localX, localY, item), null, NetDeliveryMethod.ReliableOrdered);
         }
 
         private NetOutgoingMessage CreateDropItemInContainerMessage(int containerItemId, int localX, int localY, InventoryItem item)
