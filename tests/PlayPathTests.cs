@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -15,6 +16,7 @@ using SpaceGame.Entities.Items.Explosives;
 using SpaceGame.Entities.Items.Materials;
 using SpaceGame.IO;
 using SpaceGame.Items;
+using SpaceGame.Network;
 using SpaceGame.Prefabs;
 using SpaceGame.Prefabs.StaticPrefabs;
 using SpaceGame.States;
@@ -251,6 +253,50 @@ namespace SpaceGame.Tests
             Assert.Contains(inside, i => i is FoodRation);
             Assert.Contains(inside, i => i is MaterialBoard);
             Assert.NotEqual(inside[0].ItemID, inside[1].ItemID);
+        }
+
+        [Fact]
+        public void AJoinedPlayersBagIsInItsOwnSavesOnceItsGameEndsAndNoWorldIsWrittenThere()
+        {
+            PlayANewWorld();
+            TheGame.SetState(new StartMenuState());
+            // The host: a server of its own on another free port, which answers from the world in
+            // play when the joined player asks.
+            Server host = new Server();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            GameState._port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            host.Start(GameState._port);
+            try
+            {
+                Assert.IsType<StartMenuState>(TheGame.GetState()).JoinGame("127.0.0.1");
+                FramesUntilPlay();
+                Map ownWorld = TheGame._map;
+                Stopwatch stopwatch = Stopwatch.StartNew();
+                // The host's world comes, then its chunks around the player, which end the pause.
+                while (TheGame._map == ownWorld || TheGame._paused)
+                {
+                    Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(20), "The host's world never came.");
+                    host.Update(new GameTime());
+                    Frame();
+                }
+                FlareGunShell shell = new FlareGunShell();
+                NewSaveHandler.ApplyLocalItemIDRecursively(shell);
+                TheGame._playerEntity.GetInventory().AddItem(shell);
+                int playerId = TheGame._playerEntity.LocalPlayerId;
+                string[] saves = Directory.GetFiles(IOHandler._saveDirectoryPath, "*", SearchOption.AllDirectories);
+
+                TheGame.SetState(new StartMenuState());
+
+                // A new character's bag is empty.
+                Assert.IsType<FlareGunShell>(Assert.Single(NewSaveHandler.RetrievePlayerEntity(playerId).GetInventory().Contents));
+                Assert.Equal(saves, Directory.GetFiles(IOHandler._saveDirectoryPath, "*", SearchOption.AllDirectories));
+            }
+            finally
+            {
+                host.Stop();
+            }
         }
 
         /// <summary>

@@ -648,40 +648,49 @@ namespace SpaceGame.IO
                     }
                 }
 
-                if (map.Players.Count > 0)
-                {
-                    using (SQLiteConnection cn = OpenPlayersDB())
-                    {
-                        foreach (PlayerEntity player in map.Players)
-                        {
-                            using (SQLiteCommand cmd = cn.CreateCommand())
-                            {
-                                player.SerializeUpdate(cmd);
-                                cmd.ExecuteNonQuery();
-                            }
-                        }
-
-                        // The bank is the local player's.
-                        if (SpaceGame._bank != null && map.Players.Contains(SpaceGame._playerEntity))
-                        {
-                            using (SQLiteCommand cmd = cn.CreateCommand())
-                            {
-                                cmd.CommandText = "DELETE FROM bank;";
-                                cmd.ExecuteNonQuery();
-                            }
-                            foreach (InventoryItem item in SpaceGame._bank.Contents)
-                            {
-                                WriteBankItem(cn, map.GetChunk(0, 0), item, -1);
-                            }
-                        }
-                    }
-                }
+                SavePlayers(map, map.Players);
 
                 ClearQueuedChangedChunks();
             }
             finally
             {
                 _dbActive = false;
+            }
+        }
+
+        /// <summary>
+        /// The players' rows, by machine name, and the bank, which is the local player's. A joined
+        /// player's game saves its own player alone: the world and the others are the host's.
+        /// </summary>
+        public static void SavePlayers(Map map, List<PlayerEntity> players)
+        {
+            if (players.Count > 0)
+            {
+                using (SQLiteConnection cn = OpenPlayersDB())
+                {
+                    foreach (PlayerEntity player in players)
+                    {
+                        using (SQLiteCommand cmd = cn.CreateCommand())
+                        {
+                            player.SerializeUpdate(cmd);
+                            cmd.ExecuteNonQuery();
+                        }
+                    }
+
+                    // The bank is the local player's.
+                    if (SpaceGame._bank != null && players.Contains(SpaceGame._playerEntity))
+                    {
+                        using (SQLiteCommand cmd = cn.CreateCommand())
+                        {
+                            cmd.CommandText = "DELETE FROM bank;";
+                            cmd.ExecuteNonQuery();
+                        }
+                        foreach (InventoryItem item in SpaceGame._bank.Contents)
+                        {
+                            WriteBankItem(cn, map.GetChunk(0, 0), item, -1);
+                        }
+                    }
+                }
             }
         }
 

@@ -539,11 +539,15 @@ namespace SpaceGame.States
         {
             base.End();
             // The map is saved synchronously before the server stops, so the save completes while
-            // the session is still intact. Only the host saves: a player who joined holds a copy
-            // of the host's map, which is not in its saves.
+            // the session is still intact. Only the host saves the map: a player who joined holds a
+            // copy of the host's map, which is not in its saves, and keeps its own player.
             if (SpaceGame._server._serverRunning)
             {
                 IO.NewSaveHandler.SyncSave(SpaceGame._map);
+            }
+            else
+            {
+                IO.NewSaveHandler.SavePlayers(SpaceGame._map, new List<Entities.PlayerEntity> { SpaceGame._playerEntity });
             }
             SpaceGame._server.ClearInventoryItemDictionary();
             SpaceGame._client.ClearInventoryItemDictionary();
