@@ -46,6 +46,14 @@ namespace SpaceGame.Tests
             // LoadContent gives them.
             Config.LoadData();
             // The game hosts on a free port, apart from other games on this machine.
+            UseAFreePort();
+        }
+
+        /// <summary>
+        /// GameState._port set to a port that nothing on this machine listens on.
+        /// </summary>
+        private static void UseAFreePort()
+        {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             GameState._port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -263,10 +271,7 @@ namespace SpaceGame.Tests
             // The host: a server of its own on another free port, which answers from the world in
             // play when the joined player asks.
             Server host = new Server();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            GameState._port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            UseAFreePort();
             host.Start(GameState._port);
             try
             {
