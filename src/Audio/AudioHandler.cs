@@ -53,6 +53,7 @@ namespace SpaceGame.Audio
 
         private static Song _curSong = null;
         private static bool _newSongLoaded = false;
+        private static bool _songLoadPending = false;
 
         private static AudioEngine _soundFXEngine;
         private static WaveBank _soundFXWaveBank;
@@ -165,6 +166,7 @@ namespace SpaceGame.Audio
                 if (_newSongLoaded)
                 {
                     _newSongLoaded = false;
+                    _songLoadPending = false;
 
                     if (_curSong != null)
                     {
@@ -183,10 +185,10 @@ namespace SpaceGame.Audio
                         }
                     }
                 }
-                else
+                else if (!_songLoadPending)
                 {
-                    // This branch also runs while a load is still pending, so a stopped player can
-                    // queue another load every frame until _newSongLoaded turns true.
+                    // This branch is skipped while a load is still pending, so only one load is
+                    // queued until _newSongLoaded turns true.
                     PlayRandomSong(map);
                 }
             }
@@ -377,6 +379,7 @@ namespace SpaceGame.Audio
                 SongData sd = possibleSongs[songNum];
                 MediaPlayer.Stop();
                 _curSongData = sd;
+                _songLoadPending = true;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadedStartSong), _curSongData.Path);
             }
             else
@@ -384,6 +387,7 @@ namespace SpaceGame.Audio
                 // The fallback picks from every song regardless of location. With no song data at
                 // all, Next(0, 0) returns 0 and the indexer throws.
                 _curSongData = _songDatas[MathUtils.random.Next(0, _songDatas.Count)];
+                _songLoadPending = true;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadedStartSong), _curSongData.Path);
             }
         }
