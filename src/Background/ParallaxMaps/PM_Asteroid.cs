@@ -70,7 +70,7 @@ namespace SpaceGame.Background.ParallaxMaps
             float scaleY = _fullStarBounds.Height / (float)_fullStarTexture.Bounds.Height;
 
             spriteBatch.Begin();
-            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White, worldRotationDeg, new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
+            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White, MathHelper.ToRadians(worldRotationDeg), new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
             spriteBatch.End();
 
             // Celestial objects begin and end their own batches.

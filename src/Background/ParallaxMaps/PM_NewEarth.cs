@@ -328,11 +328,11 @@ namespace SpaceGame.Background.ParallaxMaps
             float invLightPercent = 1 - _map.LightPercent;
             float scaleX=_fullStarBounds.Width/(float)_fullStarTexture.Bounds.Width;
             float scaleY = _fullStarBounds.Height / (float)_fullStarTexture.Bounds.Height;
-            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White * (invLightPercent), worldRotationDeg, new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
+            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White * (invLightPercent), MathHelper.ToRadians(worldRotationDeg), new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
             
             // This uses the night star texture's bounds, origin and scale, so it relies on both
             // star textures having the same size.
-            spriteBatch.Draw(_fullDayStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White * 1 * (_map.LightPercent*0.5f), worldRotationDeg, new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
+            spriteBatch.Draw(_fullDayStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * .5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, Color.White * 1 * (_map.LightPercent*0.5f), MathHelper.ToRadians(worldRotationDeg), new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(scaleX, scaleY), SpriteEffects.None, 0);
             spriteBatch.End();
             
             // Celestial objects are drawn between the batches because they begin and end their own
@@ -365,7 +365,7 @@ namespace SpaceGame.Background.ParallaxMaps
 
             // A one-pixel-wide column of the gradient is stretched across the screen width and
             // scaled to the screen height.
-            spriteBatch.Draw(_planetBackground, new Vector2(0, 0), new Rectangle(1, 1, 1, SpaceGame.SCREEN_HEIGHT), colorMul * alpha, 0, Vector2.Zero, new Vector2(SpaceGame.SCREEN_WIDTH, (float)SpaceGame.SCREEN_HEIGHT / _planetBackground.Height), SpriteEffects.None, 0);
+            spriteBatch.Draw(_planetBackground, new Vector2(0, 0), new Rectangle(1, 1, 1, _planetBackground.Height - 1), colorMul * alpha, 0, Vector2.Zero, new Vector2(SpaceGame.SCREEN_WIDTH, (float)SpaceGame.SCREEN_HEIGHT / (_planetBackground.Height - 1)), SpriteEffects.None, 0);
         }
     }
 }
