@@ -1503,6 +1503,8 @@ namespace SpaceGame
                     }
                 }
             }
+            rdr.Close();
+            cmd.Dispose();
         }
 
         public void DeSerializePrefabsDB(SQLiteConnection cn, Map map)
@@ -1522,6 +1524,8 @@ namespace SpaceGame
                     AddStaticPrefab(curPrefab);
                 }
             }
+            rdr.Close();
+            cmd.Dispose();
         }
 
         public List<LivingEntity> DeSerializeLivingEntitiesDB(SQLiteConnection cn)
@@ -1542,6 +1546,8 @@ namespace SpaceGame
 
                 livingEntities.Add(curEntity);
             }
+            rdr.Close();
+            cmd.Dispose();
             return livingEntities;
         }
 
@@ -1562,6 +1568,8 @@ namespace SpaceGame
                 _bushes.Add(curBush);
                 curBush.CurChunk = this;
             }
+            rdr.Close();
+            cmd.Dispose();
         }
 
         #endregion
