@@ -178,7 +178,7 @@ namespace SpaceGame.Containers
                     // The player's combined ammo total is raised by the same amount, so it stays
                     // equal to the sum of the stacks.
                     CombinedAmmo ca = SpaceGame._playerEntity.GetInventory().GetCombinedAmmo(matchingItem.NewInventoryItemType);
-                    if (ca != null)
+                    if (ca != null && GetRootContainer() is Inventory)
                     {
                         ca.TotalQuantity += item.Amount;
                     }
@@ -575,7 +575,7 @@ namespace SpaceGame.Containers
             get { return _containerId; }
             set
             {
-                if (_containerByIdDict.ContainsKey(_containerId))
+                if (_containerByIdDict.ContainsKey(_containerId) && _containerByIdDict[_containerId] == this)
                 {
                     _containerByIdDict.Remove(_containerId);
                 }
