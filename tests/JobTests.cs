@@ -14,6 +14,7 @@ using SignsOfLife.Entities.Items.HeldItems.Misc.Seeds;
 using SpaceGame.Background;
 using SpaceGame.Containers;
 using SpaceGame.Dialogue;
+using SpaceGame.Effects;
 using SpaceGame.Entities;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.HeldItems;
@@ -573,6 +574,31 @@ namespace SpaceGame.Tests
             _player.LeftMouseDown = false;
             // This one kills the drinker.
             Assert.True(_player.Dying);
+        }
+
+        [Fact]
+        public void ASpikePotionThrownFromTheConsumablesSlotRaisesSpikesThatGoAgain()
+        {
+            _player.GetInventory().AddItem(new SpikePotion());
+            PressKey(Keys.D4);
+            Frames(30);
+            Assert.IsType<SpikePotion>(_player.HeldItem);
+
+            MouseAt(TileCenter(_column + 3, _groundRow));
+            _player.RightMouseDown = true;
+            Frames(60);
+            _player.RightMouseDown = false;
+            for (int i = 0; i < 600 && !_map.Effects.Exists(e => e is SpikePotionEffect); i++)
+            {
+                Frames(1);
+            }
+            Assert.Contains(_map.Effects, e => e is SpikePotionEffect);
+
+            for (int i = 0; i < 600 && _map.Effects.Count > 0; i++)
+            {
+                Frames(1);
+            }
+            Assert.Empty(_map.Effects);
         }
 
         [Fact]

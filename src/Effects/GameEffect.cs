@@ -250,6 +250,11 @@ namespace SpaceGame.Effects
             if (_complete)
             {
                 _lifeTimeOnCompleteRemaining -= gameTime.ElapsedGameTime.Milliseconds;
+
+                if (_lifeTimeOnCompleteRemaining <= 0)
+                {
+                    this.IsDead = true;
+                }
             }
 
             // The block-placement countdown runs only on a running server; clients only animate.
