@@ -108,10 +108,6 @@ namespace SpaceGame.Entities {
                 return;
             }
 
-            // Clearing the target here means the chase block below never runs, so the mob only
-            // stands or keeps its current movement.
-            Target = null;
-
             if (Target != null && ActionDelay <= 0) {
                 int dugX = (int)(X + (Width / 2));
                 int dugY = (int)(Y + (Height / 2));
