@@ -39,7 +39,7 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.HAT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawHat(ref SpriteBatch spriteBatch, PlayerEntity playerEntity, ref Animation animation)
