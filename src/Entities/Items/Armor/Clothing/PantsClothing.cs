@@ -64,7 +64,7 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
            playerEntity.UnequipSlot(EquipSlot.PANTS);
-           base.equipPlayer(playerEntity, notifyNetwork);
+           base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawPelvis(ref SpriteBatch spriteBatch, PlayerEntity playerEntity, ref Animation animation)
