@@ -61,7 +61,7 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.SHIRT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
