@@ -45,7 +45,7 @@ namespace SpaceGame.Entities.Items.Armor
         {
 
             playerEntity.UnequipSlot(EquipSlot.GLOVE);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawBackGlove(ref SpriteBatch spriteBatch, PlayerEntity playerEntity,
