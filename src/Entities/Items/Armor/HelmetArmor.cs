@@ -39,9 +39,9 @@ namespace SpaceGame.Entities.Items.Armor
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.HELMET);
-            // Unequipping calls base.equipPlayer, not base.unEquipPlayer, so the base equip logic
+            // Unequipping calls base.unEquipPlayer, so the base unequip logic
             // runs after the slot is cleared.
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawHelmet(ref SpriteBatch spriteBatch, PlayerEntity playerEntity, ref Animation animation)
