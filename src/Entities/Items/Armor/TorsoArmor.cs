@@ -37,7 +37,7 @@ namespace SpaceGame.Entities.Items.Armor
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.TORSO);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawTorso(ref SpriteBatch spriteBatch, PlayerEntity playerEntity, ref Animation animation)
