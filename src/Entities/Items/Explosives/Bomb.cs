@@ -129,7 +129,7 @@ namespace SpaceGame.Entities.Items.Explosives
 
                     PlayerEntity player = rootInventory.GetPlayer();
                     ParticleHandler.GetNextCachedParticleEffectInstance("ParticleEffects/barrel_bomb_small").Trigger(player.CurGlobalCenter);
-                    player._map.BetterExplosion(CurGlobalCenter, 10.0f, 7.0f);
+                    player._map.BetterExplosion(player.CurGlobalCenter, 10.0f, 7.0f);
                 }
                 
                 IsDead = true; // Just get rid of the item lol (dont really want a explosion here lel)
