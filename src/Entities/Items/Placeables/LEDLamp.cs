@@ -77,9 +77,8 @@ namespace SpaceGame.Entities.Items.Placeables
             else if (attachDirection == AttachDirection.BOTTOM)
             {
                 _currentBounds = _attachedGroundBounds;
-                // This uses the height difference but stores it as a horizontal offset, unlike the
-                // top case.
-                _horizDistFromDefault = (_attachedGroundBounds.Height - _defaultBounds.Height) / 2;
+                // This uses the height difference as a vertical offset, like the top case.
+                _vertDistFromDefault = (_attachedGroundBounds.Height - _defaultBounds.Height) / 2;
             }
             else if (attachDirection == AttachDirection.LEFT)
             {
