@@ -96,7 +96,7 @@ namespace SpaceGame.Entities.Items.RiggedItems
                 {
                     Deactivate();
                 }
-                if(_vel.X > 0 || _vel.X < 0)
+                else if(_vel.X > 0 || _vel.X < 0)
                 {
                     // Checking the transition as well stops the walk animation from restarting
                     // every frame while a blend into it is running.
