@@ -15,8 +15,8 @@ namespace SpaceGame.Entities.Items.Weapons.Melee.Swords
         public IronSpear()
             : base("Iron Spear", "spear_iron", "spear_iron", "spear")
         {
-            // The display name differs from the config key passed to the base constructor.
-            this.Name = "Iron Sword";
+            // The display name matches the config key passed to the base constructor.
+            this.Name = "Iron Spear";
 
             this.SpearType = SpearType.IRON_SPEAR;
             // Recorded type that DeSerializeSpearDB uses to rebuild this class.
