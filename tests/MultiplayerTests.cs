@@ -6,6 +6,7 @@ using System.Threading;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using SpaceGame.Entities;
+using SpaceGame.Entities.HeldItems;
 using SpaceGame.Entities.Items;
 using SpaceGame.Entities.Items.Containers;
 using SpaceGame.Items;
@@ -194,6 +195,23 @@ namespace SpaceGame.Tests
             // The builder has its change already: the next thing that it gets is its chat line.
             Send(builder, PacketTypes.CHAT, om => om.Write("done"));
             Receive(builder, PacketTypes.CHAT);
+        }
+
+        [Fact]
+        public void APlayerAskedAboutIsSeenHoldingWhatItHolds()
+        {
+            Map map = HostMap();
+            int holderId, askerId;
+            Join("holder", out holderId);
+            NetClient asker = Join("asker", out askerId);
+            map._playerEntityDictionary[holderId].HeldItem = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.IRON_PICK);
+
+            // As Client.SendPlayerInfoRequest writes it, read as Client.ReceivedPlayerInfoReponse reads it.
+            Send(asker, PacketTypes.PLAYER_INFO_REQUEST, om => om.Write(holderId));
+            PlayerEntity seen = PlayerEntity.NetworkDeserializePlayer(Receive(asker, PacketTypes.PLAYER_INFO_REQUEST));
+
+            Assert.Equal(holderId, seen.PlayerId);
+            Assert.Equal(InventoryItemType.IRON_PICK, seen.NextHeldItem.NewInventoryItemType);
         }
 
         [Fact]

@@ -769,6 +769,7 @@ namespace SpaceGame.Entities
                 SerializeEquipSlot(binWriter, EquipSlot.MEG_ILLUMINATE_GEM);
                 SerializeEquipSlot(binWriter, EquipSlot.MEG_LENS);
                 SerializeEquipSlot(binWriter, EquipSlot.MEG_CORE);
+                SerializeEquipSlot(binWriter, EquipSlot.MEG_MOUNT);
             }
 
             byte[] returnArray = memoryStream.ToArray();
@@ -3342,8 +3343,7 @@ namespace SpaceGame.Entities
         }
 
         /// <summary>
-        /// Reads six slot ints in the written order. The back slot's int, sent seventh, is not read
-        /// here.
+        /// Reads seven slot ints in the written order, the back slot's int last.
         /// </summary>
         public void NetworkDeserializeEquipment(NetIncomingMessage inmsg)
         {
@@ -3353,6 +3353,7 @@ namespace SpaceGame.Entities
             InventoryItemType bootItemType = (InventoryItemType)inmsg.ReadInt32();
             InventoryItemType gloveItemType = (InventoryItemType)inmsg.ReadInt32();
             InventoryItemType armItemType = (InventoryItemType)inmsg.ReadInt32();
+            InventoryItemType backItemType = (InventoryItemType)inmsg.ReadInt32();
 
             EquipNewOrUnequip(helmetItemType, EquipSlot.HELMET);
             EquipNewOrUnequip(torsoItemType, EquipSlot.TORSO);
@@ -3360,6 +3361,7 @@ namespace SpaceGame.Entities
             EquipNewOrUnequip(bootItemType, EquipSlot.BOOT);
             EquipNewOrUnequip(gloveItemType, EquipSlot.GLOVE);
             EquipNewOrUnequip(armItemType, EquipSlot.ARM);
+            EquipNewOrUnequip(backItemType, EquipSlot.BACK);
         }
 
         private void EquipNewOrUnequip(InventoryItemType itemType, EquipSlot equipSlot)
