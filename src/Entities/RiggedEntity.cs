@@ -172,9 +172,8 @@ namespace SpaceGame.Entities
                 BoneTransformation boneTransform = _animationPlayer.BoneTransformations[_animationPlayer.GetBoneTransformIndex(bone.Name)];
 
                 Vector2 boneOrigin;
-                // The flip test here is the reverse of UpdateAttachedDynamicEntities, matching
-                // GetGlobalBoneOrigin rather than the attach methods.
-                if (!isFlipped)
+                // The flip test here matches UpdateAttachedDynamicEntities and the attach methods.
+                if (isFlipped)
                 {
                     boneOrigin = new Vector2(X + _animationOffsetX - boneTransform.Position.X, Y + _animationOffsetY + boneTransform.Position.Y);
                 }
@@ -182,7 +181,7 @@ namespace SpaceGame.Entities
                     boneOrigin = new Vector2(X + _animationOffsetX + boneTransform.Position.X, Y + _animationOffsetY + boneTransform.Position.Y);
 
                 float boneRotation = boneTransform.Rotation;
-                if (!isFlipped)
+                if (isFlipped)
                     boneRotation = -boneTransform.Rotation;
 
                 if (boneRotation < 0)
@@ -191,7 +190,7 @@ namespace SpaceGame.Entities
                     boneRotation -= MathHelper.TwoPi;
 
                 Vector2 desiredGlobalPosition;
-                if (!isFlipped)
+                if (isFlipped)
                     desiredGlobalPosition = GeomUtils.rotatePoint(new Vector2(boneOrigin.X - particle.AttachedOffset.X, boneOrigin.Y + particle.AttachedOffset.Y), boneOrigin, boneRotation);
                 else
                     desiredGlobalPosition = GeomUtils.rotatePoint(boneOrigin + particle.AttachedOffset, boneOrigin, boneRotation);
