@@ -653,6 +653,7 @@ namespace SpaceGame.Entities
                                 // The vertical knockback is damped to 75 % of the horizontal
                                 // magnitude of 10.
                                 player.VelY = player.Velocity.Y * 0.75f;
+                                return;
                             }
                         }
                     }
