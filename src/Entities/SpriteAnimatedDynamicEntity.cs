@@ -361,16 +361,17 @@ namespace SpaceGame.Entities
         public void AttachDynamicEntity(DynamicEntity dynamicEntity)
         {
             Vector2 center = new Vector2(X + Width * 0.5f, Y + Height * 0.5f);
+            Vector2 unrotatedPos = GeomUtils.rotatePoint(new Vector2(dynamicEntity.X, dynamicEntity.Y), center, -(float)GeomUtils.DegreeToRadian(_rotation));
             Vector2 diffPos;
             if (isFlipped) //clockwise
             {
                 // When flipped, the X offset is stored mirrored so UpdateAttachedDynamicEntities
                 // can un-mirror it the same way.
-                diffPos = new Vector2(center.X - dynamicEntity.X, dynamicEntity.Y - center.Y);
+                diffPos = new Vector2(center.X - unrotatedPos.X, unrotatedPos.Y - center.Y);
             }
             else
             {
-                diffPos = new Vector2(dynamicEntity.X - center.X, dynamicEntity.Y - center.Y);
+                diffPos = new Vector2(unrotatedPos.X - center.X, unrotatedPos.Y - center.Y);
             }
 
             dynamicEntity._diffPos = diffPos;
@@ -468,7 +469,7 @@ namespace SpaceGame.Entities
             Rectangle curFrameBounds = compiledSpriteAnimation.GetCurrentFrameBounds();
 
             //if outside of texture rectangle, return right away, nothing to do with pixel perfect collisions
-            if (texturePoint.X < 0 || texturePoint.X > Width || texturePoint.Y < 0 || texturePoint.Y > Height)
+            if (texturePoint.X < 0 || texturePoint.X >= Width || texturePoint.Y < 0 || texturePoint.Y >= Height)
             {
                 return false;
             }
@@ -476,7 +477,7 @@ namespace SpaceGame.Entities
             {
                 // The texture is sampled mirrored when the entity is flipped, matching how it is
                 // drawn.
-                texturePoint.X = Width - texturePoint.X;
+                texturePoint.X = Width - 1 - (float)Math.Floor(texturePoint.X);
             }
 
             //otherwise, begin pixel perfect checking
