@@ -15,8 +15,7 @@ namespace SpaceGame.Entities
         private static String _compiledTexturePath = "SpriteSheets/InventorySpriteSheet";
         private Texture2D _texture;
         /// <summary>
-        /// The comment calls this tiles, but _maxRect uses it as pixels while IsPointWithin
-        /// multiplies it by the tile width.
+        /// Measured in tiles; _maxRect and IsPointWithin multiply it by the tile width.
         /// </summary>
         private float _range; //tiles
         private Color _color;
@@ -51,7 +50,8 @@ namespace SpaceGame.Entities
 
             // The bounding square is fixed at construction, so changing TileRange later does not
             // resize it.
-            _maxRect = new Rectangle((int)(x - _range), (int)(y - _range), (int)(_range * 2), (int)(_range * 2));
+            float pixelRange = _range * Map.TILE_WIDTH;
+            _maxRect = new Rectangle((int)(x - pixelRange), (int)(y - pixelRange), (int)(pixelRange * 2), (int)(pixelRange * 2));
         }
 
         public override void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
@@ -72,7 +72,7 @@ namespace SpaceGame.Entities
 
         public bool IsPointWithin(Vector2 point)
         {
-            // Checks against range times the tile width, a different scale from _maxRect.
+            // Checks against range times the tile width, the same scale as _maxRect.
             if (GeomUtils.isWithin(point.X, point.Y, X, Y, _range * Map.TILE_WIDTH))
                 return true;
             return false;
