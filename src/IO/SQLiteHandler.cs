@@ -58,14 +58,17 @@ namespace SpaceGame.IO
             {
                 switch (dbVersion)
                 {
-                    // Version 0 creates DB_INFO, records version 1, and adds the CustomName column
-                    // to inventoryItems. A failure partway leaves the steps already done in place,
-                    // and they run again next time.
+                    // Version 0 creates DB_INFO, records version 1, and adds the CustomName and
+                    // DisplayNameInInventory columns to inventoryItems. The steps run in one
+                    // transaction, so a failure partway undoes all of them.
                     case 0:
                         {
                             int toDBVersion = 1;
 
+                            using (SQLiteTransaction transaction = openConnection.BeginTransaction())
+                            {
                             SQLiteCommand sqCMD = openConnection.CreateCommand();
+                            sqCMD.Transaction = transaction;
 
                             sqCMD.CommandText = "CREATE TABLE DB_INFO(DBVersion INTEGER)";
                             sqCMD.ExecuteNonQuery();
@@ -73,8 +76,14 @@ namespace SpaceGame.IO
                             sqCMD.CommandText = "INSERT INTO DB_INFO(DBVersion) VALUES('" + toDBVersion+ "');";
                             sqCMD.ExecuteNonQuery();
 
-                            sqCMD.CommandText = "ALTER TABLE inventoryItems ADD COLUMN CustomName TEXT DisplayNameInInventory INTEGER";
+                            sqCMD.CommandText = "ALTER TABLE inventoryItems ADD COLUMN CustomName TEXT";
                             sqCMD.ExecuteNonQuery();
+
+                            sqCMD.CommandText = "ALTER TABLE inventoryItems ADD COLUMN DisplayNameInInventory INTEGER";
+                            sqCMD.ExecuteNonQuery();
+
+                            transaction.Commit();
+                            }
 
                             dbVersion = toDBVersion;
                         }
