@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -567,7 +568,10 @@ namespace SpaceGame.Items
                 // becomes the current item.
                 while (parents.Count > 0)
                 {
-                    parents.Peek().GetContainerUI().AddItemClean(item);
+                    if (item != null)
+                    {
+                        parents.Peek().GetContainerUI().AddItemClean(item);
+                    }
                     int left = remaining.Pop() - 1;
                     if (left > 0)
                     {
@@ -600,8 +604,8 @@ namespace SpaceGame.Items
             string customName = binReader.ReadString();
             bool displayNameInInventory = binReader.ReadBoolean();
             InventoryItem item = InventoryItemHandler.GetNewItemByItemType(newInventoryItemType);
-            // When the type has no item, no trailing type-specific field is consumed, and the
-            // assignments below dereference a null item.
+            // When the type has no item, no trailing type-specific field is consumed, and null is
+            // returned.
             if (item != null)
             {
                 if (item is BlockItem)
@@ -624,12 +628,12 @@ namespace SpaceGame.Items
                     TechWallDisplayFrame frame = item as TechWallDisplayFrame;
                     frame.SetDisplayID(itemDisplayID);
                 }
+                item.LocalX = localX;
+                item.LocalY = localY;
+                item.Amount = amount;
+                item.CustomName = customName;
+                item.DisplayNameInInventory = displayNameInInventory;
             }
-            item.LocalX = localX;
-            item.LocalY = localY;
-            item.Amount = amount;
-            item.CustomName = customName;
-            item.DisplayNameInInventory = displayNameInInventory;
             return item;
         }
 
@@ -716,7 +720,7 @@ namespace SpaceGame.Items
             // Values are joined straight into the SQL text, so tableName must come from code and
             // never from input. The InventoryItemType column receives the mob-dropped flag as 0 or
             // 1, not the type.
-            string query = "INSERT INTO " + tableName + " (InventoryItemTypeID, InventoryItemType, ItemID, WorldId, ChunkId, ContainerId, LastX, LastY, LastVelX, LastVelY, LastLocalX, LastLocalY, Amount, AttachedBushID, AttachedTreeID, Floating, Flipped) VALUES (" + ((int)NewInventoryItemType) + "," + dropped + "," + ItemID + "," + CurChunk.MapId + "," + CurChunk.ChunkId + "," + containerId + "," + X + "," + Y + "," + this.VelX + "," + this.VelY + "," + LocalX + "," + LocalY + "," + Amount + "," + AttachedBushID + "," + AttachedTreeID + "," + FloatingInt + "," + flip + ");";
+            string query = "INSERT INTO " + tableName + " (InventoryItemTypeID, InventoryItemType, ItemID, WorldId, ChunkId, ContainerId, LastX, LastY, LastVelX, LastVelY, LastLocalX, LastLocalY, Amount, AttachedBushID, AttachedTreeID, Floating, Flipped) VALUES (" + ((int)NewInventoryItemType) + "," + dropped + "," + ItemID + "," + CurChunk.MapId + "," + CurChunk.ChunkId + "," + containerId + "," + X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture) + "," + this.VelX.ToString(CultureInfo.InvariantCulture) + "," + this.VelY.ToString(CultureInfo.InvariantCulture) + "," + LocalX + "," + LocalY + "," + Amount + "," + AttachedBushID + "," + AttachedTreeID + "," + FloatingInt + "," + flip + ");";
             return query;
         }
 
