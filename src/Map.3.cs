@@ -77,11 +77,9 @@ namespace SpaceGame
             // The first 30% of rays fade in from the cone's edge. For a 90 degree spread,
             // angleStep is 45 and the fade covers rays 0..13.
             int startNoGradientPixel = (int)Math.Floor(angleStep * percAtEnd);
-            // The fade-out start subtracts range rather than angleStep, so it depends on the
-            // range. For angleStep 45 and range 10, rays from 42 onward fade out. A large range
-            // can move this start below zero, and the fade-out percentage then goes negative and
-            // the ray's power is clamped to zero on its first cell.
-            int endContinueGradientPixel = (int)Math.Floor(angleStep - range * percAtEnd);
+            // The last rays mirror the fade-in towards the cone's other edge. For angleStep 45,
+            // rays from 32 onward fade out.
+            int endContinueGradientPixel = angleStep - startNoGradientPixel;
 
             // Number of march steps along each ray. For range 10 and a step of 8 px, distMax is
             // 40.
@@ -232,7 +230,7 @@ namespace SpaceGame
             double percAtEnd = 0.3f;
 
             int startNoGradientPixel = (int)Math.Floor(angleStep * percAtEnd);
-            int endContinueGradientPixel = (int)Math.Floor(angleStep - range * percAtEnd);
+            int endContinueGradientPixel = angleStep - startNoGradientPixel;
 
             int distMax = (int)Math.Floor((endDist / stepAmount));
 
@@ -1166,14 +1164,14 @@ namespace SpaceGame
             int yStart = (int)Math.Floor(locY - entity.Height / 2);
             int yEnd = (int)Math.Floor(locY + entity.Height / 2);
 
-            // Samples the box every tile width, so the far edge itself is never tested. A box
-            // narrower than its start offset into a tile can straddle an unchecked tile.
-            for (int i = xStart; i < xEnd; i += TILE_WIDTH)
+            // Samples the box every tile width and clamps the last sample to the far edge, so
+            // every tile the box covers is tested.
+            for (int i = xStart; i < xEnd + TILE_WIDTH; i += TILE_WIDTH)
             {
-                for (int j = yStart; j < yEnd; j += TILE_HEIGHT)
+                for (int j = yStart; j < yEnd + TILE_HEIGHT; j += TILE_HEIGHT)
                 {
-                    int xTile = (int)Math.Floor((float)i / (float)TILE_WIDTH);
-                    int yTile = (int)Math.Floor((float)j / (float)TILE_HEIGHT);
+                    int xTile = (int)Math.Floor((float)Math.Min(i, xEnd - 1) / (float)TILE_WIDTH);
+                    int yTile = (int)Math.Floor((float)Math.Min(j, yEnd - 1) / (float)TILE_HEIGHT);
 
                     if (!IsTileWalkable(xTile, yTile))
                     {
