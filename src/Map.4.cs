@@ -396,7 +396,7 @@ namespace SpaceGame
                             this.SetColoredLightLevel(curTileX, curTileY, color, (byte)lightLevel);
                             break;
                         }
-                        else if (lightLevel < this.GetColoredLightLevel(curTileX, curTileY))
+                        else if (lightLevel > this.GetColoredLightLevel(curTileX, curTileY))
                         {
                             this.SetColoredLightLevel(curTileX, curTileY, color, (byte)lightLevel);
                         }
