@@ -636,8 +636,8 @@ namespace SpaceGame
                                 lightLevel.A = clr.A;
                                 float amount = (float)lightLevel.A / 255.0f;
                                 Color clr2 = new Color((int)lightLevel.R, (int)lightLevel.G, (int)lightLevel.B, 0);
-                                Color.Lerp(clr2, clr, 1.0f - amount);
-                                spriteBatch.Draw(_whiteSquare, new Vector2(drawRenderX, drawRenderY), Color.White);
+                                Color clr3 = Color.Lerp(clr2, clr, 1.0f - amount);
+                                spriteBatch.Draw(_whiteSquare, new Vector2(drawRenderX, drawRenderY), clr3);
                             }
                             else
                             {
