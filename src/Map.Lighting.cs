@@ -753,7 +753,7 @@ namespace SpaceGame
         private static int ChunkedLightCell(ref Map map, Rectangle chunkLightRect, int lightLevel, ref byte[,] lightingData, IntPoint lightingTileLoc, int solidFalloff, int airFalloff, IntPoint lastTile, int originTileX, int originTileY)
         {
             //this bounds check automatically handles wrapping, since chunkrects are wholly contained within or without the entire map
-            if (lightingTileLoc.X <= chunkLightRect.X || lightingTileLoc.X >= chunkLightRect.X + chunkLightRect.Width || lightingTileLoc.Y <= chunkLightRect.Y || lightingTileLoc.Y >= chunkLightRect.Y + chunkLightRect.Height)
+            if (lightingTileLoc.X < chunkLightRect.X || lightingTileLoc.X >= chunkLightRect.X + chunkLightRect.Width || lightingTileLoc.Y < chunkLightRect.Y || lightingTileLoc.Y >= chunkLightRect.Y + chunkLightRect.Height)
             {
                 //no point in lighting the neighboring tiles that aren't on this chunk
                 return lightLevel;
@@ -895,11 +895,20 @@ namespace SpaceGame
             //Render tile starts as the lighting tile
             IntPoint renderTile = new IntPoint(intPoint.X / _lightingSubdivisions, intPoint.Y / _lightingSubdivisions);
 
+            int renderWrappedCellX = MathUtils.LoopInt(GetNumCols(), renderTile.X);
+            int wrappedCellX = MathUtils.LoopInt(GetNumCols() * _lightingSubdivisions, intPoint.X);
+
+            //outside the map vertically
+            if (intPoint.Y < 0 || intPoint.Y >= GetNumRows() * _lightingSubdivisions)
+            {
+                return 0;
+            }
+
             if (renderTile.X != originTileX || renderTile.Y != originTileY)
             {
                 double distToLighting = GeomUtils.distance(lastTile.X, lastTile.Y, intPoint.X, intPoint.Y);
 
-                if (GetTileUnsafe(renderTile.X, renderTile.Y) != null)
+                if (GetTileUnsafe(renderWrappedCellX, renderTile.Y) != null)
                 {
                     lightLevel -= (int)(solidFalloff * distToLighting);
                 }
@@ -916,11 +925,11 @@ namespace SpaceGame
             }
 
             // The alpha channel holds the stored light level and is used for the max test.
-            Color existingColoredLightLevel = _colorLightingData[intPoint.Y, intPoint.X];
+            Color existingColoredLightLevel = _colorLightingData[intPoint.Y, wrappedCellX];
 
             if ((byte)lightLevel > existingColoredLightLevel.A)
             {
-                AddColoredLightLevel(intPoint.X, intPoint.Y, lightColor, (byte)lightLevel);
+                AddColoredLightLevel(wrappedCellX, intPoint.Y, lightColor, (byte)lightLevel);
             }
 
             return lightLevel;
