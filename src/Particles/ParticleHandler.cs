@@ -198,7 +198,7 @@ namespace SpaceGame.Particles
 
         public static void RemoveEffectUnder(ParticleEffect effect)
         {
-            _effectManagerUnderScreen.Remove(effect);
+            _effectManagerUnder.Remove(effect);
         }
 
         /// <summary>
