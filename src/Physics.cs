@@ -568,6 +568,7 @@ namespace SpaceGame
                     _collidedSide = null;
                     // Having moved along X already, the entity only needs a Y resolve here; X is
                     // not moved again.
+                    entity.Y -= moveY;
                     HandleVerticalAxisTileCollisions(entity, map, moveY);
                     if (_collidedSide != null)
                     {
