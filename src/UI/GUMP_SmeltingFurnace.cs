@@ -128,6 +128,8 @@ namespace SpaceGame.UI {
                             _overlayAlpha = _overlayActiveMinAlpha;
                             _overlayBounce = false;
                         }
+                    } else {
+                        _overlayBounce = false;
                     }
                 } else {
                     if (_overlayAlpha < 1d) {
