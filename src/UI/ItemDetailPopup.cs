@@ -1563,8 +1563,8 @@ namespace SpaceGame.UI
             DrawStrokedString(spriteBatch, _spriteFont, _item.Name, new Vector2(popupStartX + halfBuffer, popupStartY + buffer - 2), Color.Cyan);
             DrawStrokedString(spriteBatch, _spriteFont, _item.Category, new Vector2(popupStartX + popupWidth - (categoryWidth + halfBuffer), popupStartY + buffer - 2), Color.Cyan);
 
-            // The block layout does not set _lastDetailBounds. It keeps whatever the last drawn
-            // popup stored.
+            // The hit bounds cover only the detail panel, as in the other layouts.
+            _lastDetailBounds = new Rectangle(detailX, totalDetailStartY, detailWidth, detailHeight);
             DrawBoxWithBackground(spriteBatch, detailX, totalDetailStartY, detailWidth, detailHeight);
             DrawStrokedString(spriteBatch, _spriteFont, desc, new Vector2(detailX + halfBuffer, totalDetailStartY + (halfBuffer + 2)), Color.Cyan);
 
@@ -1860,7 +1860,7 @@ namespace SpaceGame.UI
                 if (_item.Stackable && _item.Amount > 1)
                 {
                     DrawSplitIconBox(spriteBatch, extraPopupStartX, detailStartY + detailHeight, extraButtonHeight, extraButtonHeight);
-                    DrawSplitBox(spriteBatch, extraPopupStartX + extraButtonHeight, detailStartY + detailHeight, detailWidth, extraButtonHeight);
+                    DrawSplitBox(spriteBatch, detailX, detailStartY + detailHeight, detailWidth, extraButtonHeight);
                 }
             }
         }
