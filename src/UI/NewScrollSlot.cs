@@ -242,7 +242,10 @@ namespace SpaceGame.UI
                         if (_slotItems.Count() > 0)
                         {
                             _selectedItem = _slotItems[0].CurrentItem;
-                            ActivateSelectedItem(playerEntity);
+                            if (this == NewHUD.SelectedSlot)
+                            {
+                                ActivateSelectedItem(playerEntity);
+                            }
                         }
                         else
                         {
