@@ -31,11 +31,7 @@ namespace SpaceGame.UI {
             _position = position;
             _label = label;
             _labelBounds = _font.MeasureString(label);
-            // Centers the label on the point 41 pixels in from the slot corner; for example, a 10
-            // by 12 label lands at offset (36, 35).
-            _labelPosition = new Vector2(position.X + (int)((41 - _labelBounds.X/2)), position.Y + (int)((41 - _labelBounds.Y/2)));
-            // The item is drawn 24 pixels in from the slot corner.
-            _itemDrawPosition = new Vector2(position.X + 24, position.Y + 24);
+            UpdateDrawPositions();
         }
 
         public void Draw(SpriteBatch spriteBatch, Texture2D texture) {
@@ -93,17 +89,25 @@ namespace SpaceGame.UI {
 
         public Vector2 Position {
             get { return _position; }
-            set { _position = value; }
+            set { _position = value; UpdateDrawPositions(); }
         }
 
         public float X {
             get { return _position.X; }
-            set { _position.X = value; }
+            set { _position.X = value; UpdateDrawPositions(); }
         }
 
         public float Y {
             get { return _position.Y; }
-            set { _position.Y = value; }
+            set { _position.Y = value; UpdateDrawPositions(); }
+        }
+
+        private void UpdateDrawPositions() {
+            // Centers the label on the point 41 pixels in from the slot corner; for example, a 10
+            // by 12 label lands at offset (36, 35).
+            _labelPosition = new Vector2(_position.X + (int)((41 - _labelBounds.X/2)), _position.Y + (int)((41 - _labelBounds.Y/2)));
+            // The item is drawn 24 pixels in from the slot corner.
+            _itemDrawPosition = new Vector2(_position.X + 24, _position.Y + 24);
         }
 
         /// <summary>
