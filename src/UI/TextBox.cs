@@ -151,7 +151,6 @@ namespace SpaceGame.UI
             if ((scissorRectangle.Y + scissorRectangle.Height) > (oldRectangle.Y + oldRectangle.Height))
             {
                 botDifference = (scissorRectangle.Y + scissorRectangle.Height) - (oldRectangle.Y + oldRectangle.Height);
-                scissorRectangle.Y = oldRectangle.Y + 98; //We start 98 pixels down because that's where the 
                 scissorRectangle.Height = scissorRectangle.Height - botDifference;
             }
 
@@ -187,7 +186,9 @@ namespace SpaceGame.UI
                 }
                 newY += chatLine.Height;
             }
+            spriteBatch.End();
             spriteBatch.GraphicsDevice.ScissorRectangle = oldRectangle;
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, _rasterizerState);
 
             _scrollBar.Draw(spriteBatch, parentPosition);
 
@@ -247,7 +248,9 @@ namespace SpaceGame.UI
             }
 
 
+            spriteBatch.End();
             spriteBatch.GraphicsDevice.ScissorRectangle = oldRectangle;
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, _rasterizerState);
 
             _scrollBar.Draw(spriteBatch, parentPosition);
 
