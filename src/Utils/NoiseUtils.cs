@@ -47,7 +47,7 @@ namespace SpaceGame.Utils
 
         /// <summary>
         /// Maps x and y onto two circles in 4D noise space, so the result wraps seamlessly every
-        /// mapWidth along each axis.
+        /// mapWidth along x and every mapHeight along y.
         /// </summary>
         public static double TilingSimplexFBM2D(SeededSimplexNoise seededSimplexNoise, int mapWidth, int mapHeight,  int octaves, double frequency, double lacunarity, double persistence, double x, double y)
         {
@@ -55,16 +55,15 @@ namespace SpaceGame.Utils
 
             //Fit it in the world
             double wnx = (double)x / mapWidth;
-            // Y is divided by mapWidth as well, so Y wraps every mapWidth, and mapHeight is never
-            // used.
-            double wny = (double)y / mapWidth;
+            // Y is divided by mapHeight, so Y wraps every mapHeight.
+            double wny = (double)y / mapHeight;
 
-            // A circle radius of mapWidth / 2π keeps the circumference at mapWidth, so noise
-            // detail along the map stays at about one unit per tile.
+            // A circle radius of mapWidth / 2π (mapHeight / 2π for Y) keeps the circumference at
+            // the map size, so noise detail along the map stays at about one unit per tile.
             xV1 = System.Math.Cos(wnx * 2 * System.Math.PI) * (mapWidth) / (2 * System.Math.PI);
-            xV2 = System.Math.Cos(wny * 2 * System.Math.PI) * (mapWidth) / (2 * System.Math.PI);
+            xV2 = System.Math.Cos(wny * 2 * System.Math.PI) * (mapHeight) / (2 * System.Math.PI);
             xV3 = System.Math.Sin(wnx * 2 * System.Math.PI) * (mapWidth) / (2 * System.Math.PI);
-            xV4 = System.Math.Sin(wny * 2 * System.Math.PI) * (mapWidth) / (2 * System.Math.PI);
+            xV4 = System.Math.Sin(wny * 2 * System.Math.PI) * (mapHeight) / (2 * System.Math.PI);
 
             return SimplexFBM4D(seededSimplexNoise, octaves, frequency, lacunarity, persistence, xV1, xV2, xV3, xV4);
         }
