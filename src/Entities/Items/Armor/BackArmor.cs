@@ -36,7 +36,7 @@ namespace SpaceGame.Entities.Items.Armor
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.BACK);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         public void DrawBack(ref SpriteBatch spriteBatch, PlayerEntity playerEntity, ref Animation animation)

@@ -43,7 +43,7 @@ namespace SpaceGame.Entities.Items.Armor
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {            
             playerEntity.UnequipSlot(EquipSlot.BOOT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>

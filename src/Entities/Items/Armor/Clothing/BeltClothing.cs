@@ -38,13 +38,10 @@ namespace SpaceGame.Entities.Items.Armor.Clothing
             base.equipPlayer(playerEntity, notifyNetwork);
         }
 
-        /// <summary>
-        /// This clears the BELT slot and then calls base.equipPlayer, not base.unEquipPlayer.
-        /// </summary>
         public override void unEquipPlayer(Entities.PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.UnequipSlot(EquipSlot.BELT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
