@@ -69,9 +69,9 @@ namespace SpaceGame.Entities.Items.Blueprints {
                     // The row uses CurChunk for its world and chunk ids, so the item must belong
                     // to a chunk when it is saved.
                     Chunk chunk = CurChunk;
-                    int floatingInt = 0;
+                    int mobDroppedInt = 0;
                     if (_mobDropped) {
-                        floatingInt = 1;
+                        mobDroppedInt = 1;
                     }
 
                     // The table name is joined into the SQL text because SQLite parameters cannot
@@ -81,7 +81,7 @@ namespace SpaceGame.Entities.Items.Blueprints {
                         " (InventoryItemTypeID, InventoryItemType, ItemID, WorldId, ChunkId, ContainerId, LastX, LastY, LastVelX, LastVelY, LastLocalX, LastLocalY, Amount, Floating, Val) " +
                         "VALUES (@inventoryItemTypeId, @inventoryItemType, @itemId, @worldId, @chunkId, @containerId, @lastX, @lastY, @lastVelX, @lastVelY, @lastLocalX, @lastLocalY, @amount, @floating, @val);";
                     cmd.Parameters.AddWithValue("@inventoryItemTypeId", (int)NewInventoryItemType);
-                    cmd.Parameters.AddWithValue("@inventoryItemType", floatingInt);
+                    cmd.Parameters.AddWithValue("@inventoryItemType", mobDroppedInt);
                     cmd.Parameters.AddWithValue("@itemId", ItemID);
                     cmd.Parameters.AddWithValue("@worldId", chunk.MapId);
                     cmd.Parameters.AddWithValue("@chunkId", chunk.ChunkId);

@@ -597,10 +597,10 @@ namespace SpaceGame.Entities.Items.Consumables
                 using (var updateCmd = cn.CreateCommand())
                 {
                     Chunk chunk = CurChunk;
-                    int mat = 0;
+                    int mobDropped = 0;
                     if (_mobDropped)
                     {
-                        mat = 1;
+                        mobDropped = 1;
                     }
 
                     // The table name is concatenated into the SQL, so it must come from code and
@@ -611,7 +611,7 @@ namespace SpaceGame.Entities.Items.Consumables
                     + "@typeId, @mat, @itemId, @worldId, @chunkId, @containerId, @x, @y, @velX, @velY, @localX, @localY, "
                     + "@planted, @growTime, @amount, @floating);";
                     updateCmd.Parameters.AddWithValue("@typeId", (int)NewInventoryItemType);
-                    updateCmd.Parameters.AddWithValue("@mat", mat);
+                    updateCmd.Parameters.AddWithValue("@mat", mobDropped);
                     updateCmd.Parameters.AddWithValue("@itemId", ItemID);
                     updateCmd.Parameters.AddWithValue("@worldId", chunk.MapId);
                     updateCmd.Parameters.AddWithValue("@chunkId", chunk.ChunkId);
