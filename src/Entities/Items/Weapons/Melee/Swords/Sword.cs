@@ -241,7 +241,8 @@ namespace SpaceGame.Entities.Items.Weapons.Melee.Swords
         }
 
         /**
-         * Called as part of recieving a packet
+         * Called every frame while the local player holds the button; a received swing goes
+         * through NetworkReceivedAction
          * */
         protected override void Swing(PlayerEntity playerEntity, int identifier)
         {
