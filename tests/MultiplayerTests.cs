@@ -201,9 +201,9 @@ namespace SpaceGame.Tests
         public void APlayerAskedAboutIsSeenHoldingWhatItHolds()
         {
             Map map = HostMap();
-            int holderId, askerId;
+            int holderId;
             Join("holder", out holderId);
-            NetClient asker = Join("asker", out askerId);
+            NetClient asker = Join("asker", out _);
             map._playerEntityDictionary[holderId].HeldItem = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.IRON_PICK);
 
             // As Client.SendPlayerInfoRequest writes it, read as Client.ReceivedPlayerInfoReponse reads it.
