@@ -535,16 +535,18 @@ namespace SpaceGame.Tests
             Assert.DoesNotContain(shells, _map.GetChunkAtTile(_column + 2, _groundRow - 1).NearbyItems);
         }
 
-        [Fact]
-        public void APistolFromTheWeaponsSlotFiresItsRoundsAndEachFrameIsDrawn()
+        [Theory]
+        [InlineData((int)InventoryItemType.PISTOL_9MM)]
+        [InlineData((int)InventoryItemType.PULSE_RIFLE)]
+        public void AGunFromTheWeaponsSlotFiresItsRoundsAndEachFrameIsDrawn(int gunType)
         {
             Ammo_9mm rounds = new Ammo_9mm();
             rounds.Amount = 20;
             _player.GetInventory().AddItem(rounds);
-            _player.GetInventory().AddItem(new Pistol_9mm());
+            _player.GetInventory().AddItem(InventoryItemHandler.GetNewItemByItemTypeID(gunType));
             PressKey(Keys.D2);
             Frames(30);
-            Assert.IsType<Pistol_9mm>(_player.HeldItem);
+            Gun gun = Assert.IsAssignableFrom<Gun>(_player.HeldItem);
 
             MouseAt(TileCenter(_column + 10, _groundRow - 2));
             _player.LeftMouseDown = true;
@@ -555,7 +557,7 @@ namespace SpaceGame.Tests
             }
             _player.LeftMouseDown = false;
             // Rounds are loaded from the bag, and more than one of them fired.
-            Assert.True(((Pistol_9mm)_player.HeldItem).AmmoInClip < 20 - rounds.Amount - 1);
+            Assert.True(gun.AmmoInClip < 20 - rounds.Amount - 1);
         }
 
         [Fact]

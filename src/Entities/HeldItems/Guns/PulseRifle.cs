@@ -35,8 +35,9 @@ namespace SpaceGame.Entities.HeldItems.Guns
             FireDelay = 100f;
             Spread = 0.05;
             _gunTextureBounds = _gunDictionary.TextureCollection[_gunTextureName];
-            // Ammo is set to the flare gun shell type, while Fire spawns 9mm rounds.
-            SetAmmo(InventoryItemType.FLARE_GUN_SHELL);
+            // Fire spawns 9mm rounds, so it takes 9mm ammo.
+            PossibleActualAmmoType.Add(InventoryItemType.AMMO_9MM);
+            SetAmmo(InventoryItemType.AMMO_9MM);
             BulletSpawnOffset = new Vector2(60, 2);
 
             NewInventoryItemType = InventoryItemType.PULSE_RIFLE;
