@@ -347,6 +347,29 @@ namespace SpaceGame.Tests
         }
 
         [Fact]
+        public void AnEntropyBladeSwungInAPocketDeepInTheGroundLightsItAroundTheHand()
+        {
+            int floor = _groundRow + 30;
+            for (int x = _column - 3; x <= _column + 3; x++)
+            {
+                for (int y = floor - 5; y < floor; y++)
+                {
+                    _map.SetTile(x, y, null, false);
+                }
+            }
+            _player.X = _column * Map.TILE_WIDTH;
+            _player.Y = floor * Map.TILE_HEIGHT - _player.Height;
+            _player.Moved(_map, true);
+            Frames(5);
+            int cellX = (int)(_player.CurGlobalCenter.X / (Map.TILE_WIDTH / Map._lightingSubdivisions));
+            int cellY = (int)(_player.CurGlobalCenter.Y / (Map.TILE_HEIGHT / Map._lightingSubdivisions));
+            Assert.Equal(0, _map.GetLightLevel(cellX, cellY));
+
+            Swing(new EntropyBlade(), TileCenter(_column + 3, floor - 2), () => _map.GetLightLevel(cellX, cellY) > 0);
+            Assert.True(_map.GetLightLevel(cellX, cellY) > 0);
+        }
+
+        [Fact]
         public void ABlockFromTheBlocksSlotIsPlacedWhereTheMouseIs()
         {
             BlockItem dirt = new BlockItem(Config.GetTileConfigData((int)TileType.TILE_DIRT));

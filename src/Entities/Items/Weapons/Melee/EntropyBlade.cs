@@ -150,6 +150,13 @@ namespace SpaceGame.Entities.Items.Weapons.Melee {
             // Light is added only while some blade shows. Its radius scales with length, so at
             // full length it is 4 and at half length it is 2.
             if(_bladeLengthPercent > 0.0f) {
+                // The hand holds the handle bone, placed on the screen as DrawHolding places it:
+                // mirrored by the facing, turned by the aim, from the shoulder.
+                float facing = playerEntity.isFlipped ? 1 : -1;
+                Vector2 shoulderOffset = playerEntity._animationPlayer.BoneTransformations[playerEntity._animationPlayer.GetBoneTransformIndex(PlayerEntity._frontUpperArmBoneName)].Position;
+                Vector2 handleOffset = _holdAnimationPlayer.BoneTransformations[_holdAnimationPlayer.GetBoneTransformIndex(_handleBoneName)].Position;
+                _handPosition = new Vector2(playerEntity.X + playerEntity._animationOffsetX + facing * shoulderOffset.X, playerEntity.Y + playerEntity._animationOffsetY + shoulderOffset.Y) - playerEntity._map._screenGameFieldPosition
+                    + Vector2.Transform(new Vector2(facing * handleOffset.X, handleOffset.Y), Matrix.CreateRotationZ(playerEntity.HoldRotation));
                 playerEntity._map.WuLightRadiusDynamic(_handPosition + playerEntity._map._screenGameFieldPosition, _lightRange * _bladeLengthPercent);
             }
         }
