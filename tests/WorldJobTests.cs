@@ -188,6 +188,24 @@ namespace SpaceGame.Tests
                 Thread.Sleep(10);
             }
             Assert.True(map.GetLightLevelAtTile(tileX, floor - 2) > 0);
+
+            // Drawn, its fire is cut out to the campfire's sprite: nothing shows above it.
+            GraphicsDevice device = TheGame.GetGraphicsDevice();
+            using (RenderTarget2D target = new RenderTarget2D(device, TheGame.SCREEN_WIDTH, TheGame.SCREEN_HEIGHT))
+            using (SpriteBatch spriteBatch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                campfire.Draw(spriteBatch, map._screenGameFieldPosition, Matrix.Identity);
+                device.SetRenderTarget(null);
+
+                Vector2 spriteTop = campfire.Position + new Vector2(0, Map.TILE_HEIGHT - ContentHandler.GetItemTextureBounds("campfire").Height) - map._screenGameFieldPosition;
+                Color[] sprite = new Color[1], above = new Color[campfire.Width * 6];
+                target.GetData(0, new Rectangle((int)spriteTop.X + 1, (int)spriteTop.Y + 1, 1, 1), sprite, 0, 1);
+                target.GetData(0, new Rectangle((int)spriteTop.X, (int)spriteTop.Y - 6, campfire.Width, 6), above, 0, above.Length);
+                Assert.NotEqual(Color.Transparent, sprite[0]);
+                Assert.All(above, color => Assert.Equal(Color.Transparent, color));
+            }
         }
 
         [Fact]

@@ -131,12 +131,12 @@ namespace SpaceGame.Prefabs.StaticPrefabs
                 _fireFX.Draw(spriteBatch, new Vector2(X + Width / 2, Y + 22f), screenGameFieldPosition, 1.5f);
             }
 
+            spriteBatch.End();
+
             if (_cutOutBounds)
             {
                 spriteBatch.GraphicsDevice.ScissorRectangle = restoreScissorRect;
             }
-
-            spriteBatch.End();
         }
 
         /// <summary>

@@ -58,12 +58,12 @@ namespace SpaceGame.Prefabs.StaticPrefabs
 
             spriteBatch.Draw(_itemTexture, this.Position - screenGameFieldPosition, this._currentBounds, Color.White);
 
+            spriteBatch.End();
+
             if (this._cutOutBounds)
             {
                 spriteBatch.GraphicsDevice.ScissorRectangle = oldRectangle;
             }
-
-            spriteBatch.End();
 
         }
 

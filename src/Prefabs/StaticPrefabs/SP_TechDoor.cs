@@ -98,10 +98,10 @@ namespace SpaceGame.Prefabs.StaticPrefabs
 
 			_animationPlayer.Draw(ref spriteBatch, Color.White, new Vector2(Position.X - screenGameFieldPosition.X + _animationOffset.X, Position.Y - screenGameFieldPosition.Y + _animationOffset.Y));
 
+			spriteBatch.End();
+
 			if (_cutOutBounds)
 				spriteBatch.GraphicsDevice.ScissorRectangle = currentScissorRect;
-
-			spriteBatch.End();
 		}
 
 		public override void Draw(SpriteBatch spriteBatch, float screenX, float screenY, Color color, Matrix transformMatrix)
