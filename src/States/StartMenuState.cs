@@ -617,9 +617,8 @@ namespace SpaceGame.States
         public void ShowPrompt(string message, PromptMenu.ConfirmPressedHandler confirmed, PromptMenu.CancelPressedHandler cancelled)
         {
             _promptMenu = new PromptMenu(message);
-            // The prompt raises both events, so each gets a handler.
-            _promptMenu.AttachConfirmPressedHandler(confirmed ?? delegate { });
-            _promptMenu.AttachCancelPressedHandler(cancelled ?? delegate { });
+            _promptMenu.AttachConfirmPressedHandler(confirmed);
+            _promptMenu.AttachCancelPressedHandler(cancelled);
         }
 
         /// <summary>

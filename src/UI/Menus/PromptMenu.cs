@@ -87,13 +87,12 @@ namespace SpaceGame.UI.Menus
       Vector2 cancelPressPosition = _position + new Vector2(0, Height) + new Vector2(127, 5);
       if (x > acceptPressPosition.X && x < acceptPressPosition.X + 22 && y > acceptPressPosition.Y && y < acceptPressPosition.Y + 22)
       {
-        // Invoke throws if no handler is attached.
-        ConfirmPressed.Invoke(this, new EventArgs());
+        ConfirmPressed?.Invoke(this, new EventArgs());
         CleanUp();
       }
       else if (x > cancelPressPosition.X && x < cancelPressPosition.X + 22 && y > cancelPressPosition.Y && y < cancelPressPosition.Y + 22)
       {
-        CancelPressed.Invoke(this, new EventArgs());
+        CancelPressed?.Invoke(this, new EventArgs());
         CleanUp();
       }
     }
